@@ -1,0 +1,119 @@
+using System;
+using System.Globalization;
+using System.ComponentModel;
+
+namespace EldeTec;
+
+/// <summary>
+/// Maps the "Next Action" display text to its enum value before the base enum conversion runs.
+/// </summary>
+public class StatusTypeConverter : EnumTypeConverter
+{
+    public StatusTypeConverter()
+        : base(typeof(StatusType))
+    {
+    }
+
+    public override Object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture,
+        Object value)
+    {
+        // Exact, case-sensitive match; any other text, or a non-string, goes to the base
+        // converter.
+        if (value is string && ((string)value) == "Next Action")
+        {
+            return StatusType.NextAction;
+        }
+
+        return base.ConvertFrom(context, culture, value);
+    }
+}
+
+public class FrequencyTypeConverter : EnumTypeConverter
+{
+    public FrequencyTypeConverter()
+        : base(typeof(FrequencyType))
+    {
+    }
+
+    /// <summary>
+    /// Maps the two multi-word frequency labels to their enum values before the base conversion.
+    /// </summary>
+    public override Object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture,
+        Object value)
+    {
+        if (value is string)
+        {
+            if (((string)value) == "With Parent")
+            {
+                return FrequencyType.WithParent;
+            }
+            if (((string)value) == "Weekdays")
+            {
+                return FrequencyType.Weekdays;
+            }
+        }
+
+        return base.ConvertFrom(context, culture, value);
+    }
+}
+
+public class ReminderTypeConverter : EnumTypeConverter
+{
+    public ReminderTypeConverter()
+        : base(typeof(ReminderType))
+    {
+    }
+
+    /// <summary>
+    /// Maps reminder display text to enum values. "60 minutes" yields Hours1, while "90 minutes"
+    /// yields Mins90.
+    /// </summary>
+    public override Object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture,
+        Object value)
+    {
+        if (value is string) switch (value as string)
+            {
+                case "No reminder":
+                    return ReminderType.None;
+                case "1 minute":
+                    return ReminderType.Mins1;
+                case "15 minutes":
+                    return ReminderType.Mins15;
+                case "30 minutes":
+                    return ReminderType.Mins30;
+                case "45 minutes":
+                    return ReminderType.Mins45;
+                case "60 minutes":
+                    return ReminderType.Hours1;
+                case "90 minutes":
+                    return ReminderType.Mins90;
+                case "2 hours":
+                    return ReminderType.Hours2;
+                case "3 hours":
+                    return ReminderType.Hours3;
+                case "4 hours":
+                    return ReminderType.Hours4;
+                case "1 day":
+                    return ReminderType.Days1;
+                case "2 days":
+                    return ReminderType.Days2;
+                case "3 days":
+                    return ReminderType.Days3;
+                case "4 days":
+                    return ReminderType.Days4;
+                case "5 days":
+                    return ReminderType.Days5;
+                case "6 days":
+                    return ReminderType.Days6;
+                case "1 week":
+                    return ReminderType.Weeks1;
+                case "2 weeks":
+                    return ReminderType.Weeks2;
+                case "30 days":
+                    return ReminderType.Days30;
+            }
+
+        // Unmatched strings and non-string values reach the base converter.
+        return base.ConvertFrom(context, culture, value);
+    }
+}

@@ -1,0 +1,51 @@
+using System.Windows.Forms;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Printing;
+using System.IO.Compression;
+using System.Net.NetworkInformation;
+using System.Web;
+using System.Xml.XPath;
+
+using Microsoft.Win32;
+using System.Runtime.Serialization.Formatters.Binary;
+
+namespace EldeTec
+{
+  /// <summary>
+  /// Print controller with the standard status dialog that turns the cancel error into a user
+  /// cancellation.
+  /// </summary>
+  class MyPrintController : PrintControllerWithStatusDialog
+  {
+    public MyPrintController(PrintController controller)
+      : base(controller)
+    {
+    }
+
+    public override Graphics OnStartPage(PrintDocument document, PrintPageEventArgs e)
+    {
+      try
+      {
+        return base.OnStartPage(document, e);
+      }
+      catch (Win32Exception x)
+      {
+        // A Win32Exception carrying the success message is treated as the user pressing Cancel in
+        // the status dialog; any other message is shown to the user and printing continues.
+        if (x.Message != "The operation completed successfully")
+        {
+          EldeTec.Forms.MessageForm.Show("Print Controller: " + x.Message, "EldeTec", MessageBoxButtons.OK, MessageBoxIcon.None, false);
+        }
+        else
+        {
+          e.Cancel = true;
+          PrintManager.UserCancelled = true;
+        }
+        // Returns whatever Graphics the event args hold.
+        return e.Graphics;
+      }
+    }
+  }
+}

@@ -1,0 +1,25 @@
+using System;
+namespace EldeTec
+{
+	/// <summary>
+	/// Describes one tag change; Command is "Added", "Deleted", "Renamed" or "Reset" in the shown
+	/// code.
+	/// </summary>
+	public class TagEventArgs : EventArgs
+	{
+		public string Command;
+		public string OldTag;
+		public string NewTag;
+		public Task[] TasksChanged;
+		/// <summary>
+		/// TasksChanged is null for "Added" and "Reset".
+		/// </summary>
+		public TagEventArgs(string command, string oldTag, string newTag, Task[] tasksChanged = null)
+		{
+			Command = command;
+			NewTag = newTag;
+			OldTag = oldTag;
+			TasksChanged = tasksChanged;
+		}
+	}
+}
