@@ -5,6 +5,50 @@ using System.ComponentModel;
 namespace EldeTec;
 
 /// <summary>
+/// Shows enum values by their Description (e.g. "Next Action", "60 minutes"), else by name, and
+/// reads either back.
+/// </summary>
+public class EnumTypeConverter : EnumConverter
+{
+    public EnumTypeConverter(Type type)
+        : base(type)
+    {
+    }
+
+    public string GetDisplayName(object value)
+    {
+        string name = Enum.GetName(EnumType, value);
+        if (name == null)
+            return Convert.ToString(value);
+        DescriptionAttribute description = (DescriptionAttribute)Attribute.GetCustomAttribute(
+            EnumType.GetField(name), typeof(DescriptionAttribute));
+        return description != null ? description.Description : name;
+    }
+
+    public override Object ConvertTo(ITypeDescriptorContext context, CultureInfo culture,
+        Object value, Type destinationType)
+    {
+        if (destinationType == typeof(string) && value != null && value.GetType() == EnumType)
+            return GetDisplayName(value);
+        return base.ConvertTo(context, culture, value, destinationType);
+    }
+
+    public override Object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture,
+        Object value)
+    {
+        if (value is string)
+        {
+            foreach (object item in Enum.GetValues(EnumType))
+            {
+                if (string.Equals(GetDisplayName(item), (string)value, StringComparison.OrdinalIgnoreCase))
+                    return item;
+            }
+        }
+        return base.ConvertFrom(context, culture, value);
+    }
+}
+
+/// <summary>
 /// Maps the "Next Action" display text to its enum value before the base enum conversion runs.
 /// </summary>
 public class StatusTypeConverter : EnumTypeConverter

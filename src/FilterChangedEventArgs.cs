@@ -1,5 +1,4 @@
 using System;
-using EldeTec.DataGridViewExtended;
 
 namespace EldeTec
 {

@@ -12,7 +12,6 @@ using System.Xml.XPath;
 
 using Microsoft.Win32;
 using System.Runtime.Serialization.Formatters.Binary;
-using PG_SerialKeyMaker;
 
 namespace EldeTec
 {

@@ -10,9 +10,7 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.XPath;
 using Microsoft.Win32;
-using PG_SerialKeyMaker;
 
-using EldeTec.Calendar;
 
 namespace EldeTec
 {

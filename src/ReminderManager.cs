@@ -280,7 +280,7 @@ namespace EldeTec
             nextReminder = null;
             foreach (Task task in App.Tasks.OriginalList)
             {
-                if (task != ignore && !task.IsComplete && task.HasDueDate && task.Reminder != TaskReminderPeriod.NoReminder)
+                if (task != ignore && !task.IsComplete && task.HasDueDate && task.Reminder != ReminderType.None)
                 {
                     // The reminder period's numeric value is taken as minutes before Due. For
                     // example, 15 with Due 10:00 gives 09:45.
@@ -327,7 +327,7 @@ namespace EldeTec
                         nextDue = task;
                     }
 
-                    if (task.Reminder != TaskReminderPeriod.NoReminder)
+                    if (task.Reminder != ReminderType.None)
                     {
                         int r = (int)task.Reminder;
                         TimeSpan ts = new TimeSpan(0, r, 0);

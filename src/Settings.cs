@@ -1399,7 +1399,7 @@ namespace EldeTec
                             // filtered binding list, so older filters keep parsing.
                             if(s.Version < 5)
                             {
-                                s.Filter = s.Filter.Replace(" AND ", FilteredBindingList<EldeTec.Business_Objects.Task>.AND);
+                                s.Filter = s.Filter.Replace(" AND ", FilteredBindingList<Task>.AND);
                             }
                             // Before version 7, the inclusion operators on the goal and tag fields
                             // used different symbols. ConvertInclusionFilter rewrites them. A file

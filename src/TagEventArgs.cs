@@ -1,6 +1,8 @@
 using System;
 namespace EldeTec
 {
+	public delegate void TagEventHandler(object sender, TagEventArgs e);
+
 	/// <summary>
 	/// Describes one tag change; Command is "Added", "Deleted", "Renamed" or "Reset" in the shown
 	/// code.

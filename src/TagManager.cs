@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Xml;
-using EldeTec.Cloud;
 
 namespace EldeTec
 {
