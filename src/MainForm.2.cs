@@ -1,12 +1,9 @@
 using System;
-using Tomboy;
 using System.Text;
 using System.Drawing;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using System.Security.Cryptography;
 using System.Diagnostics;
-using EldeTec.Utilities;
 using System.ComponentModel;
 using EldeTec.Forms;
 using EldeTec.Sync;

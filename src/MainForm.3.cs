@@ -6,16 +6,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Management;
 using System.Windows.Forms;
-using Net.Toodledo;
-using Net.Toodledo.Request;
-using Net.Toodledo.Response;
-using Net.Toodledo.Service;
+using EldeTec.Net.Toodledo;
 using EldeTec.Forms;
-using Net.Toodledo.Response.Visitor;
-using Net.Toodledo.Service.Visitor;
 using EldeTec.Sync;
-using Net.Toodledo.Service.Visitor.Read;
-using PG_SerialKeyMaker_API;
 
 namespace EldeTec
 {
@@ -143,7 +136,15 @@ namespace EldeTec
 
         private void OnlineHelpCommand()
         {
-            Process.Start("www.eldetec.example/help");
+            // As for EldeTec Online, the address is shown when no browser can be started.
+            try
+            {
+                Process.Start("www.eldetec.example/help");
+            }
+            catch (SystemException ex)
+            {
+                MessageForm.Show("Unable to link to www.eldetec.example/help. Please use your browser. The error message was " + ex.Message, "EldeTec");
+            }
         }
 
         private void eldeTecOnlineToolStripMenuItem1_Click(object sender, EventArgs e)
@@ -187,7 +188,7 @@ namespace EldeTec
                     {
                         message = "A newer version of EldeTec is available. Would you like to download it? You will be taken to our download page";
                     }
-                    if (DialogResult.OK == MessageForm.Show(message, "EldeTec Update", MessageBoxButtons.YesNo))
+                    if (DialogResult.Yes == MessageForm.Show(message, "EldeTec Update", MessageBoxButtons.YesNo))
                     {
                         string url = updater.UpdateURL;
                         // An empty address from the updater falls back to the fixed download page.

@@ -4,27 +4,11 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Reflection;
 using System.Windows.Forms;
-using Microsoft.Win32;
 
 namespace EldeTec
 {
     public partial class MainForm : Form
     {
-        private bool changingNote;
-        private bool ignoreLayoutChanges;
-        /// <summary>
-        /// The two hot key ids must stay distinct, since each is unregistered and registered on its
-        /// own.
-        /// </summary>
-        private const int OPEN_HOT_KEY_ID = 260348100;
-        private const int NEW_HOT_KEY_ID = 260348100 + 1;
-
-        public bool IsNoteView
-        {
-            // Tab index 1 is the notebook; every other index counts as the task view.
-            get { return tabControl1.SelectedIndex == 1; }
-        }
-
         #region hot keys
 
         public void HotKeysCommand()

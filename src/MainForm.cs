@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using EldeTec.Sync;
-using System.Xml.Serialization;
-using EldeTec.Filters;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
 
@@ -37,7 +35,6 @@ namespace EldeTec
 		#endregion
 
 		#region Controls
-		private System.ComponentModel.IContainer components;
 		private MenuStrip mainMenuStrip;
 		private ToolStrip mainToolStrip;
 		private SplitContainer verticalSplit;
@@ -277,11 +274,27 @@ namespace EldeTec
 	        get { return tabControl1.SelectedIndex == 1; }
 	    }
 	    // Windows API call for hotkeys
-        [DllImport("user32")]
-        private static extern bool RegisterHotKey(IntPtr hWnd, int id, int fsModifiers, Keys vlc);
+        [System.Runtime.InteropServices.DllImportAttribute("user32", EntryPoint = "RegisterHotKey")]
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Bool)]
+        private static extern bool RegisterHotKeyApi([System.Runtime.InteropServices.InAttribute()] System.IntPtr hWnd, int id, [System.Runtime.InteropServices.InAttribute()] int fsModifiers,
+                  [System.Runtime.InteropServices.InAttribute()] System.Windows.Forms.Keys vlc);
 
-        [DllImport("user32")]
-        private static extern bool UnregisterHotKey(IntPtr hWnd, int id);
+        [System.Runtime.InteropServices.DllImportAttribute("user32", EntryPoint = "UnregisterHotKey")]
+        [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Bool)]
+        private static extern bool UnregisterHotKeyApi([System.Runtime.InteropServices.InAttribute()] System.IntPtr hWnd, int id);
+
+        // Without user32 (Mono on Linux) global hot keys are not available and nothing is registered.
+        private static bool RegisterHotKey(IntPtr hWnd, int id, int fsModifiers, Keys vlc)
+        {
+            try { return RegisterHotKeyApi(hWnd, id, fsModifiers, vlc); }
+            catch (TypeLoadException) { return false; }
+        }
+
+        private static bool UnregisterHotKey(IntPtr hWnd, int id)
+        {
+            try { return UnregisterHotKeyApi(hWnd, id); }
+            catch (TypeLoadException) { return false; }
+        }
 
         /// <summary>
         /// These IDs must stay distinct from each other and must match the IDs passed to

@@ -20,6 +20,7 @@ namespace EldeTec
         const string TASK_FILE = "Tasks.xml";
         const string TASK_BACKUP_FILE = "Tasks_backup.xml";
         const string TOODLEDO = "www.toodledo.com";
+        const string UPDATES = "http://www.updates.example/eldetec/version.xml";
         /// <summary>
         /// Changing this count changes the length of every task column array and the number of
         /// entries written per column run. Older files with fewer columns then get default display
@@ -48,6 +49,10 @@ namespace EldeTec
         public DateTime RegistrationDate { get; set; }
         public DateTime ExpiryDate { get; set; }
         public string ToodledoURL { get; set; }
+        /// <summary>
+        /// Where Check for Updates reads the version file.
+        /// </summary>
+        public string UpdateURL { get; set; }
         public string ToodledoUsername { get; set; }
         public string ToodledoPassword { get; set; }
         public string ToodledoUserID { get; set; }
@@ -204,6 +209,7 @@ namespace EldeTec
             RegistrationDate = DateTime.MinValue;
             ExpiryDate = DateTime.MinValue;
             ToodledoURL = TOODLEDO;
+            UpdateURL = UPDATES;
             ToodledoUsername = "";
             ToodledoPassword = "";
             ToodledoUserID = "";
@@ -555,6 +561,7 @@ namespace EldeTec
                 w.WriteEndElement();
             }
             w.WriteElementString("ToodledoURL", this.ToodledoURL);
+            w.WriteElementString("UpdateURL", this.UpdateURL);
             w.WriteElementString("ToodledoUsername", this.ToodledoUsername);
             w.WriteElementString("ToodledoPassword", this.ToodledoPassword);
             w.WriteElementString("ToodledoUserID", this.ToodledoUserID);
@@ -1187,6 +1194,9 @@ namespace EldeTec
                             break;
                         case "ToodledoURL":
                             s.ToodledoURL = r.ReadElementString();
+                            break;
+                        case "UpdateURL":
+                            s.UpdateURL = r.ReadElementString();
                             break;
                         case "ToodledoUsername":
                             s.ToodledoUsername = r.ReadElementString();

@@ -56,7 +56,7 @@ namespace EldeTec {
             get { return updateURL; }
         }   
 
-        string XML_FILE = "http://www.updates.example/eldetec/version.xml";
+        string XML_FILE = App.Settings.UpdateURL;
 
         public UpdateManager() {
 
