@@ -52,7 +52,7 @@ namespace EldeTec {
 		}
 		
 		// This requires the list to have been sorted by Title!
-		public int FindSortedPosition(string title, int start) {
+		public int FindSortedPosition(string title, int start = 0) {
 			// Returns the first index from start whose title sorts after the given one, so an
 			// equal title goes after its matches. Returns Count when none does.
 			for (int I = start; I < Count; I++) {

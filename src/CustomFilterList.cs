@@ -81,7 +81,7 @@ namespace EldeTec {
 		/// Requires the list to be sorted by Name. Returns the index after any equal names, or
 		/// Count.
 		/// </summary>
-		public int FindSortedPosition(string name, int start) {
+		public int FindSortedPosition(string name, int start = 0) {
 			for (int I = start; I < Count; I++) {
 				if (this[I].Name.CompareTo(name) > 0) {
 					return I;

@@ -1,16 +1,7 @@
 using System;
 using System.Diagnostics;
-using System.IO.Compression;
-using System.Linq;
-using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
-using System.Runtime.Serialization.Formatters.Binary;
-using System.Web;
 using System.Windows.Forms;
-using System.Xml.XPath;
-
-using Microsoft.Win32;
-using PG_SerialKeyMaker;
 
 namespace EldeTec
 {

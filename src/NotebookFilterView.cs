@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
-using PG_Utilities;
 using EldeTec.Properties;
 
 namespace EldeTec {
