@@ -525,7 +525,7 @@ namespace EldeTec
                 w.WriteValue(this.UseProjects);
                 w.WriteEndElement();    
             }
-            if (this.UseGoalHierarchy)
+            if (!this.UseGoalHierarchy)
             {
                 w.WriteStartElement("UseGoalHierarchy");
                 w.WriteValue(this.UseGoalHierarchy);

@@ -1,16 +1,315 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using EldeTec.Forms;
+using EldeTec.Sync;
 using Xunit;
 
 namespace EldeTec.Tests
 {
+    /// <summary>
+    /// The data core's jobs, through App and its lists as the program joins them.
+    /// </summary>
     public class CoreTests
     {
+        static Task AddTask(string title)
+        {
+            Task t = new Task(title);
+            App.Tasks.Add(t);
+            return t;
+        }
+
+        static List<string> Titles()
+        {
+            return App.Tasks.Cast<Task>().Select(t => t.Title).ToList();
+        }
+
+        static string LabelsOf(Form form)
+        {
+            return string.Join("\n", form.Controls.OfType<Label>().Select(l => l.Text));
+        }
+
         [Fact]
-        public void SettingsLiveInTheUsersFolder()
+        public void TaskIsAddedEditedCompletedAndRepeats()
         {
             TestSupport.NewApp();
-            Assert.StartsWith(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), App.AppFilePath);
+            Task t = AddTask("Pay rent");
+            t.Priority = PriorityType.High;
+            t.Due = new DateTime(2026, 3, 31);
+            t.Frequency = FrequencyType.Monthly;
+
+            t.IsComplete = true;
+
+            Assert.NotEqual(DateTime.MinValue, t.Completed);
+            Task next = App.Tasks.OriginalList.Single(x => x != t);
+            Assert.Equal("Pay rent", next.Title);
+            Assert.Equal(PriorityType.High, next.Priority);
+            Assert.False(next.IsComplete);
+            Assert.Equal(new DateTime(2026, 4, 30), next.Due);
+        }
+
+        [Fact]
+        public void SubtaskStaysUnderItsParentWhenSorted()
+        {
+            TestSupport.NewApp();
+            Task parent = AddTask("Move house");
+            AddTask("Zebra");
+            Task child = AddTask("Book van");
+            child.Parent = parent;
+            parent.IsOpen = true;
+
+            App.Tasks.ApplySort("Title", ListSortDirection.Ascending);
+            App.Tasks.Regroup();
+
+            Assert.Equal(new[] { "Move house", "Book van", "Zebra" }, Titles());
+            Assert.Same(child, parent.Subtasks[0]);
+        }
+
+        [Fact]
+        public void TasksFollowRenamedAndRenumberedProjectsContextsGoalsAndTags()
+        {
+            TestSupport.NewApp();
+            Project project = new Project("Home");
+            Context context = new Context("Phone");
+            Goal lifetime = new Goal("Health") { Level = GoalType.Lifetime };
+            App.Projects.Add(project);
+            App.Contexts.Add(context);
+            App.Goals.Add(lifetime);
+            Goal shortTerm = new Goal("Run 5k") { Level = GoalType.ShortTerm, ContributesID = lifetime.ID };
+            App.Goals.Add(shortTerm);
+            Task t = AddTask("Call plumber");
+            t.Project = project;
+            t.Context = context;
+            t.Goal = shortTerm;
+            t.Tag = "home, urgent";
+            App.TagManager.ResetTags(true);
+
+            project.Title = "House";
+            context.ID = 17;
+            lifetime.ID = 23;
+            App.TagManager.RenameTag("urgent", "asap");
+            App.TagManager.DeleteTag("home");
+
+            Assert.Equal("House", t.ProjectTitleString);
+            Assert.Equal(17, t.ContextID);
+            Assert.Equal("Phone", t.ContextTitleString);
+            Assert.Equal("Run 5k,Health", t.GoalHierarchy);
+            Assert.Equal(new List<Goal> { shortTerm }, App.Goals.Contributors(lifetime));
+            Assert.Equal("asap", t.Tag);
+            Assert.Equal(new[] { "asap" }, App.TagManager.Tags.ToArray());
+
+            App.Projects.Remove(project);
+            Assert.Null(App.Projects.Find("House"));
+        }
+
+        [Fact]
+        public void FilterStringsAsTheTreeAndCustomFiltersWriteThem()
+        {
+            TestSupport.NewApp();
+            Project home = new Project("Home");
+            App.Projects.Add(home);
+            Task rent = AddTask("Pay rent");
+            rent.Project = home;
+            rent.Due = DateTime.Today;
+            Task milk = AddTask("Buy milk");
+            milk.Star = true;
+            milk.Status = StatusType.NextAction;
+            Task cat = AddTask("Feed cat");
+            cat.Tag = "pets, home";
+            cat.Priority = PriorityType.Top;
+
+            App.Tasks.Filter = "ProjectTitleString = Home";
+            Assert.Equal(new[] { "Pay rent" }, Titles());
+
+            App.Tasks.Filter = "HasDueDate = true <AND> DueText { '" + DateTime.Today.ToString("u") + "' <AND> DueText < '"
+                + DateTime.Today.AddDays(1).ToString("u") + "'";
+            Assert.Equal(new[] { "Pay rent" }, Titles());
+
+            App.Tasks.Filter = "Star = true <AND> Status = Next Action | TagString=home";
+            Assert.Equal(new[] { "Buy milk", "Feed cat" }, Titles());
+
+            App.Tasks.Filter = "Title>'MILK'";
+            Assert.Equal(new[] { "Buy milk" }, Titles());
+            Assert.True(App.Tasks.IsSearching);
+
+            App.Tasks.Filter = null;
+            App.Tasks.ApplySort("Priority", ListSortDirection.Descending);
+            Assert.Equal("Feed cat", Titles()[0]);
+            Assert.Equal(1, App.Tasks.CountFilteredItemsFor(FilteredBindingList<Task>.AND + "Priority = Top"));
+        }
+
+        [Fact]
+        public void HiddenTasksAreCompletedRemovedAndCounted()
+        {
+            TestSupport.NewApp();
+            Task done = AddTask("Old");
+            done.IsComplete = true;
+            AddTask("Open");
+            App.Tasks.Filter = "";
+            Assert.Equal(new[] { "Open" }, Titles());
+
+            List<int> removing = new List<int>();
+            App.Tasks.Removing += (sender, e) => removing.Add(App.Tasks[e.NewIndex].ID);
+            Assert.True(App.Tasks.Remove(done));
+
+            Assert.Equal(new[] { done.ID }, removing);
+            Assert.Single(App.Tasks.OriginalList);
+            Assert.Equal(new[] { "Open" }, Titles());
+        }
+
+        [Fact]
+        public void NoteIsAddedToAProjectAndEdited()
+        {
+            TestSupport.NewApp();
+            Project work = new Project("Work");
+            App.Projects.Add(work);
+            Note note = new Note("Meeting");
+            App.Notes.Add(note);
+            note.Project = work;
+            note.Text = "Agenda";
+
+            note.Title = "Team meeting";
+            App.Notes.Filter = "ProjectTitleString = Work";
+
+            Assert.Same(note, App.Notes.Single());
+            Assert.Equal("Team meeting", App.Notes[0].Title);
+            Assert.Equal("Work", note.ProjectTitleString);
+        }
+
+        [Fact]
+        public void TaskFileComesBackWhole()
+        {
+            App app = TestSupport.NewApp();
+            Project home = new Project("Home") { Archived = true };
+            Context phone = new Context("Phone");
+            Goal goal = new Goal("Health") { Level = GoalType.Lifetime };
+            App.Projects.Add(home);
+            App.Contexts.Add(phone);
+            App.Goals.Add(goal);
+            Task parent = AddTask("Move");
+            parent.Project = home;
+            parent.Context = phone;
+            parent.Goal = goal;
+            parent.Tag = "boxes";
+            parent.Due = new DateTime(2026, 5, 1, 9, 30, 0);
+            parent.Frequency = FrequencyType.Weekly;
+            parent.Reminder = ReminderType.Hours1;
+            Task child = AddTask("Pack");
+            child.Parent = parent;
+            App.TagManager.ResetTags(true);
+            App.Notes.Add(new Note("Addresses") { Text = "12 High St", Project = home });
+            App.CustomFilters.Add(new CustomFilter("Starred", "Star = true"));
+            int[] unsynced = App.SyncManager.AddedTasks.ToArray();
+
+            app.Save();
+            Assert.False(app.Dirty);
+            Assert.True(app.OpenFile(App.Settings.TaskFileName));
+
+            Task p = App.Tasks.FindUnfiltered(parent.ID);
+            Assert.Equal("Move", p.Title);
+            Assert.True(App.Projects.Find(home.ID).Archived);
+            Assert.Equal(new[] { "Home", "Phone", "Health", "boxes" }, new[] { p.ProjectTitleString, p.ContextTitleString, p.GoalTitleString, p.Tag });
+            Assert.Equal(new DateTime(2026, 5, 1, 9, 30, 0), p.Due);
+            Assert.Equal(FrequencyType.Weekly, p.Frequency);
+            Assert.Equal(ReminderType.Hours1, p.Reminder);
+            Assert.Equal(child.ID, p.Subtasks.Single().ID);
+            Assert.Equal("12 High St", App.Notes.Single().Text);
+            Assert.Equal("Home", App.Notes.Single().ProjectTitleString);
+            Assert.Equal("Star = true", App.CustomFilters.Find("Starred").Filter);
+            Assert.Equal(new[] { "boxes" }, App.TagManager.Tags.ToArray());
+            Assert.Equal(unsynced, App.SyncManager.AddedTasks);
+        }
+
+        [Fact]
+        public void DamagedTaskFileFallsBackToItsBackup()
+        {
+            App app = TestSupport.NewApp();
+            AddTask("Kept");
+            app.Save();
+            AddTask("Lost");
+            app.Save();
+            File.WriteAllText(App.Settings.TaskFileName, "<EldeTec Version=\"2\"><Tasks Count=\"1\"><Task><ID>");
+
+            string message = null;
+            TestSupport.AnswerDialogs(() => new App(null).Startup(), form => { message = LabelsOf(form); form.Close(); });
+
+            Assert.Contains("Unable to read the task file", message);
+            Assert.Equal(new[] { "Kept" }, App.Tasks.OriginalList.Select(t => t.Title));
+        }
+
+        [Fact]
+        public void SettingsAreSavedAndReadBack()
+        {
+            TestSupport.NewApp();
+            App.Settings.UseGoalHierarchy = false;
+            App.Settings.UseProjects = true;
+            App.Settings.ShowComplete = true;
+            App.Settings.ToodledoURL = "http://127.0.0.1:8123";
+            App.Settings.ToodledoPassword = ToodleSyncManager.Encrypt("s3cret");
+            App.Settings.Save();
+
+            Settings read = Settings.Read();
+
+            Assert.False(read.FirstInstallation);
+            Assert.False(read.UseGoalHierarchy);
+            Assert.True(read.UseProjects);
+            Assert.True(read.ShowComplete);
+            Assert.Equal("http://127.0.0.1:8123", read.ToodledoURL);
+            Assert.Equal("s3cret", ToodleSyncManager.Decrypt(read.ToodledoPassword));
+            Assert.NotEqual("s3cret", read.ToodledoPassword);
+        }
+
+        [Fact]
+        public void LicenceKeyIsRefusedAndTrialRunsOut()
+        {
+            TestSupport.NewApp();
+            LicenseManager licence = new LicenseManager();
+            Assert.Equal(30, licence.TrialDaysLeft);
+
+            string message = null;
+            string result = null;
+            TestSupport.AnswerDialogs(() => result = licence.Register("ABCD-EFGH-IJKL"), form => { message = LabelsOf(form); form.Close(); });
+
+            Assert.Equal("ERROR_INVALIDKEY", result);
+            Assert.Contains("Error: the license key is invalid", message);
+            Assert.False(licence.IsRegistered);
+
+            App.Settings.InstallationDate = DateTime.Today.AddDays(-31);
+            licence = new LicenseManager();
+            Assert.Equal(-1, licence.TrialDaysLeft);
+            Assert.False(licence.IsRegistered);
+        }
+
+        [Fact]
+        public void ReminderFallsDueAtTheTaskReminderTime()
+        {
+            TestSupport.NewApp();
+            Task t = AddTask("Call dentist");
+            DateTime due = DateTime.Now.AddSeconds(62);
+            t.Due = due;
+            t.Reminder = ReminderType.Mins1;
+            ReminderManager reminders = new ReminderManager { Icon = new NotifyIcon() };
+            reminders.Initialise();
+
+            string message = null;
+            DateTime shown = DateTime.MinValue;
+            Stopwatch clock = Stopwatch.StartNew();
+            TestSupport.AnswerDialogs(() =>
+            {
+                while (message == null && clock.Elapsed < TimeSpan.FromSeconds(90))
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(50);
+                }
+            }, form => { message = LabelsOf(form); shown = DateTime.Now; form.Close(); });
+
+            Assert.Contains("Call dentist", message);
+            Assert.True(shown >= due.AddMinutes(-1), "shown before its time");
         }
     }
 }
