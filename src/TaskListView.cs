@@ -449,7 +449,8 @@ namespace EldeTec
 					else
 					{
 						col.AutoSizeMode = DataGridViewAutoSizeColumnMode.None;
-						col.Width = App.Settings.ColumnWidths[i];
+						// Mono throws below MinimumWidth, where .NET widens to it.
+						col.Width = Math.Max(App.Settings.ColumnWidths[i], col.MinimumWidth);
 						col.Resizable = DataGridViewTriState.True;
 					}
 				}
