@@ -573,9 +573,11 @@ namespace EldeTec
 
             if (g == null)
             { e.Cancel = true; return;}
+            RichTextBoxDocument.SetPrintUnits(g, _printDocument.PrintController);
 
             Rectangle bounds = _printDocument.DefaultPageSettings.Bounds;
             Margins margins = _printDocument.DefaultPageSettings.Margins;
+            if (Type.GetType("Mono.Runtime") != null) bounds = new Rectangle(0, 0, bounds.Right + margins.Right, bounds.Bottom + margins.Bottom);  //Mono's Bounds are inside the margins
             
             Rectangle rect = new Rectangle(margins.Left,margins.Top,
                 bounds.Width - margins.Left - margins.Right,
@@ -619,13 +621,14 @@ namespace EldeTec
         {
             if (App.Settings.PrintListView == false) return CountDetailsPages();
 
-            using (Graphics g = _printDocument.PrinterSettings.CreateMeasurementGraphics())
+            using (Graphics g = Type.GetType("Mono.Runtime") != null ? Graphics.FromImage(new Bitmap(1, 1)) : _printDocument.PrinterSettings.CreateMeasurementGraphics())
             {
                 //Need a rect for detail text area
                 Rectangle bounds = _printDocument.DefaultPageSettings.Bounds;
                 
                 //Account for decreased size for printing
                 Margins margins = _printDocument.DefaultPageSettings.Margins;
+                if (Type.GetType("Mono.Runtime") != null) bounds = new Rectangle(0, 0, bounds.Right + margins.Right, bounds.Bottom + margins.Bottom);  //Mono's Bounds are inside the margins
 
                 _printScale = GetPrintScale();
                 g.ScaleTransform(_printScale, _printScale);
@@ -936,7 +939,7 @@ namespace EldeTec
 
                 if (firstRow)//Add a new page
                 {
-                    _printBox.SelectedRtf = @"{\rtf1 \par \page}";     //Force a new page
+                    _printBox.SelectedText = RichTextBoxDocument.PageBreak;     //Force a new page
                     _printBox.SelectionLength = 0;
                 }
                 else firstRow = true;
@@ -1086,7 +1089,7 @@ namespace EldeTec
 
                 if (firstRow)//Add a new page
                 {
-                    _printBox.SelectedRtf = @"{\rtf1 \par \page}";     //Force a new page
+                    _printBox.SelectedText = RichTextBoxDocument.PageBreak;     //Force a new page
                     _printBox.SelectionLength = 0;
                 }
                 else firstRow = true;
