@@ -115,6 +115,9 @@ namespace EldeTec
 			Notes.NotesEdited += (sender, e) => Changed();
 			Notes.NotesDidDelete += (sender, e) => Changed();
 			TagManager.TagChanged += (sender, e) => Changed();
+			// Sync gives items server IDs and moves the sync state on without list events; both
+			// must reach the task file.
+			ToodleSyncManager.SyncComplete += (sender, e) => Dirty = true;
 
 			timer = new Timer { Interval = 60000 };
 			timer.Tick += Timer_Tick;

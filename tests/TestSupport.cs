@@ -12,11 +12,11 @@ namespace EldeTec.Tests
     {
         /// <summary>
         /// Starts the program's data core as the main window does, with its settings folder in a
-        /// fresh temporary directory.
+        /// fresh temporary directory, or in the given one (to start a data set again).
         /// </summary>
-        public static App NewApp()
+        public static App NewApp(string home = null)
         {
-            string home = Path.Combine(Path.GetTempPath(), "eldetec-tests", Guid.NewGuid().ToString("N"));
+            home = home ?? Path.Combine(Path.GetTempPath(), "eldetec-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
             App app = new App(null);

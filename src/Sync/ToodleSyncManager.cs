@@ -708,7 +708,7 @@ namespace EldeTec.Sync
 				Session.Password = Decrypt(App.Settings.ToodledoPassword);
 			}
 			Toodledo.ProxyAuthentication = App.Settings.ProxyAuthentication;
-			Toodledo.ProxyPassword = App.Settings.ProxyPassword;
+			Toodledo.ProxyPassword = Decrypt(App.Settings.ProxyPassword);
 			Toodledo.ProxyUsername = App.Settings.ProxyUsername;
 			Toodledo.AllowSSL = App.Settings.AllowSSL;
 			Toodledo.UseProxy = App.Settings.UseProxy;
@@ -1964,7 +1964,7 @@ namespace EldeTec.Sync
 					System.Diagnostics.Trace.WriteLine( "Local mod time = " + local.Modified );
 					System.Diagnostics.Trace.WriteLine( "Server mod time = " + tdTask.Modified );
 					// check time of last modification
-					if ( local.Modified <= Toodledo.ConvertFromUnixTimestamp( tdTask.Modified , DateTimeKind.Utc ).AddSeconds( 60 ) )
+					if ( local.Modified <= Toodledo.ConvertFromUnixTimestamp( tdTask.Modified , DateTimeKind.Utc ).ToLocalTime().AddSeconds( 60 ) )
 					{
 						// overwrite this object
 						_ignoreChangeEvents++;
@@ -2124,7 +2124,7 @@ namespace EldeTec.Sync
 					System.Diagnostics.Trace.WriteLine( "Local mod time = " + local.Modified );
 					System.Diagnostics.Trace.WriteLine( "Server mod time = " + tdNote.Modified );
 					// check time of last modification
-					if ( local.Modified <= Toodledo.ConvertFromUnixTimestamp( tdNote.Modified, DateTimeKind.Utc ).AddSeconds( 60 ) )
+					if ( local.Modified <= Toodledo.ConvertFromUnixTimestamp( tdNote.Modified, DateTimeKind.Utc ).ToLocalTime().AddSeconds( 60 ) )
 					{
 						// overwrite this object
 						_ignoreChangeEvents++;
@@ -2512,13 +2512,13 @@ namespace EldeTec.Sync
 							if ( t != null )
 							{
 								System.Diagnostics.Trace.WriteLine( "found on server, id=" + id.ToString() );
-								DateTime modified = Toodledo.ConvertFromUnixTimestamp( t.Modified , DateTimeKind.Utc );
+								DateTime modified = Toodledo.ConvertFromUnixTimestamp( t.Modified , DateTimeKind.Utc ).ToLocalTime();
 								System.Diagnostics.Trace.WriteLine( "Mod on server at " + modified.ToShortDateString() + " " + modified.ToShortTimeString() );
 								System.Diagnostics.Trace.WriteLine( "Mod locally at " + local.Modified.ToShortDateString() + " " + local.Modified.ToShortTimeString() );
 								System.Diagnostics.Trace.WriteLine( "Last sync at " + _lastSync.ToShortDateString() + " " + _lastSync.ToShortTimeString() );
 								// Both sides changed the task, and the later modification wins.
-								// The server time is converted from a Unix timestamp as UTC and
-								// compared with local.Modified.
+								// The server time (a Unix timestamp, UTC) is turned into local time,
+								// as local.Modified is.
 								if ( modified > local.Modified )
 								{
 									_ignoreChangeEvents++;
@@ -2956,7 +2956,7 @@ namespace EldeTec.Sync
 							if ( t != null )
 							{
 								System.Diagnostics.Trace.WriteLine( "found on server, id=" + id.ToString() );
-								DateTime modified = Toodledo.ConvertFromUnixTimestamp( t.Modified , DateTimeKind.Utc );
+								DateTime modified = Toodledo.ConvertFromUnixTimestamp( t.Modified , DateTimeKind.Utc ).ToLocalTime();
 								System.Diagnostics.Trace.WriteLine( "Mod on server at " + modified.ToShortDateString() + " " + modified.ToShortTimeString() );
 								System.Diagnostics.Trace.WriteLine( "Mod locally at " + local.Modified.ToShortDateString() + " " + local.Modified.ToShortTimeString() );
 								System.Diagnostics.Trace.WriteLine( "Last sync at " + _lastSync.ToShortDateString() + " " + _lastSync.ToShortTimeString() );
