@@ -115,6 +115,9 @@ namespace EldeTec
 			Notes.NotesEdited += (sender, e) => Changed();
 			Notes.NotesDidDelete += (sender, e) => Changed();
 			TagManager.TagChanged += (sender, e) => Changed();
+			// Sync gives items server IDs and moves the sync state on without list events; both
+			// must reach the task file.
+			ToodleSyncManager.SyncComplete += (sender, e) => Dirty = true;
 
 			timer = new Timer { Interval = 60000 };
 			timer.Tick += Timer_Tick;
@@ -380,10 +383,12 @@ namespace EldeTec
 				SyncManager.LastSync = DateTime.FromBinary(lastSync);
 			Dictionary<string, List<int>> lists = SyncLists();
 			XmlReader state = r.ReadSubtree();
+			state.Read();
 			while (state.Read())
 			{
 				List<int> list;
-				if (state.NodeType == XmlNodeType.Element && lists.TryGetValue(state.Name, out list))
+				// Reading a list's content leaves the reader on the next node already.
+				while (state.NodeType == XmlNodeType.Element && lists.TryGetValue(state.Name, out list))
 				{
 					list.Clear();
 					foreach (string id in state.ReadElementContentAsString().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
