@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using System.Drawing.Imaging;
-using System.Drawing.Printing;
 using System.Windows.Forms;
 
 namespace EldeTec
@@ -30,6 +28,10 @@ namespace EldeTec
         public ArchiveDialog()
         {
             InitializeComponent();
+            // Mono does not scale a table's fixed rows and columns with the font: they fit their
+            // contents instead.
+            foreach (RowStyle style in tableLayoutPanel1.RowStyles) if (style.SizeType == SizeType.Absolute) style.SizeType = SizeType.AutoSize;
+            foreach (ColumnStyle style in tableLayoutPanel1.ColumnStyles) if (style.SizeType == SizeType.Absolute) style.SizeType = SizeType.AutoSize;
             inUseListBox.GotFocus += inUseListBox_GotFocus;
             archivedListBox.GotFocus += archivedListBox_GotFocus;
         }

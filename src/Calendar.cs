@@ -302,8 +302,10 @@ namespace EldeTec {
         /// Sizes the grid to its rows and columns and widens the control to fit.
         /// </summary>
         public void DoLayout() {
-            int gridWidth = monthGridView.Columns.GetColumnsWidth(DataGridViewElementStates.None);
-            int gridHeight = monthGridView.Rows.GetRowsHeight(DataGridViewElementStates.None);
+            // Summed here: under Mono GetColumnsWidth and GetRowsHeight return 0.
+            int gridWidth = 0, gridHeight = 0;
+            foreach (DataGridViewColumn column in monthGridView.Columns) gridWidth += column.Width;
+            foreach (DataGridViewRow row in monthGridView.Rows) gridHeight += row.Height;
             // 55 is a fixed allowance beyond the rows and the header.
             gridHeight += monthGridView.ColumnHeadersHeight + 55;
             monthGridView.Size = new Size(gridWidth, gridHeight);

@@ -221,15 +221,14 @@ namespace EldeTec
                     (e.KeyCode != Keys.ShiftKey))
             {
                 newKeyDisplay = KeyCodeToString(e.KeyCode);
-                newModifiers = (int)e.Modifiers;
                 newKeycode = e.KeyCode;
 
-                // Each checkbox whose state changes fires newCheckbox_CheckedChanged, which
-                // replaces newModifiers with the HotKeyModifiers bits built from the boxes.
                 newCtrlCheckbox.Checked = e.Control;
                 newAltCheckbox.Checked = e.Alt;
                 newShiftCheckbox.Checked = e.Shift;
                 newWinCheckbox.Checked = (e.Modifiers == Keys.LWin);
+                // The HotKeyModifiers bits, as the boxes now show them.
+                newModifiers = NewChecksToModKeys();
 
                 if (!string.IsNullOrEmpty(newKeyDisplay))
                     newKeyTextbox.Text = NewModsToString() + newKeyDisplay;
@@ -288,13 +287,13 @@ namespace EldeTec
                     (e.KeyCode != Keys.LWin))
             {
                 openKeyDisplay = KeyCodeToString(e.KeyCode);
-                openModifiers = (int)e.Modifiers;
                 openKeycode = e.KeyCode;
 
                 openCtrlCheckbox.Checked = e.Control;
                 openAltCheckbox.Checked = e.Alt;
                 openShiftCheckbox.Checked = e.Shift;
                 openWinCheckbox.Checked = false;
+                openModifiers = OpenChecksToModKeys();
 
                 if (!string.IsNullOrEmpty(openKeyDisplay))
                     openKeyTextbox.Text = OpenModsToString() + openKeyDisplay;
@@ -383,9 +382,15 @@ namespace EldeTec
                 return k.ToString();
 
             //  Everything else...
-            char c = (char)MapVirtualKey(k, MAPVK_VK_TO_CHAR);
-
-            return c.ToString();
+            // Mono has no MapVirtualKey: the key's name stands in for its character there.
+            try
+            {
+                return ((char)MapVirtualKey(k, MAPVK_VK_TO_CHAR)).ToString();
+            }
+            catch (EntryPointNotFoundException)
+            {
+                return k.ToString();
+            }
         }
 
         private void Accept()

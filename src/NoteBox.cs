@@ -493,7 +493,10 @@ namespace EldeTec
 
 	    public void PutHTML(string html) 
 	    {
-		    // Replaces the whole content; AddHTML appends instead.
+		    // Replaces the whole content; AddHTML appends instead. Under Mono, styles given
+		    // before the box has its window are lost when it gets one, so it gets one first.
+		    if (!IsHandleCreated)
+			    CreateHandle();
 		    Clear();
 		    AddHTML(html);
 	    }

@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using System.Xml.Serialization;
-using Microsoft.Win32;
 
 using PopupControl;
 

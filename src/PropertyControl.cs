@@ -301,8 +301,9 @@ namespace EldeTec
         private void comboBox_SelectedValueChanged(object sender, EventArgs e)
         {
             // A change counts as an edit only when an earlier selection exists, so the first
-            // selection made while the list fills does not set HasChanged.
-            if (_selectedItem != null && _selectedItem != comboBox.SelectedItem)
+            // selection made while the list fills does not set HasChanged. Items are compared by
+            // value: an enum value set through SelectedItem is boxed apart from the list's own.
+            if (_selectedItem != null && !Equals(_selectedItem, comboBox.SelectedItem))
             {
                 HasChanged = true;
             }

@@ -330,13 +330,14 @@ namespace EldeTec.Forms
                 else
                     ctc = AddTermControl();
 
-                // Not marks a negated term. Date terms also count NotLessThan as negated.
-                bool isNegative = info.OperatorValue == FilterOperator.Not;
+                // Not marks a negated term, and so does "= false" for the true/false ones. Date
+                // terms also count NotLessThan as negated.
+                bool isNegative = info.OperatorValue == FilterOperator.Not || "false".Equals(info.CompareValue);
  
                 switch (info.PropName)
                 {
                     case "IsComplete":
-                        ctc.SelectedProperty = isNegative ? "Not Complete" : "Complete";
+                        ctc.SelectedProperty = isNegative ? "Not Completed" : "Completed";
                         // continue here moves on to the next entry. A property name not listed
                         // leaves the row at its defaults.
                         continue;

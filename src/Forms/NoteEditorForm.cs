@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using EldeTec.Business_Objects;
 using EldeTec.UserControls;
 
 namespace EldeTec.Forms

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows.Forms;
-using EldeTec.Forms;
 using EldeTec.UserControls;
 
 namespace EldeTec.Forms
@@ -208,12 +207,13 @@ namespace EldeTec.Forms
 
 		protected override void OnLoad(EventArgs e)
 		{
-			// Populate fills only visible fields, so visibility has to be set first.
+			// Populate fills only visible fields, so visibility has to be set first. The fonts
+			// come before it: a new font on the note box drops the note's bold and italic.
+			App.SetFontsIn(this, App.Font, _header);
 			ShowProperties();
 			Populate();
 			base.OnLoad(e);
 
-			App.SetFontsIn(this, App.Font, _header);
 			_header.Font = App.Font;
 			
 			AcceptButton = _header.AcceptButton;

@@ -1,0 +1,27 @@
+using System.Windows.Forms;
+
+namespace EldeTec.UserControls
+{
+	/// <summary>
+	/// A caption over a note box, ten lines high, whose text is the note's HTML.
+	/// </summary>
+	public class NotePropertyControl : TitlePropertyControl
+	{
+		public NotePropertyControl() : base(new NoteBox())
+		{
+			LabelText = "Note";
+		}
+
+		public string NoteText
+		{
+			get { return ((NoteBox)box).Text; }
+			set { SetText(() => ((NoteBox)box).Text = value); }
+		}
+
+		protected override void OnLayout(LayoutEventArgs e)
+		{
+			box.Height = box.Font.Height * 10;
+			base.OnLayout(e);
+		}
+	}
+}

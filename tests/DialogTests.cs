@@ -1,0 +1,408 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using EldeTec.Forms;
+using EldeTec.UserControls;
+using Xunit;
+
+namespace EldeTec.Tests
+{
+    /// <summary>
+    /// Each dialog is opened, filled in and confirmed as a user would; the results are read from
+    /// the data core.
+    /// </summary>
+    public class DialogTests
+    {
+        static T Open<T>(T form) where T : Form
+        {
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        static T Find<T>(Control root, string name) where T : Control
+        {
+            return (T)root.Controls.Find(name, true).First(c => c is T);
+        }
+
+        static T[] All<T>(Control root) where T : Control
+        {
+            return root.Controls.Cast<Control>().SelectMany(c => (c is T ? new[] { (T)c } : new T[0]).Concat(All<T>(c))).ToArray();
+        }
+
+        /// <summary>
+        /// Raises a control's protected event method, e.g. OnKeyDown, as the window system would.
+        /// </summary>
+        static void Raise(Control control, string method, EventArgs e)
+        {
+            control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
+        }
+
+        static void Choose(Control root, string property, object item)
+        {
+            Find<ComboBox>(Find<PropertyControl>(root, property), "comboBox").SelectedItem = item;
+        }
+
+        static void Save(Control form)
+        {
+            All<MyImageButton>(All<PropertiesFormHeader>(form)[0])[0].Button.PerformClick();
+        }
+
+        static (Project, Context, Goal) SomeLists()
+        {
+            TestSupport.NewApp();
+            // As the main window sets it: every dialog takes this font when it loads.
+            App.Font = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 9);
+            Project work = new Project("Work");
+            Context home = new Context("Home");
+            Goal fit = new Goal("Get fit");
+            App.Projects.Add(work);
+            App.Contexts.Add(home);
+            App.Goals.Add(fit);
+            App.TagManager.AddTag("home");
+            App.TagManager.AddTag("urgent");
+            return (work, home, fit);
+        }
+
+        [Fact]
+        public void TaskEditorFillsANewTask()
+        {
+            var (work, home, fit) = SomeLists();
+            Task task = new Task();
+            using (TaskEditorForm form = Open(new TaskEditorForm { Task = task, FormTitle = "New Task" }))
+            {
+                All<TextBox>(Find<TitlePropertyControl>(form, "Title"))[0].Text = "Plan the trip";
+                Choose(form, "Folder", work);
+                Choose(form, "Context", home);
+                Choose(form, "Goal", fit);
+                Choose(form, "Priority", PriorityType.High);
+                Choose(form, "Status", StatusType.Active);
+                Choose(form, "Repeat", FrequencyType.Weekly);
+                DatePropertyControl due = Find<DatePropertyControl>(form, "Due");
+                Raise(Find<TextBox>(due, "textBox"), "OnKeyDown", new KeyEventArgs(Keys.Down));
+                Find<ComboBox>(due, "timeCombo").SelectedIndex = 20;
+                Choose(form, "Reminder", ReminderType.Mins15);
+                DatePropertyControl start = Find<DatePropertyControl>(form, "Start");
+                Raise(Find<TextBox>(start, "textBox"), "OnKeyDown", new KeyEventArgs(Keys.Up));
+                Raise(Find<TextBox>(start, "textBox"), "OnKeyDown", new KeyEventArgs(Keys.Up));
+                All<TextBox>(Find<TagsPropertyControl>(form, "Tags"))[0].Text = "home, urgent";
+                All<NoteBox>(form)[0].AppendText("Book the hotel");
+                All<MyImageButton>(All<StatusFlagsControl>(form)[0]).First(b => b.Name == "starButton").Button.PerformClick();
+                Save(form);
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+            }
+            Assert.Equal("Plan the trip", task.Title);
+            Assert.Equal(work, task.Project);
+            Assert.Equal(home, task.Context);
+            Assert.Equal(fit, task.Goal);
+            Assert.Equal(PriorityType.High, task.Priority);
+            Assert.Equal(StatusType.Active, task.Status);
+            Assert.Equal(FrequencyType.Weekly, task.Frequency);
+            Assert.Equal(DateTime.Today.AddHours(10), task.Due);
+            Assert.Equal(ReminderType.Mins15, task.Reminder);
+            Assert.Equal(DateTime.Today.AddDays(-1), task.Start);
+            Assert.Equal("home, urgent", task.Tag);
+            Assert.Equal("Book the hotel", task.Note);
+            Assert.True(task.Star);
+        }
+
+        [Fact]
+        public void TaskEditorChangesOnlyWhatTheUserChangedInSeveralTasks()
+        {
+            var (work, home, _) = SomeLists();
+            Task a = new Task("A") { Priority = PriorityType.High, Note = "<b>Call</b> Bob" };
+            Task b = new Task("B") { Priority = PriorityType.Low, Project = work, Note = a.Note };
+            using (TaskEditorForm form = Open(new TaskEditorForm { Tasks = new[] { a, b }, MultipleEdit = true, FormTitle = "Edit Tasks" }))
+            {
+                Assert.Equal("", All<TextBox>(Find<TitlePropertyControl>(form, "Title"))[0].Text);
+                Assert.Equal("<b>Call</b> Bob", All<NotePropertyControl>(form)[0].NoteText);
+                Choose(form, "Context", home);
+                Save(form);
+            }
+            Assert.Equal(new[] { "A", "B" }, new[] { a.Title, b.Title });
+            Assert.Equal(new[] { PriorityType.High, PriorityType.Low }, new[] { a.Priority, b.Priority });
+            Assert.Equal(new[] { home, home }, new[] { a.Context, b.Context });
+            Assert.Equal(work, b.Project);
+            Assert.Equal("<b>Call</b> Bob", a.Note);
+        }
+
+        [Fact]
+        public void PropertyPickerHidesAndShowsTaskEditorRows()
+        {
+            SomeLists();
+            using (TaskEditorForm form = Open(new TaskEditorForm { Task = new Task(), FormTitle = "New Task" }))
+            {
+                TestSupport.AnswerDialogs(() => All<Button>(form).First(b => (string)b.Tag == "ShowFields").PerformClick(), picker =>
+                {
+                    All<ListView>(picker)[0].Items.Cast<ListViewItem>().First(i => i.Text == "Goal").Checked = false;
+                    Save(picker);
+                });
+                Assert.False(Find<PropertyControl>(form, "Goal").Visible);
+                Assert.True(Find<PropertyControl>(form, "Context").Visible);
+            }
+            Assert.False(App.Settings.TaskPropertiesShowing[Array.IndexOf(App.Settings.TaskProperties, "Goal")]);
+        }
+
+        [Fact]
+        public void NoteEditorEditsOneNoteOrSeveral()
+        {
+            var (work, _, _) = SomeLists();
+            Note note = new Note();
+            using (NoteEditorForm form = Open(new NoteEditorForm { Note = note, FormTitle = "New Note" }))
+            {
+                All<TextBox>(All<TitlePropertyControl>(form)[0])[0].Text = "Packing list";
+                Find<ComboBox>(All<PropertyControl>(form)[0], "comboBox").SelectedItem = work;
+                All<NoteBox>(form)[0].AppendText("boots");
+                Save(form);
+            }
+            Assert.Equal(new object[] { "Packing list", work, "boots" }, new object[] { note.Title, note.Project, note.Text });
+
+            Note other = new Note { Title = "Other" };
+            using (NoteEditorForm form = Open(new NoteEditorForm { Notes = new[] { note, other }, MultipleEdit = true, FormTitle = "Edit Notes" }))
+            {
+                Assert.Equal("", All<TextBox>(All<TitlePropertyControl>(form)[0])[0].Text);
+                Find<ComboBox>(All<PropertyControl>(form)[0], "comboBox").SelectedItem = work;
+                Save(form);
+            }
+            Assert.Equal(new[] { "Packing list", "Other" }, new[] { note.Title, other.Title });
+            Assert.Equal(new[] { work, work }, new[] { note.Project, other.Project });
+            Assert.Equal("boots", note.Text);
+        }
+
+        [Fact]
+        public void PicksADateATimeAndTags()
+        {
+            SomeLists();
+            using (Form form = new Form())
+            {
+                DatePicker datePicker = new DatePicker();
+                TimePicker timePicker = new TimePicker { Top = 50 };
+                TagsPropertyControl tags = new TagsPropertyControl { Top = 100, Width = 300 };
+                form.Controls.AddRange(new Control[] { datePicker, timePicker, tags });
+                Open(form);
+
+                DateTime picked = DateTime.MinValue;
+                TestSupport.AnswerDialogs(() => Raise(Find<TextBox>(datePicker, "textBox"), "OnKeyDown", new KeyEventArgs(Keys.F4)), popup =>
+                {
+                    DataGridView month = Find<DataGridView>(popup, "monthGridView");
+                    Assert.True(month.Width > 100);
+                    picked = new DateTime(DateTime.Today.Year, DateTime.Today.Month, int.Parse((string)month[3, 2].Value));
+                    Raise(month, "OnCellClick", new DataGridViewCellEventArgs(3, 2));
+                });
+                Assert.Equal(picked, datePicker.SelectedDate);
+                Assert.True(datePicker.HasChanged);
+
+                Raise(timePicker.Picture, "OnClick", EventArgs.Empty);
+                ListView times = All<ListView>(timePicker.Content)[0];
+                times.Items[21].Selected = true;
+                Raise(times, "OnClick", EventArgs.Empty);
+                Assert.Equal(new DateTime(1, 1, 1, 10, 30, 0).ToShortTimeString(), timePicker.SelectedText);
+
+                tags.SelectedTags = "home";
+                TestSupport.AnswerDialogs(() => Find<Button>(tags, "pickButton").PerformClick(), picker =>
+                {
+                    All<ListView>(picker)[0].Items.Cast<ListViewItem>().First(i => i.Text == "urgent").Checked = true;
+                    All<MyImageButton>(picker).First(b => b.Name == "okButton").Button.PerformClick();
+                });
+                Assert.Equal("home, urgent", tags.SelectedTags);
+                Assert.True(tags.HasChanged);
+            }
+        }
+
+        [Fact]
+        public void NoteViewKeepsTheNoteAndAsksForSaves()
+        {
+            SomeLists();
+            Task task = new Task("T");
+            using (Form form = new Form())
+            {
+                NoteView view = new NoteView();
+                form.Controls.Add(view);
+                view.SetTextFor(task, "<i>Call</i> Bob");
+                Open(form);
+                int saves = 0;
+                view.SaveRequired += (sender, e) => saves++;
+                Raise(All<NoteBox>(view)[0], "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.S));
+                Assert.Equal(1, saves);
+                Assert.Equal(new object[] { task, "<i>Call</i> Bob" }, new object[] { view.CurrentObject, view.Text });
+            }
+        }
+
+        static void Term(CustomFilterTermControl term, string property, object value)
+        {
+            term.SelectedProperty = property;
+            term.SelectedValue = value;
+        }
+
+        [Fact]
+        public void CustomFilterFormMakesAFilterThatTheTaskListApplies()
+        {
+            var (_, home, _) = SomeLists();
+            Task highAtHome = new Task("high at home") { Priority = PriorityType.High, Context = home };
+            Task high = new Task("high") { Priority = PriorityType.High };
+            Task starred = new Task("starred") { Star = true };
+            Task starredDone = new Task("starred done") { Star = true, IsComplete = true };
+            Task top = new Task("top") { Priority = PriorityType.Top };
+            foreach (Task t in new[] { highAtHome, high, starred, starredDone, top })
+                App.Tasks.Add(t);
+
+            CustomFilter filter;
+            using (CustomFilterForm form = Open(new CustomFilterForm { FormTitle = "New Custom Filter" }))
+            {
+                All<TextBox>(All<TitlePropertyControl>(form)[0])[0].Text = "Mine";
+                Button add = All<Button>(form).First(b => b.Text == "Add Rule...");
+                add.PerformClick();
+                add.PerformClick();
+                add.PerformClick();
+                CustomFilterTermControl[] terms = All<CustomFilterTermControl>(form);
+                Term(terms[0], "Priority", PriorityType.High);
+                Term(terms[1], "Context", home);
+                Term(terms[2], "Starred", null);
+                Term(terms[3], "Not Completed", null);
+                All<CustomFilterOpControl>(form)[1].SelectedOperator = "Or";
+                Save(form);
+                filter = form.CustomFilter;
+            }
+            Assert.Equal("Mine", filter.Name);
+            App.Tasks.Filter = filter.Filter;
+            Assert.Equal(new[] { highAtHome, starred }, App.Tasks.ToArray());
+
+            string saved = filter.Filter;
+            using (CustomFilterForm form = Open(new CustomFilterForm { FormTitle = "Edit Custom Filter", CustomFilter = filter }))
+            {
+                CustomFilterTermControl[] terms = All<CustomFilterTermControl>(form);
+                Assert.Equal(new[] { "Priority", "Context", "Starred", "Not Completed" }, terms.Select(t => t.SelectedProperty));
+                Assert.Equal(new[] { "And", "Or", "And" }, All<CustomFilterOpControl>(form).Select(o => o.SelectedOperator));
+                Save(form);
+            }
+            Assert.Equal(saved, filter.Filter);
+        }
+
+        [Fact]
+        public void SortDialogSortsTheTasks()
+        {
+            SomeLists();
+            Task b = new Task("b") { Priority = PriorityType.Low }, a = new Task("a") { Priority = PriorityType.Low }, c = new Task("c") { Priority = PriorityType.Top };
+            foreach (Task t in new[] { b, a, c })
+                App.Tasks.Add(t);
+            using (SortDialog dialog = Open(new SortDialog { Text = "Sort Tasks", SortablePropertyNames = new[] { "Title", "Priority" }, SortablePropertyDisplayNames = new[] { "Task", "Priority" } }))
+            {
+                Find<ComboBox>(dialog, "comboBox1").SelectedItem = "Priority";
+                Find<RadioButton>(dialog, "descending1").Checked = true;
+                Find<ComboBox>(dialog, "comboBox2").SelectedItem = "Task";
+                Find<Button>(dialog, "okButton").PerformClick();
+                App.Tasks.ApplySort(dialog.SortDescriptions);
+            }
+            Assert.Equal(new[] { c, a, b }, App.Tasks.ToArray());
+        }
+
+        [Fact]
+        public void FontDialogSampleFollowsTheChoice()
+        {
+            SomeLists();
+            using (FontForm form = Open(new FontForm()))
+            {
+                PropertyControl[] lists = All<PropertyControl>(form);
+                Find<ComboBox>(lists.First(l => l.Title == "Size"), "comboBox").SelectedItem = 20f;
+                Find<ComboBox>(lists.First(l => l.Title == "Style"), "comboBox").SelectedItem = System.Drawing.FontStyle.Bold;
+                TextBox sample = All<TextBox>(All<FontSampleControl>(form)[0])[0];
+                Assert.Equal(20f, sample.Font.SizeInPoints);
+                Assert.True(sample.Font.Bold);
+                Save(form);
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+                Assert.Equal(20f, form.SelectedFont.SizeInPoints);
+            }
+        }
+
+        [Fact]
+        public void HotKeyDialogTakesThePressedKeys()
+        {
+            SomeLists();
+            using (HotKeyDialog dialog = Open(new HotKeyDialog()))
+            {
+                Raise(Find<TextBox>(dialog, "openKeyTextbox"), "OnPreviewKeyDown", new PreviewKeyDownEventArgs(Keys.X | Keys.Control | Keys.Alt));
+                Raise(Find<TextBox>(dialog, "newKeyTextbox"), "OnPreviewKeyDown", new PreviewKeyDownEventArgs(Keys.OemMinus | Keys.Shift));
+                Find<Button>(dialog, "okButton").PerformClick();
+                Assert.Equal(new object[] { Keys.X, "X", (int)(HotKeyDialog.HotKeyModifiers.Control | HotKeyDialog.HotKeyModifiers.Alt) },
+                    new object[] { dialog.OpenKeycode, dialog.OpenKeyDisplay, dialog.OpenModifiers });
+                Assert.Equal(new object[] { Keys.OemMinus, (int)HotKeyDialog.HotKeyModifiers.Shift }, new object[] { dialog.NewKeycode, dialog.NewModifiers });
+                Assert.Equal("Shift+" + dialog.NewKeyDisplay, Find<TextBox>(dialog, "newKeyTextbox").Text);
+            }
+        }
+
+        [Fact]
+        public void ArchiveDialogMovesAProjectInAndOut()
+        {
+            var (work, _, _) = SomeLists();
+            foreach (bool archive in new[] { true, false })
+            {
+                using (ArchiveDialog dialog = Open(new ArchiveDialog { ArchiveType = "Project" }))
+                {
+                    Find<ListBox>(dialog, archive ? "inUseListBox" : "archivedListBox").SelectedItem = work;
+                    Find<Button>(dialog, archive ? "archiveButton" : "outButton").PerformClick();
+                    Find<Button>(dialog, "okButton").PerformClick();
+                }
+                Assert.Equal(archive, work.Archived);
+                Assert.Equal(!archive, App.ActiveProjects.Contains(work));
+            }
+        }
+
+        [Fact]
+        public void InputAndGoalDialogsReturnWhatWasTyped()
+        {
+            var (_, _, fit) = SomeLists();
+            using (InputDialog dialog = Open(new InputDialog { Question = "New Tag Name:" }))
+            {
+                Find<TextBox>(dialog, "answerBox").Text = "garden";
+                Assert.Equal("garden", dialog.Answer);
+            }
+
+            App.Settings.UseGoalHierarchy = true;
+            fit.Level = GoalType.Lifetime;
+            Goal goal = new Goal();
+            int answered = TestSupport.AnswerDialogs(() => new GoalDialog { Goal = goal }.ShowDialog(), dialog =>
+            {
+                Find<TextBox>(dialog, "titleBox").Text = "Run 5k";
+                Find<ComboBox>(dialog, "levelCombo").SelectedIndex = 1;
+                Find<ComboBox>(dialog, "contributesCombo").SelectedItem = fit;
+                Find<Button>(dialog, "okButton").PerformClick();
+            });
+            Assert.Equal(1, answered);
+            Assert.Equal(new object[] { "Run 5k", GoalType.LongTerm, fit.ID }, new object[] { goal.Title, goal.Level, goal.ContributesID });
+            Assert.False(App.Settings.GoalDialogRect.IsEmpty);
+        }
+
+        [Fact]
+        public void RegisterRefusesAKeyWithTheLicenceMessage()
+        {
+            SomeLists();
+            using (Register dialog = Open(new Register { eSeller = new LicenseManager() }))
+            {
+                Find<TextBox>(dialog, "keyBox").Text = "ABCD-1234";
+                string message = null;
+                TestSupport.AnswerDialogs(() => Find<Button>(dialog, "okButton").PerformClick(), box =>
+                {
+                    message = ((MessageForm)box).Message;
+                    box.Close();
+                });
+                Assert.Equal("Error: the license key is invalid", message);
+                Assert.NotEqual(DialogResult.OK, dialog.DialogResult);
+            }
+            Assert.True(string.IsNullOrEmpty(App.Settings.LicenseKey));
+        }
+
+        [Fact]
+        public void AboutShowsTheVersionAndTheTrialDaysLeft()
+        {
+            SomeLists();
+            using (About dialog = Open(new About { eSeller = new LicenseManager() }))
+            {
+                Assert.Contains(typeof(App).Assembly.GetName().Version.ToString(), Find<Label>(dialog, "versionLabel").Text);
+                Assert.Equal("Trial version: 30 days left", Find<Label>(dialog, "licenceLabel").Text);
+                Find<Button>(dialog, "registerButton").PerformClick();
+                Assert.Equal("Register", dialog.UserAction);
+            }
+        }
+    }
+}
