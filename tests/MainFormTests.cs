@@ -1,0 +1,611 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using EldeTec.Forms;
+using EldeTec.UserControls;
+using Xunit;
+
+namespace EldeTec.Tests
+{
+    /// <summary>
+    /// Jobs run from the main window as a user runs them: menu items, toolbar buttons and grid
+    /// cells are clicked, and the windows they open are answered.
+    /// </summary>
+    public class MainFormTests : IDisposable
+    {
+        MainForm form;
+
+        public void Dispose()
+        {
+            if (form != null && !form.IsDisposed)
+                form.Close();
+        }
+
+        /// <summary>
+        /// Starts the main window in a fresh settings folder, or again in the given one.
+        /// </summary>
+        void Start(string home = null)
+        {
+            home = home ?? Path.Combine(Path.GetTempPath(), "eldetec-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            form = new MainForm();
+            form.Show();
+            Application.DoEvents();
+        }
+
+        T Get<T>(string name) where T : class
+        {
+            return (T)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        void Click(string name)
+        {
+            Get<ToolStripItem>(name).PerformClick();
+            Application.DoEvents();
+        }
+
+        /// <summary>
+        /// Raises a control's protected On... method as the window system would.
+        /// </summary>
+        static void Raise(object control, string method, EventArgs e)
+        {
+            control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
+            Application.DoEvents();
+        }
+
+        void ClickCell(DataGridView grid, string column, int row)
+        {
+            int col = grid.Columns[column].Index;
+            grid.CurrentCell = grid.Rows[row].Cells[col];
+            Raise(grid, "OnCellClick", new DataGridViewCellEventArgs(col, row));
+        }
+
+        static IEnumerable<T> All<T>(Control root) where T : Control
+        {
+            return root.Controls.Cast<Control>().SelectMany(c => (c is T ? new[] { (T)c } : new T[0]).Concat(All<T>(c)));
+        }
+
+        /// <summary>
+        /// Runs the job; each window it opens takes the next answer: a message box the button of
+        /// that text, an editor or name box that title (then OK), null OK alone, an action does the
+        /// rest. Returns the messages shown.
+        /// </summary>
+        static List<string> Answer(Action job, params object[] answers)
+        {
+            var said = new List<string>();
+            int next = 0;
+            TestSupport.AnswerDialogs(job, first =>
+            {
+                // The window on top is the one a user answers.
+                Form f = Application.OpenForms.Cast<Form>().Last(o => o.Modal && o.Visible);
+                object answer = answers[next++];
+                MessageForm message = f as MessageForm;
+                if (answer is Action<Form>)
+                    ((Action<Form>)answer)(f);
+                else if (message != null)
+                {
+                    said.Add(message.Message);
+                    All<Button>(f).First(b => b.Visible && b.Text == (string)answer).PerformClick();
+                }
+                else
+                {
+                    if (answer != null)
+                    {
+                        TitlePropertyControl title = All<TitlePropertyControl>(f).FirstOrDefault();
+                        All<TextBox>(title ?? (Control)f).First().Text = (string)answer;
+                    }
+                    f.AcceptButton.PerformClick();
+                }
+            });
+            Assert.Equal(answers.Length, next);
+            return said;
+        }
+
+        Task[] Shown()
+        {
+            return App.Tasks.Cast<Task>().ToArray();
+        }
+
+        string Titles()
+        {
+            return string.Join(", ", App.Tasks.Cast<Task>().Select(t => t.Title));
+        }
+
+        Task Named(string title)
+        {
+            return App.Tasks.OriginalList.Single(t => t.Title == title);
+        }
+
+        void Select(params string[] titles)
+        {
+            var grid = Get<TaskListView>("taskListView");
+            grid.CurrentTask = Named(titles[0]);
+            grid.SelectNone();
+            foreach (string title in titles)
+                grid.Rows[App.Tasks.IndexOf(Named(title))].Selected = true;
+        }
+
+        TreeNode Node(FilterTreeView tree, string parent, string text)
+        {
+            var nodes = tree.Nodes.Cast<TreeNode>();
+            if (parent != null)
+                nodes = nodes.First(n => FilterTreeView.RemoveCountFromText(n.Text) == parent).Nodes.Cast<TreeNode>();
+            return nodes.FirstOrDefault(n => FilterTreeView.RemoveCountFromText(n.Text) == text);
+        }
+
+        /// <summary>
+        /// Clicks a filter node (in the task tree unless another is given) and waits for the
+        /// counts; returns the titles the grid then shows.
+        /// </summary>
+        string Pick(string parent, string text, FilterTreeView tree = null)
+        {
+            tree = tree ?? Get<FilterTreeView>("filterTree");
+            tree.SelectedNode = Node(tree, parent, text);
+            for (int i = 0; i < 40 && (i == 0 || !tree.SelectedNode.Text.EndsWith(")")); i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(50);
+            }
+            return Titles();
+        }
+
+        /// <summary>
+        /// Renames the selected filter node as a user does: the menu item, then the new label.
+        /// </summary>
+        void Rename(string menuItem, string label, FilterTreeView tree = null)
+        {
+            tree = tree ?? Get<FilterTreeView>("filterTree");
+            Click(menuItem);
+            Raise(tree, "OnAfterLabelEdit", new NodeLabelEditEventArgs(tree.SelectedNode, label));
+            tree.SelectedNode.EndEdit(true);
+        }
+
+        [Fact]
+        public void TasksFromTheToolbarMenusAndGrid()
+        {
+            Start();
+            var grid = Get<TaskListView>("taskListView");
+            Answer(() => Click("newTaskButton"), "Buy milk");
+            Answer(() => Click("newTaskMenuItem"), "Call Bob");
+            Assert.Equal("Buy milk, Call Bob", Titles());
+            Answer(() => Click("childButton"), "Pay");
+            Assert.Equal(Named("Call Bob"), Named("Pay").Parent);
+            Select("Buy milk");
+            Click("duplicateTaskToolStripMenuItem");
+            Assert.Equal(2, App.Tasks.OriginalList.Count(t => t.Title == "Buy milk"));
+
+            grid.CurrentCell = grid.Rows[0].Cells["Task"];
+            grid.BeginEdit(true);
+            grid.EditingControl.Text = "Buy bread";
+            grid.EndEdit();
+            Assert.Equal("Buy bread", App.Tasks[0].Title);
+            Task bread = App.Tasks[0];
+            ClickCell(grid, "Star", 0);
+            ClickCell(grid, "NextAction", 0);
+            Assert.True(bread.Star && bread.IsNextAction);
+            ClickCell(grid, "IsCompleted", 0);
+            Assert.True(bread.IsComplete);
+            Assert.DoesNotContain(bread, Shown());
+
+            Select("Buy milk");
+            Answer(() => Click("deleteButton"), "OK");
+            Assert.DoesNotContain("Buy milk", Titles());
+            Assert.Equal(new[] { "Really delete all completed tasks?\nThis command cannot be undone.", "Deleted 1 completed task" },
+                Answer(() => Click("deleteAllCompletedTasksToolStripMenuItem"), "OK", "OK"));
+            Assert.Equal(new[] { "Call Bob", "Pay" }, App.Tasks.OriginalList.Select(t => t.Title));
+
+            Answer(() => Click("newTaskButton"), "Walk dog");
+            Select("Call Bob", "Pay");
+            Click("ungroupTaskContextMenuItem");
+            Assert.Null(Named("Pay").Parent);
+            Select("Pay", "Walk dog");
+            Click("groupTasksContextMenuItem");
+            Assert.Equal(Named("Pay"), Named("Walk dog").Parent);
+        }
+    
+        [Fact]
+        public void FilterTreeListsAndItsMenus()
+        {
+            Start();
+            Answer(() => Click("newProjectMenuItem"), "Home");
+            Answer(() => Click("newTaskButton"), "Fix roof");
+            Answer(() => Click("newContexMenuItem"), "Phone");
+            Answer(() => Click("newTaskButton"), "Ring Ann");
+            Answer(() => Click("newTagMenuItem"), "urgent");
+            Answer(() => Click("newTaskButton"), "Pay tax");
+            Answer(() => Click("newGoalToolStripMenuItem"), "Get fit");
+            Answer(() => Click("newTaskButton"), "Run");
+            Answer(() => Click("newFilterToolStripMenuItem"), (Action<Form>)(f =>
+            {
+                All<TextBox>(All<TitlePropertyControl>(f).First()).First().Text = "Stars";
+                All<CustomFilterTermControl>(f).First().SelectedProperty = "Starred";
+                f.AcceptButton.PerformClick();
+            }));
+            Named("Run").Star = true;
+            Named("Run").Due = DateTime.Today;
+            App.Tasks.OnTaskEdited(Named("Run"));
+
+            var tree = Get<FilterTreeView>("filterTree");
+            Assert.Equal("Fix roof", Pick("Folders", "Home"));
+            Assert.Equal("Home (1)", tree.SelectedNode.Text);
+            Assert.Equal("Ring Ann", Pick("Contexts", "Phone"));
+            Assert.Equal("Pay tax", Pick("Tags", "urgent"));
+            Assert.Equal("Run", Pick("Goals", "Get fit"));
+            Assert.Equal("Run", Pick("My Filters", "Stars"));
+            Assert.Equal("Run", Pick("Due by", "Today"));
+            Assert.Equal("Fix roof, Ring Ann, Pay tax", Pick("Due by", "Undated"));
+            Assert.Equal("Fix roof, Ring Ann, Pay tax, Run", Pick("Status", "No Status"));
+            Assert.Equal("All Tasks (4)", Node(tree, null, "All Tasks").Text);
+
+            Pick("Folders", "Home");
+            Rename("renameProjectMenuItem", "House");
+            Assert.Equal("House", Named("Fix roof").Project.Title);
+            Pick("Contexts", "Phone");
+            Rename("renameContextMenuItem", "Mobile");
+            Assert.Equal("Mobile", Named("Ring Ann").Context.Title);
+            Pick("Tags", "urgent");
+            Rename("renameTagMenuItem", "soon");
+            Assert.Equal("soon", Named("Pay tax").Tag);
+            Pick("Goals", "Get fit");
+            Rename("renameGoalToolStripMenuItem", "Be fit");
+            Assert.Equal("Be fit", Named("Run").Goal.Title);
+
+            Pick("Folders", "House");
+            Answer(() => Click("deleteProjectMenuItem"), "Yes", "No");
+            Assert.True(Named("Fix roof").Project.IsNull);
+            Answer(() => Click("newProjectMenuItem"), "Attic");
+            Answer(() => Click("projectArchiveToolStripMenuItem1"), (Action<Form>)(f =>
+            {
+                All<ListBox>(f).First(l => l.Name == "inUseListBox").SelectedIndex = 0;
+                All<Button>(f).First(b => b.Name == "archiveButton").PerformClick();
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.True(App.Projects.Find("Attic").Archived);
+            Assert.Null(Node(tree, "Folders", "Attic") ?? Node(tree, "Folders", "House"));
+
+            Pick("Contexts", "Mobile");
+            Answer(() => Click("deleteContexMenuItem"), "Yes");
+            Assert.True(Named("Ring Ann").Context.IsNull);
+            Pick("Tags", "soon");
+            Answer(() => Click("deleteTagMenuItem"), "Yes");
+            Assert.Equal("", Named("Pay tax").Tag);
+            Pick("Goals", "Be fit");
+            Answer(() => Click("deleteGoalToolStripMenuItem"), "Yes");
+            Assert.True(Named("Run").Goal.IsNull);
+            Pick("My Filters", "Stars");
+            Answer(() => Click("deleteFilterToolStripMenuItem"), "Yes");
+            Assert.Empty(App.CustomFilters);
+            Assert.Null(Node(tree, "Goals", "Be fit") ?? Node(tree, "Tags", "soon") ?? Node(tree, "Contexts", "Mobile"));
+        }
+    
+        [Fact]
+        public void NotebookTab()
+        {
+            Start();
+            var notes = Get<NotebookView>("notebookView");
+            Click("showNoteListToolStripMenuItem");
+            Assert.True(form.IsNoteView);
+            Answer(() => Click("nbNewProjectMenu"), "Ideas");
+            Answer(() => Click("newNoteButton"), "Garden plan");
+            Assert.Equal("Ideas", App.Notes[0].Project.Title);
+            Click("duplicateNoteMenu");
+            Assert.Equal(2, App.Notes.Count);
+            notes.SelectNote(notes.CurrentNote);
+            Answer(() => Click("notePropertiesMenu"), "Shed plan");
+            Assert.Equal(new[] { "Garden plan", "Shed plan" }, App.Notes.Select(n => n.Title).OrderBy(t => t));
+            Answer(() => Click("toolStripMenuItem26"), "OK");
+            Assert.Equal("Garden plan", App.Notes.Single().Title);
+            Answer(() => Click("toolStripMenuItem24"), "Seeds");
+            Pick(null, "All Notes", Get<FilterTreeView>("notebookFilterView"));
+            Assert.Equal(2, notes.Rows.Count);
+
+            var split = Get<SplitContainer>("noteViewSplit");
+            Click("notesBelowButton");
+            Assert.Equal(Orientation.Horizontal, split.Orientation);
+            Click("nbNotesRightMenu");
+            Assert.Equal(Orientation.Vertical, split.Orientation);
+            Click("nbShowNotePanelToolStripMenuItem");
+            Assert.True(split.Panel2Collapsed);
+            Click("nbShowNotePanelToolStripMenuItem");
+            Assert.False(split.Panel2Collapsed);
+            Click("nbShowFilterPanelToolStripMenuItem1");
+            Assert.True(Get<SplitContainer>("verticalSplit").Panel1Collapsed);
+            Click("filterToolstripButton");
+            Assert.False(Get<SplitContainer>("verticalSplit").Panel1Collapsed);
+        }
+    
+        static T Named<T>(Control root, string name) where T : Control
+        {
+            return (T)root.Controls.Find(name, true).First(c => c is T);
+        }
+
+        static void SaveHeader(Form f)
+        {
+            All<MyImageButton>(All<PropertiesFormHeader>(f).First()).First().Button.PerformClick();
+        }
+
+        [Fact]
+        public void ViewOptions()
+        {
+            Start();
+            foreach (string title in new[] { "b", "c", "a" })
+                Answer(() => Click("newTaskButton"), title);
+            var grid = Get<TaskListView>("taskListView");
+
+            Click("showHideColumnsToolStripMenuItem");
+            var columns = (ContextMenuStrip)typeof(TaskListView).GetField("headerContextMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(grid);
+            Raise(columns, "OnItemClicked", new ToolStripItemClickedEventArgs(columns.Items.Cast<ToolStripItem>().First(i => i.Text == "Due Date")));
+            columns.Close();
+            Assert.False(grid.Columns["DueDate"].Visible);
+            Click("showDefaultColumnsToolStripMenuItem");
+            Assert.True(grid.Columns["DueDate"].Visible);
+            bool auto = App.Settings.AutoWidths;
+            Click("autoColumnWidthsToolStripMenuItem");
+            Assert.Equal(!auto, grid.AutoSizeColumnsMode == DataGridViewAutoSizeColumnsMode.Fill);
+            Click("autoColumnWidthsToolStripMenuItem");
+            Assert.Equal(auto, grid.AutoSizeColumnsMode == DataGridViewAutoSizeColumnsMode.Fill);
+
+            Click("useProjectsToolStripMenuItem");
+            Assert.Equal("Project", grid.Columns["Project"].HeaderText);
+            Assert.NotNull(Node(Get<FilterTreeView>("filterTree"), null, "Projects"));
+            Click("useFoldersToolStripMenuItem");
+            Assert.Equal("Folder", grid.Columns["Project"].HeaderText);
+            Click("useGoalListToolStripMenuItem");
+            Assert.NotNull(Node(Get<FilterTreeView>("filterTree"), "Goals", "Lifetime Goals"));
+            Click("useGoalHierarchyToolStripMenuItem");
+            Assert.True(App.Settings.UseGoalHierarchy);
+
+            Answer(() => Click("fontMenuItem"), (Action<Form>)(f =>
+            {
+                var size = All<PropertyControl>(f).First(l => l.Title == "Size");
+                Named<ComboBox>(size, "comboBox").SelectedItem = 14f;
+                SaveHeader(f);
+            }));
+            Assert.Equal(14f, App.Settings.FontSize);
+            Assert.Equal(14f, grid.Font.SizeInPoints);
+
+            Answer(() => Click("hotKeysToolStripMenuItem"), (Action<Form>)(f =>
+            {
+                Raise(Named<TextBox>(f, "openKeyTextbox"), "OnPreviewKeyDown", new PreviewKeyDownEventArgs(Keys.Y | Keys.Control | Keys.Alt));
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.Equal(Keys.Y, App.Settings.OpenHotKeyCode);
+
+            Answer(() => Click("sortTasksToolStripMenuItem"), (Action<Form>)(f =>
+            {
+                Named<ComboBox>(f, "comboBox1").SelectedItem = "Task";
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.Equal("a, b, c", Titles());
+
+            Click("showNoteListToolStripMenuItem");
+            foreach (string title in new[] { "y", "x" })
+                Answer(() => Click("newNoteButton"), title);
+            Answer(() => Click("sortNotesToolStripMenuItem"), (Action<Form>)(f =>
+            {
+                Named<ComboBox>(f, "comboBox1").SelectedItem = "Title";
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.Equal(new[] { "x", "y" }, App.Notes.Select(n => n.Title));
+        }
+    
+        Task Add(string title, Action<Task> set = null)
+        {
+            Task task = new Task(title) { Added = DateTime.Now.Date, Modified = DateTime.Now };
+            set?.Invoke(task);
+            App.Tasks.Add(task);
+            App.Tasks.OnTaskAdded(task);
+            return task;
+        }
+
+        void PictureClick(string name)
+        {
+            Raise(Get<PictureBox>(name), "OnClick", EventArgs.Empty);
+        }
+
+        [Fact]
+        public void SearchAndShowOptions()
+        {
+            Start();
+            Task alpha = Add("alpha", t => t.Note = "zeta");
+            Add("beta", t => t.Priority = PriorityType.Negative);
+            Add("gamma", t => t.IsComplete = true);
+            Add("later", t => t.Start = DateTime.Today.AddDays(5));
+            Add("kid", t => t.Star = true).MoveIntoGroup(alpha);
+            App.Tasks.OnTaskEdited(alpha);
+            Assert.Equal("alpha, later", Pick(null, "All Tasks"));
+            Click("showFutureStartsToolStripMenuItem");
+            Click("showNegativePriorityToolStripMenuItem");
+            Get<CheckBox>("showCompleted").Checked = true;
+            Assert.Equal("alpha, beta, gamma", Titles());
+            Assert.Equal("kid", Pick(null, "Starred"));
+            Click("filterSubtasksWithParentsToolStripMenuItem");
+            Assert.Equal("", Titles());
+            Click("showCompletedMenuItem");
+            Assert.False(App.Settings.ShowComplete);
+
+            var search = Get<TextBox>("searchText");
+            search.Text = "alp";
+            PictureClick("searchButton");
+            Assert.Equal("alpha", Titles());
+            search.Text = "zeta";
+            PictureClick("searchButton");
+            Assert.Equal("", Titles());
+            PictureClick("deepSearchButton");
+            Assert.Equal("alpha", Titles());
+            PictureClick("clearSearchButton");
+            Assert.Equal("", search.Text);
+        }
+    
+        /// <summary>
+        /// Answers a file window: types the path as the file name and presses its button.
+        /// </summary>
+        static Action<Form> FileName(string path)
+        {
+            return f =>
+            {
+                All<ComboBox>(f).First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("*")).Text = path;
+                All<Button>(f).First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+            };
+        }
+
+        [Fact]
+        public void FileMenu()
+        {
+            Start();
+            string home = Path.Combine(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), "EldeTec");
+            string other = Path.Combine(home, "Other.xml");
+            Add("keep");
+            Click("saveMenuItem");
+            Assert.Contains("keep", File.ReadAllText(Path.Combine(home, "Tasks.xml")));
+            Answer(() => Click("saveAsToolStripMenuItem"), FileName(other));
+            Assert.Equal("EldeTec - " + other, form.Text);
+            Add("more");
+            Assert.Equal(new[] { "Do you want to save the current task file before opening another one?" },
+                Answer(() => Click("useDefaultTaskFileToolStripMenuItem"), "Yes"));
+            Assert.Equal("EldeTec", form.Text);
+            Assert.Equal("keep", string.Join(", ", App.Tasks.OriginalList.Select(t => t.Title)));
+            Answer(() => Click("openToolStripMenuItem1"), FileName(other));
+            Assert.Equal("keep, more", string.Join(", ", App.Tasks.OriginalList.Select(t => t.Title)));
+            Assert.Equal(other, App.Settings.TaskFileName);
+
+            Click("autoSaveMenuItem");
+            Assert.False(App.Settings.AutoSave);
+            Click("autoSaveMenuItem");
+            Assert.True(App.Settings.AutoSave);
+            Add("last");
+            Assert.Empty(Answer(() => form.Close()));
+            Assert.Contains("last", File.ReadAllText(other));
+        }
+    
+        [Fact]
+        public void HelpMenuAndUpdates()
+        {
+            Start();
+            Assert.StartsWith("Unable to link to www.eldetec.example/help.", Answer(() => Click("helpMenuItem"), "OK").Single());
+            Assert.StartsWith("Unable to link to www.eldetec.example/help.", Answer(() => Click("helpButton"), "OK").Single());
+            Assert.StartsWith("Unable to link to www.eldetec.example.", Answer(() => Click("eldeTecOnlineMenuItem"), "OK").Single());
+            List<string> said = Answer(() => Click("registerEldeTecMenuItem"), (Action<Form>)(f =>
+            {
+                All<TextBox>(f).First().Text = "ABCD-1234";
+                f.BeginInvoke((Action)f.AcceptButton.PerformClick);
+            }), "OK", (Action<Form>)(f => f.CancelButton.PerformClick()));
+            Assert.Equal(new[] { "Error: the license key is invalid" }, said);
+            Answer(() => Click("aboutTaskAngeMenuItem"), (string)null);
+
+            // The version file is served here as the update server would.
+            var listener = new System.Net.HttpListener();
+            int port = new Random().Next(20000, 40000);
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            string version = null;
+            AsyncCallback serve = null;
+            serve = r =>
+            {
+                var context = listener.EndGetContext(r);
+                byte[] body = System.Text.Encoding.UTF8.GetBytes(version);
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+                listener.BeginGetContext(serve, null);
+            };
+            listener.BeginGetContext(serve, null);
+            App.Settings.UpdateURL = "http://127.0.0.1:" + port + "/version.xml";
+            version = "<Update App=\"EldeTec\"><Version>9.9</Version><Build>99999</Build><Message_1.0>Get 9.9</Message_1.0><URL_1.0>http://127.0.0.1:1/dl</URL_1.0></Update>";
+            // Yes opens the download page; with no browser here its address is shown.
+            Assert.Equal(new[] { "Get 9.9", "Please visit our download page at http://127.0.0.1:1/dl" },
+                Answer(() => Click("checkForUpdateMenuItem"), "Yes", "OK"));
+            version = "<Update App=\"EldeTec\"><Version>1.0</Version><Build>-9999</Build></Update>";
+            Assert.Equal(new[] { "You have the latest version. Thank you for checking." }, Answer(() => Click("checkForUpdateMenuItem"), "OK"));
+            listener.Stop();
+            App.Settings.UpdateURL = "http://127.0.0.1:1/version.xml";
+            Assert.Equal(new[] { "Update information is not currently available. Please try later" }, Answer(() => Click("checkForUpdateMenuItem"), "OK"));
+        }
+
+        [Fact]
+        public void RestartBringsBackTheWindowAndTheTrialRunsOut()
+        {
+            Start();
+            string home = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Add("a");
+            form.Size = new System.Drawing.Size(900, 640);
+            Raise(form, "OnResizeEnd", EventArgs.Empty);
+            Get<SplitContainer>("verticalSplit").SplitterDistance = 300;
+            Click("notesRightButton");
+            App.Settings.InstallationDate = DateTime.Today.AddDays(-31);
+            form.Close();
+
+            Start(home);
+            Assert.Equal(new System.Drawing.Size(900, 640), form.Size);
+            Assert.Equal(300, Get<SplitContainer>("verticalSplit").SplitterDistance);
+            Assert.Equal(Orientation.Vertical, Get<SplitContainer>("taskViewSplit").Orientation);
+            string expired = "To continue using EldeTec, you must purchase it. \nPlease visit www.eldetec.example";
+            Assert.Equal(new[] { expired }, Answer(() => Click("newTaskButton"), "OK"));
+            Assert.Equal(new[] { expired }, Answer(() => Click("syncButton"), "OK"));
+            Click("showNoteListToolStripMenuItem");
+            Assert.Equal(new[] { expired }, Answer(() => Click("newNoteButton"), "OK"));
+        }
+    
+        [Fact]
+        public void SyncMenuAgainstTheStandInServer()
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            using (var server = new SyncServer.Server(port))
+            {
+                server.Start();
+                // The sync session lives as long as the process: start it afresh as a new process would.
+                const BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
+                var session = (Net.Toodledo.Toodledo)typeof(Sync.ToodleSyncManager).GetField("Session", statics).GetValue(null);
+                session.AppID = session.Email = session.Password = null;
+                session.ClearCache();
+                typeof(Sync.ToodleSyncManager).GetField("_password", statics).SetValue(null, null);
+                Start();
+                App.Settings.ToodledoURL = server.Url;
+                Task task = Add("Sync me");
+                var said = new List<string>();
+                Action<Form> account = f =>
+                {
+                    var login = f as LoginDialog;
+                    if (login != null)
+                    {
+                        login.Email = "ann@example.com";
+                        login.Password = "secret";
+                    }
+                    if (f is MessageForm)
+                        said.Add(((MessageForm)f).Message);
+                    f.AcceptButton.PerformClick();
+                };
+                TestSupport.AnswerDialogs(() => Click("syncMenuItem"), account);
+                Assert.Contains(said, m => m.Contains("created your account"));
+                Assert.True(task.ID > 0);
+                Assert.StartsWith("Sync completed", Get<ToolStripStatusLabel>("leftStatus").Text);
+                Assert.Equal("ann@example.com", Get<ToolStripMenuItem>("usernameToolStripMenuItem").Text);
+
+                task.Title = "Synced";
+                App.Tasks.OnTaskEdited(task);
+                TestSupport.AnswerDialogs(() => Click("syncButton"), account);
+                TestSupport.AnswerDialogs(() => Click("renewSyncMenuItem"), account);
+                Assert.Equal("Synced", App.Tasks.OriginalList.Single().Title);
+
+                Click("autoSyncMenuItem");
+                Assert.False(App.Settings.AutoSync || Get<ToolStripItem>("instantSyncToolStripMenuItem").Enabled);
+                Click("autoSyncMenuItem");
+                Click("instantSyncToolStripMenuItem");
+                Assert.True(App.Settings.AutoSync && App.Settings.InstantSync);
+                Answer(() => Click("proxySettingsToolStripMenuItem"), (Action<Form>)(f =>
+                {
+                    Named<CheckBox>(f, "useProxyBox").Checked = true;
+                    f.AcceptButton.PerformClick();
+                }));
+                Assert.True(App.Settings.UseProxy);
+                Assert.Single(Answer(() => Click("getProxyInfoToolStripMenuItem"), "OK"));
+            }
+        }
+    }
+}
