@@ -628,9 +628,9 @@ namespace EldeTec
 
         private void nbvContextMenu_Opening(object sender, CancelEventArgs e)
         {
-            deleteNoteMenu.Enabled = CanDelete();
-            notePropertiesMenu.Enabled = notebookView.CurrentNote != null;
             Note[] notes = notebookView.SelectedNotes;
+            deleteNoteMenu.Enabled = notes != null && notes.Length > 0;
+            notePropertiesMenu.Enabled = notebookView.CurrentNote != null;
             duplicateNoteMenu.Enabled = notes != null && notes.Length > 0;
         }
 

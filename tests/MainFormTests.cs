@@ -64,6 +64,11 @@ namespace EldeTec.Tests
             Raise(grid, "OnCellClick", new DataGridViewCellEventArgs(col, row));
         }
 
+        static T Find<T>(Control root, string name) where T : Control
+        {
+            return (T)root.Controls.Find(name, true).First(c => c is T);
+        }
+
         static IEnumerable<T> All<T>(Control root) where T : Control
         {
             return root.Controls.Cast<Control>().SelectMany(c => (c is T ? new[] { (T)c } : new T[0]).Concat(All<T>(c)));
@@ -103,11 +108,6 @@ namespace EldeTec.Tests
             });
             Assert.Equal(answers.Length, next);
             return said;
-        }
-
-        Task[] Shown()
-        {
-            return App.Tasks.Cast<Task>().ToArray();
         }
 
         string Titles()
@@ -164,6 +164,46 @@ namespace EldeTec.Tests
             tree.SelectedNode.EndEdit(true);
         }
 
+        static int FreePort()
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        static void SaveHeader(Form f)
+        {
+            All<MyImageButton>(All<PropertiesFormHeader>(f).First()).First().Button.PerformClick();
+        }
+
+        Task Add(string title, Action<Task> set = null)
+        {
+            Task task = new Task(title) { Added = DateTime.Now.Date, Modified = DateTime.Now };
+            set?.Invoke(task);
+            App.Tasks.Add(task);
+            App.Tasks.OnTaskAdded(task);
+            return task;
+        }
+
+        void PictureClick(string name)
+        {
+            Raise(Get<PictureBox>(name), "OnClick", EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Answers a file window: types the path as the file name and presses its button.
+        /// </summary>
+        static Action<Form> FileName(string path)
+        {
+            return f =>
+            {
+                All<ComboBox>(f).First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("*")).Text = path;
+                All<Button>(f).First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+            };
+        }
+
         [Fact]
         public void TasksFromTheToolbarMenusAndGrid()
         {
@@ -189,7 +229,7 @@ namespace EldeTec.Tests
             Assert.True(bread.Star && bread.IsNextAction);
             ClickCell(grid, "IsCompleted", 0);
             Assert.True(bread.IsComplete);
-            Assert.DoesNotContain(bread, Shown());
+            Assert.DoesNotContain(bread, App.Tasks);
 
             Select("Buy milk");
             Answer(() => Click("deleteButton"), "OK");
@@ -206,7 +246,7 @@ namespace EldeTec.Tests
             Click("groupTasksContextMenuItem");
             Assert.Equal(Named("Pay"), Named("Walk dog").Parent);
         }
-    
+
         [Fact]
         public void FilterTreeListsAndItsMenus()
         {
@@ -260,8 +300,8 @@ namespace EldeTec.Tests
             Answer(() => Click("newProjectMenuItem"), "Attic");
             Answer(() => Click("projectArchiveToolStripMenuItem1"), (Action<Form>)(f =>
             {
-                All<ListBox>(f).First(l => l.Name == "inUseListBox").SelectedIndex = 0;
-                All<Button>(f).First(b => b.Name == "archiveButton").PerformClick();
+                Find<ListBox>(f, "inUseListBox").SelectedIndex = 0;
+                Find<Button>(f, "archiveButton").PerformClick();
                 f.AcceptButton.PerformClick();
             }));
             Assert.True(App.Projects.Find("Attic").Archived);
@@ -281,7 +321,7 @@ namespace EldeTec.Tests
             Assert.Empty(App.CustomFilters);
             Assert.Null(Node(tree, "Goals", "Be fit") ?? Node(tree, "Tags", "soon") ?? Node(tree, "Contexts", "Mobile"));
         }
-    
+
         [Fact]
         public void NotebookTab()
         {
@@ -292,6 +332,8 @@ namespace EldeTec.Tests
             Answer(() => Click("nbNewProjectMenu"), "Ideas");
             Answer(() => Click("newNoteButton"), "Garden plan");
             Assert.Equal("Ideas", App.Notes[0].Project.Title);
+            Raise(Get<ContextMenuStrip>("nbvContextMenu"), "OnOpening", new System.ComponentModel.CancelEventArgs());
+            Assert.True(Get<ToolStripItem>("deleteNoteMenu").Enabled && Get<ToolStripItem>("duplicateNoteMenu").Enabled);
             Click("duplicateNoteMenu");
             Assert.Equal(2, App.Notes.Count);
             notes.SelectNote(notes.CurrentNote);
@@ -316,16 +358,6 @@ namespace EldeTec.Tests
             Assert.True(Get<SplitContainer>("verticalSplit").Panel1Collapsed);
             Click("filterToolstripButton");
             Assert.False(Get<SplitContainer>("verticalSplit").Panel1Collapsed);
-        }
-    
-        static T Named<T>(Control root, string name) where T : Control
-        {
-            return (T)root.Controls.Find(name, true).First(c => c is T);
-        }
-
-        static void SaveHeader(Form f)
-        {
-            All<MyImageButton>(All<PropertiesFormHeader>(f).First()).First().Button.PerformClick();
         }
 
         [Fact]
@@ -362,7 +394,7 @@ namespace EldeTec.Tests
             Answer(() => Click("fontMenuItem"), (Action<Form>)(f =>
             {
                 var size = All<PropertyControl>(f).First(l => l.Title == "Size");
-                Named<ComboBox>(size, "comboBox").SelectedItem = 14f;
+                Find<ComboBox>(size, "comboBox").SelectedItem = 14f;
                 SaveHeader(f);
             }));
             Assert.Equal(14f, App.Settings.FontSize);
@@ -370,14 +402,14 @@ namespace EldeTec.Tests
 
             Answer(() => Click("hotKeysToolStripMenuItem"), (Action<Form>)(f =>
             {
-                Raise(Named<TextBox>(f, "openKeyTextbox"), "OnPreviewKeyDown", new PreviewKeyDownEventArgs(Keys.Y | Keys.Control | Keys.Alt));
+                Raise(Find<TextBox>(f, "openKeyTextbox"), "OnPreviewKeyDown", new PreviewKeyDownEventArgs(Keys.Y | Keys.Control | Keys.Alt));
                 f.AcceptButton.PerformClick();
             }));
             Assert.Equal(Keys.Y, App.Settings.OpenHotKeyCode);
 
             Answer(() => Click("sortTasksToolStripMenuItem"), (Action<Form>)(f =>
             {
-                Named<ComboBox>(f, "comboBox1").SelectedItem = "Task";
+                Find<ComboBox>(f, "comboBox1").SelectedItem = "Task";
                 f.AcceptButton.PerformClick();
             }));
             Assert.Equal("a, b, c", Titles());
@@ -387,24 +419,10 @@ namespace EldeTec.Tests
                 Answer(() => Click("newNoteButton"), title);
             Answer(() => Click("sortNotesToolStripMenuItem"), (Action<Form>)(f =>
             {
-                Named<ComboBox>(f, "comboBox1").SelectedItem = "Title";
+                Find<ComboBox>(f, "comboBox1").SelectedItem = "Title";
                 f.AcceptButton.PerformClick();
             }));
             Assert.Equal(new[] { "x", "y" }, App.Notes.Select(n => n.Title));
-        }
-    
-        Task Add(string title, Action<Task> set = null)
-        {
-            Task task = new Task(title) { Added = DateTime.Now.Date, Modified = DateTime.Now };
-            set?.Invoke(task);
-            App.Tasks.Add(task);
-            App.Tasks.OnTaskAdded(task);
-            return task;
-        }
-
-        void PictureClick(string name)
-        {
-            Raise(Get<PictureBox>(name), "OnClick", EventArgs.Empty);
         }
 
         [Fact]
@@ -440,18 +458,6 @@ namespace EldeTec.Tests
             PictureClick("clearSearchButton");
             Assert.Equal("", search.Text);
         }
-    
-        /// <summary>
-        /// Answers a file window: types the path as the file name and presses its button.
-        /// </summary>
-        static Action<Form> FileName(string path)
-        {
-            return f =>
-            {
-                All<ComboBox>(f).First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("*")).Text = path;
-                All<Button>(f).First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
-            };
-        }
 
         [Fact]
         public void FileMenu()
@@ -481,7 +487,7 @@ namespace EldeTec.Tests
             Assert.Empty(Answer(() => form.Close()));
             Assert.Contains("last", File.ReadAllText(other));
         }
-    
+
         [Fact]
         public void HelpMenuAndUpdates()
         {
@@ -489,30 +495,28 @@ namespace EldeTec.Tests
             Assert.StartsWith("Unable to link to www.eldetec.example/help.", Answer(() => Click("helpMenuItem"), "OK").Single());
             Assert.StartsWith("Unable to link to www.eldetec.example/help.", Answer(() => Click("helpButton"), "OK").Single());
             Assert.StartsWith("Unable to link to www.eldetec.example.", Answer(() => Click("eldeTecOnlineMenuItem"), "OK").Single());
-            List<string> said = Answer(() => Click("registerEldeTecMenuItem"), (Action<Form>)(f =>
+            Assert.Equal(new[] { "Error: the license key is invalid" }, Answer(() => Click("registerEldeTecMenuItem"), (Action<Form>)(f =>
             {
                 All<TextBox>(f).First().Text = "ABCD-1234";
                 f.BeginInvoke((Action)f.AcceptButton.PerformClick);
-            }), "OK", (Action<Form>)(f => f.CancelButton.PerformClick()));
-            Assert.Equal(new[] { "Error: the license key is invalid" }, said);
+            }), "OK", (Action<Form>)(f => f.CancelButton.PerformClick())));
             Answer(() => Click("aboutTaskAngeMenuItem"), (string)null);
 
             // The version file is served here as the update server would.
             var listener = new System.Net.HttpListener();
-            int port = new Random().Next(20000, 40000);
+            int port = FreePort();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
             string version = null;
             AsyncCallback serve = null;
-            serve = r =>
+            listener.BeginGetContext(serve = r =>
             {
                 var context = listener.EndGetContext(r);
                 byte[] body = System.Text.Encoding.UTF8.GetBytes(version);
                 context.Response.OutputStream.Write(body, 0, body.Length);
                 context.Response.Close();
                 listener.BeginGetContext(serve, null);
-            };
-            listener.BeginGetContext(serve, null);
+            }, null);
             App.Settings.UpdateURL = "http://127.0.0.1:" + port + "/version.xml";
             version = "<Update App=\"EldeTec\"><Version>9.9</Version><Build>99999</Build><Message_1.0>Get 9.9</Message_1.0><URL_1.0>http://127.0.0.1:1/dl</URL_1.0></Update>";
             // Yes opens the download page; with no browser here its address is shown.
@@ -548,15 +552,11 @@ namespace EldeTec.Tests
             Click("showNoteListToolStripMenuItem");
             Assert.Equal(new[] { expired }, Answer(() => Click("newNoteButton"), "OK"));
         }
-    
+
         [Fact]
         public void SyncMenuAgainstTheStandInServer()
         {
-            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            using (var server = new SyncServer.Server(port))
+            using (var server = new SyncServer.Server(FreePort()))
             {
                 server.Start();
                 // The sync session lives as long as the process: start it afresh as a new process would.
@@ -571,14 +571,10 @@ namespace EldeTec.Tests
                 var said = new List<string>();
                 Action<Form> account = f =>
                 {
-                    var login = f as LoginDialog;
-                    if (login != null)
-                    {
-                        login.Email = "ann@example.com";
-                        login.Password = "secret";
-                    }
-                    if (f is MessageForm)
-                        said.Add(((MessageForm)f).Message);
+                    if (f is LoginDialog login)
+                        (login.Email, login.Password) = ("ann@example.com", "secret");
+                    if (f is MessageForm message)
+                        said.Add(message.Message);
                     f.AcceptButton.PerformClick();
                 };
                 TestSupport.AnswerDialogs(() => Click("syncMenuItem"), account);
@@ -600,7 +596,7 @@ namespace EldeTec.Tests
                 Assert.True(App.Settings.AutoSync && App.Settings.InstantSync);
                 Answer(() => Click("proxySettingsToolStripMenuItem"), (Action<Form>)(f =>
                 {
-                    Named<CheckBox>(f, "useProxyBox").Checked = true;
+                    Find<CheckBox>(f, "useProxyBox").Checked = true;
                     f.AcceptButton.PerformClick();
                 }));
                 Assert.True(App.Settings.UseProxy);
