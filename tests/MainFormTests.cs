@@ -18,10 +18,18 @@ namespace EldeTec.Tests
     {
         MainForm form;
 
+        /// <summary>
+        /// Closes the window and, as a new process would start without them, takes its handlers
+        /// off the program's static events.
+        /// </summary>
         public void Dispose()
         {
             if (form != null && !form.IsDisposed)
                 form.Close();
+            foreach (Type type in new[] { typeof(App), typeof(Sync.ToodleSyncManager), typeof(Task) })
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                    if (field.GetValue(null) is Delegate handlers)
+                        field.SetValue(null, Delegate.Combine(handlers.GetInvocationList().Where(h => !(h.Target is Control)).ToArray()));
         }
 
         /// <summary>
@@ -266,7 +274,7 @@ namespace EldeTec.Tests
                 f.AcceptButton.PerformClick();
             }));
             Named("Run").Star = true;
-            Named("Run").Due = DateTime.Today;
+            Named("Run").Due = DateTime.Today.AddDays(1);
             App.Tasks.OnTaskEdited(Named("Run"));
 
             var tree = Get<FilterTreeView>("filterTree");
@@ -276,7 +284,7 @@ namespace EldeTec.Tests
             Assert.Equal("Pay tax", Pick("Tags", "urgent"));
             Assert.Equal("Run", Pick("Goals", "Get fit"));
             Assert.Equal("Run", Pick("My Filters", "Stars"));
-            Assert.Equal("Run", Pick("Due by", "Today"));
+            Assert.Equal("Run", Pick("Due by", "Tomorrow"));
             Assert.Equal("Fix roof, Ring Ann, Pay tax", Pick("Due by", "Undated"));
             Assert.Equal("Fix roof, Ring Ann, Pay tax, Run", Pick("Status", "No Status"));
             Assert.Equal("All Tasks (4)", Node(tree, null, "All Tasks").Text);
