@@ -530,7 +530,7 @@ namespace EldeTec.Tests
             // Yes opens the download page; with no browser here its address is shown.
             Assert.Equal(new[] { "Get 9.9", "Please visit our download page at http://127.0.0.1:1/dl" },
                 Answer(() => Click("checkForUpdateMenuItem"), "Yes", "OK"));
-            version = "<Update App=\"EldeTec\"><Version>1.0</Version><Build>-9999</Build></Update>";
+            version = "<Update App=\"EldeTec\"><Version>1.0</Version><Build>0</Build></Update>";
             Assert.Equal(new[] { "You have the latest version. Thank you for checking." }, Answer(() => Click("checkForUpdateMenuItem"), "OK"));
             listener.Stop();
             App.Settings.UpdateURL = "http://127.0.0.1:1/version.xml";
