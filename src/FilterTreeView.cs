@@ -1407,25 +1407,38 @@ namespace EldeTec {
 			// Listeners get a filter with real dates. Settings store the relative form, so a saved
 			// "Today" still means today when it is restored on a later day.
 			string filter = CalcFilter(false);
+			// The notebook tree keeps its own selection in the Note settings.
+			bool isNotebook = this is NotebookFilterView;
 			if (filter != null) {
-				App.Settings.Filter = CalcFilter(true);
+				if (isNotebook)
+					App.Settings.NoteFilter = CalcFilter(true);
+				else
+					App.Settings.Filter = CalcFilter(true);
 				Trace.WriteLine("FilterTreeView: ApplyFilter " + FilterDisplayString);
 				OnFilterChanged(this, new FilterChangedEventArgs(filter));
 			}
 			TreeNode node = SelectedNode;
 			if (node != null) {
 				string text = FilterTreeView.RemoveCountFromText(node.Text);
+				string mainFilter, subFilter;
 				
 				// MainFilter and SubFilter are what FindNodeByName uses to reselect this node
 				// after any rebuild of the tree.
 				if (node.Parent == null) {
 					// root node
-					App.Settings.MainFilter = text;
-					App.Settings.SubFilter = "";
+					mainFilter = text;
+					subFilter = "";
 				} else {
 					string parent = FilterTreeView.RemoveCountFromText(node.Parent.Text);
-					App.Settings.MainFilter = parent;
-					App.Settings.SubFilter = text;
+					mainFilter = parent;
+					subFilter = text;
+				}
+				if (isNotebook) {
+					App.Settings.NoteMainFilter = mainFilter;
+					App.Settings.NoteSubFilter = subFilter;
+				} else {
+					App.Settings.MainFilter = mainFilter;
+					App.Settings.SubFilter = subFilter;
 				}
 			}
 		} // ApplyFilter

@@ -65,7 +65,7 @@ namespace EldeTec {
 			}
 			// Selection is restored only after all nodes exist, because FindNodeByName can only
 			// match nodes already in the tree.
-			SelectedNode = FindNodeByName(App.Settings.MainFilter, App.Settings.SubFilter);
+			SelectedNode = FindNodeByName(App.Settings.NoteMainFilter, App.Settings.NoteSubFilter);
 			// This handler is attached on every SetContents call, so calling it more than once
 			// adds the handler again and it will run several times per change.
 			App.Projects.ListChanged += new System.ComponentModel.ListChangedEventHandler(Projects_ListChanged);
@@ -86,8 +86,6 @@ namespace EldeTec {
 					projectTree.Nodes.Add(p.ToStringWithNoteCounts()).Tag = p;
 				}
 			}
-			// The note filter settings are used here while SetContents uses MainFilter and
-			// SubFilter.
 			SelectedNode = FindNodeByName(App.Settings.NoteMainFilter, App.Settings.NoteSubFilter);
 			EndUpdate();
 		}

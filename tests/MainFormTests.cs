@@ -26,6 +26,11 @@ namespace EldeTec.Tests
         {
             if (form != null && !form.IsDisposed)
                 form.Close();
+            ForgetClosedWindow();
+        }
+
+        static void ForgetClosedWindow()
+        {
             foreach (Type type in new[] { typeof(App), typeof(Sync.ToodleSyncManager), typeof(Task) })
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
                     if (field.GetValue(null) is Delegate handlers)
@@ -40,6 +45,7 @@ namespace EldeTec.Tests
             home = home ?? Path.Combine(Path.GetTempPath(), "eldetec-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            ForgetClosedWindow();
             form = new MainForm();
             form.Show();
             Application.DoEvents();
@@ -547,10 +553,16 @@ namespace EldeTec.Tests
             Raise(form, "OnResizeEnd", EventArgs.Empty);
             Get<SplitContainer>("verticalSplit").SplitterDistance = 300;
             Click("notesRightButton");
+            Pick(null, "Starred");
+            Click("showNoteListToolStripMenuItem");
+            Pick("Folders", "Inbox", Get<FilterTreeView>("notebookFilterView"));
             App.Settings.InstallationDate = DateTime.Today.AddDays(-31);
             form.Close();
 
             Start(home);
+            Assert.Equal("Inbox", FilterTreeView.RemoveCountFromText(Get<FilterTreeView>("notebookFilterView").SelectedNode.Text));
+            Click("taskListToolStripMenuItem");
+            Assert.Equal("Starred", FilterTreeView.RemoveCountFromText(Get<FilterTreeView>("filterTree").SelectedNode.Text));
             Assert.Equal(new System.Drawing.Size(900, 640), form.Size);
             Assert.Equal(300, Get<SplitContainer>("verticalSplit").SplitterDistance);
             Assert.Equal(Orientation.Vertical, Get<SplitContainer>("taskViewSplit").Orientation);
