@@ -1,15 +1,7 @@
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing;
-using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
-using System.IO.Compression;
-using System.Net.NetworkInformation;
-using System.Web;
-using System.Xml.XPath;
-
-using Microsoft.Win32;
-using System.Runtime.Serialization.Formatters.Binary;
 
 namespace EldeTec
 {

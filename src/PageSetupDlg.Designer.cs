@@ -83,6 +83,11 @@ namespace EldeTec
 
 			App.SetFontsIn(this, App.Font, null);
 
+			//Mono draws a button's text only when a whole line fits 4 pixels inside its edges
+			if (Type.GetType("Mono.Runtime") != null)
+				foreach (Button button in new[] { okButton, cancelButton, columnsButton, headerFontButton, taskFontButton, footerFontButton })
+					button.AutoSize = true;
+
 			if (App.Settings.ShowNotebook)
 			{
 				taskListRadio.Text = "Note &List";

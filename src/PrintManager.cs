@@ -107,6 +107,13 @@ namespace EldeTec
             
             _richDocument.HeaderFont = _headerFont;
             _richDocument.FooterFont = _footerFont;
+
+            //Print as well as preview: orientation, header and footer
+            _richDocument.DefaultPageSettings.Landscape = App.Settings.Landscape;
+            _richDocument.Header = ToodleSyncManager.Username;
+
+            _richDocument.Footer = string.Format("{0}\t{1}\tPage [page] of [pages]", 
+                DateTime.Today.ToShortDateString(), DateTime.Now.ToShortTimeString());
         }
 
         static public bool UserCancelled;
@@ -255,12 +262,12 @@ namespace EldeTec
 
                             if (cell.Value != null)
                             {
-                                //Get the display text of the cell
-                                if (cell.ValueType == typeof(DateTime))
+                                //Get the display text of the cell (by its value: Mono's bound cells have no value type)
+                                if (cell.Value is DateTime)
                                     str = (DateTime)cell.Value == DateTime.MinValue ? "" : ((DateTime)cell.Value).ToShortDateString();
-                                else if (cell.ValueType == typeof(ReminderType))
+                                else if (cell.Value is ReminderType)
                                     str = (string)TypeDescriptor.GetConverter(task.Reminder).ConvertTo(task.Reminder,typeof(string));
-                                else if (cell.ValueType == typeof(StatusType))
+                                else if (cell.Value is StatusType)
                                     str = (string)TypeDescriptor.GetConverter(task.Status).ConvertTo(task.Status,typeof(string));
                                 else str = cell.Value.ToString();
 
@@ -540,6 +547,9 @@ namespace EldeTec
         private void printDocument_BeginPrint(object sender, PrintEventArgs e)
         {
             UserCancelled = false;
+
+            //A preview renders, and its Print button prints, from the first page each time
+            if (_preview) { _page = 1; _pageTopIndex = 0; }
 
             MakeFonts();
 
@@ -899,12 +909,6 @@ namespace EldeTec
                 }
                 else //not print list view
                 {
-                    _richDocument.DefaultPageSettings.Landscape = App.Settings.Landscape;
-                    _richDocument.Header = ToodleSyncManager.Username;
-
-                    _richDocument.Footer = string.Format("{0}\t{1}\tPage [page] of [pages]", 
-                        DateTime.Today.ToShortDateString(), DateTime.Now.ToShortTimeString());
-
                     if(App.Settings.ShowNotebook) PrintNoteToPrintBox();
                     else PrintToPrintBox();
 
@@ -929,9 +933,9 @@ namespace EldeTec
             //Clear the print box and start writing to it
             _printBox.Clear();
 
-            //Set the font of the print text control
+            //Set the font of the print text control (a copy: Mono's box still uses it after DisposeFonts)
             MakeFonts();
-            _printBox.Font = _printFont;
+            _printBox.Font = new Font(_printFont, _printFont.Style);
 
             foreach (DataGridViewRow row in _taskListView.SelectedRows)
             {
@@ -1079,9 +1083,9 @@ namespace EldeTec
             //Clear the print box and start writing to it
             _printBox.Clear();
 
-            //Set the font of the print text control
+            //Set the font of the print text control (a copy: Mono's box still uses it after DisposeFonts)
             MakeFonts();
-            _printBox.Font = _printFont;
+            _printBox.Font = new Font(_printFont, _printFont.Style);
 
             foreach (DataGridViewRow row in _notebookView.SelectedRows)
             {

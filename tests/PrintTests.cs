@@ -4,14 +4,31 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using EldeTec.Sync;
+using EldeTec.UserControls;
 using Xunit;
 
 namespace EldeTec.Tests
 {
-    public class PrintTests
+    public class PrintTests : IDisposable
     {
+        MainForm form;
+
+        public void Dispose()
+        {
+            if (form == null) return;
+            form.Close();
+            // The window (which ends the program when it closes) leaves its handlers on the
+            // program's static events: they go, so that later tests' data is left alone.
+            foreach (FieldInfo field in typeof(App).GetFields(BindingFlags.NonPublic | BindingFlags.Static)
+                .Concat(typeof(ToodleSyncManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static)))
+                if (field.GetValue(null) is Delegate handlers)
+                    field.SetValue(null, handlers.GetInvocationList().Where(h => h.Target != form).Aggregate((Delegate)null, Delegate.Combine));
+        }
+
         static RichTextBoxDocument Document(RichTextBox box)
         {
             RichTextBoxDocument doc = new RichTextBoxDocument(box);
@@ -23,13 +40,22 @@ namespace EldeTec.Tests
         /// <summary>Prints to the default queue (CUPS PDF) and returns the PDF it writes into ~/PDF.</summary>
         static string PrintToPdf(PrintDocument doc)
         {
+            return NextPdf(() =>
+            {
+                doc.PrintController = new StandardPrintController();
+                doc.Print();
+            });
+        }
+
+        /// <summary>Runs the print job and returns the PDF that the default queue writes into ~/PDF.</summary>
+        static string NextPdf(Action print)
+        {
             Assert.True(PrinterSettings.InstalledPrinters.Count > 0,
                 "No printer queue: printing needs CUPS with a default PDF queue (see README, .ci/run).");
             string dir = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
             Directory.CreateDirectory(dir);
             string[] before = Directory.GetFiles(dir);
-            doc.PrintController = new StandardPrintController();
-            doc.Print();
+            print();
             for (int i = 0; i < 300; i++, Thread.Sleep(200))
             {
                 string pdf = Directory.GetFiles(dir, "*.pdf").Except(before).FirstOrDefault();
@@ -58,6 +84,154 @@ namespace EldeTec.Tests
         static string PdfText(string pdf, int page)
         {
             return Poppler("pdftotext", string.Format("-f {0} -l {0} {1} -", page, pdf));
+        }
+
+        static string PdfText(string pdf)
+        {
+            return Poppler("pdftotext", pdf + " -");
+        }
+
+        /// <summary>Starts the main window in a fresh settings folder with the given tasks.</summary>
+        void Start(int tasks)
+        {
+            string home = Path.Combine(Path.GetTempPath(), "eldetec-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            form = new MainForm();
+            form.Show();
+            for (int i = 1; i <= tasks; i++)
+                App.Tasks.Add(new Task("Task number " + i));
+            Application.DoEvents();
+        }
+
+        T Get<T>(string name)
+        {
+            return (T)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        /// <summary>File > Print, OK in the print dialog; returns the PDF printed.</summary>
+        string PrintFromMenu()
+        {
+            return NextPdf(() => TestSupport.AnswerDialogs(() => Get<ToolStripItem>("printMenuItem").PerformClick(),
+                dialog => ((Button)dialog.AcceptButton).PerformClick()));
+        }
+
+        /// <summary>
+        /// File > Print Preview; returns the last page the preview's Next button reaches, after its
+        /// Print button if print.
+        /// </summary>
+        int PreviewFromMenu(bool print = false)
+        {
+            int pages = 0;
+            TestSupport.AnswerDialogs(() => Get<ToolStripItem>("printPreviewMenuItem").PerformClick(), preview =>
+            {
+                // The control renders the pages when it first paints: wait for that if not yet done.
+                bool rendered = false;
+                ((CoolPrintPreview.CoolPrintPreviewDialog)preview).Document.EndPrint += (sender, e) => rendered = true;
+                for (int i = 0; i < 50 && !rendered; i++, Thread.Sleep(20))
+                    Application.DoEvents();
+                ToolStrip tools = preview.Controls.OfType<ToolStrip>().Single();
+                ToolStripItem next = tools.Items.Cast<ToolStripItem>().Single(i => i.Text == "Next");
+                ToolStripLabel page = tools.Items.OfType<ToolStripLabel>().Single(i => i.Text.StartsWith("Page"));
+                string seen = null;
+                for (int i = 0; i < 100 && seen != page.Text; i++, next.PerformClick())
+                    seen = page.Text;
+                pages = int.Parse(page.Text.Substring(5));
+                if (print) tools.Items.Cast<ToolStripItem>().Single(i => i.Text == "Print").PerformClick();
+                preview.Close();
+            });
+            return pages;
+        }
+
+        static int Rows(string text, string start)
+        {
+            return text.Split('\n').Count(l => l.StartsWith(start));
+        }
+
+        [Fact]
+        public void TaskListPrintsOnSeveralPagesAndPreviewShowsThem()
+        {
+            Start(80);
+            App.Tasks[2].Due = new DateTime(2026, 5, 4);
+            App.Settings.PrintListView = true;
+
+            string pdf = PrintFromMenu();
+
+            Assert.Equal(2, PdfPages(pdf));
+            string first = PdfText(pdf, 1), last = PdfText(pdf, 2);
+            Assert.Contains("Task number 1\n", first);
+            Assert.Contains("Task number 80\n", last);
+            Assert.Equal(80, Rows(first + last, "Task number "));
+            Assert.Contains(new DateTime(2026, 5, 4).ToShortDateString(), first);
+            Assert.DoesNotContain(DateTime.MinValue.ToShortDateString(), first);
+            Assert.Equal(2, PreviewFromMenu());
+            Assert.Equal(80, Rows(PdfText(NextPdf(() => PreviewFromMenu(true))), "Task number "));
+        }
+
+        [Fact]
+        public void NotebookPrintsItsNoteList()
+        {
+            Start(0);
+            for (int i = 1; i <= 100; i++)
+                App.Notes.Add(new Note("Note number " + i));
+            Get<TabControl>("tabControl1").SelectedIndex = 1;
+            App.Settings.PrintListView = true;
+
+            string pdf = PrintFromMenu();
+
+            Assert.Equal(2, PdfPages(pdf));
+            Assert.Contains("Note number 1\n", PdfText(pdf, 1));
+            Assert.Contains("Note number 100\n", PdfText(pdf, 2));
+            Assert.DoesNotContain("Task number", PdfText(pdf));
+        }
+
+        [Fact]
+        public void DetailsPrintTheSelectedTasksWithTheirNotesOnePerPage()
+        {
+            Start(10);
+            App.Tasks[4].Note = "Ring the plumber at noon";
+            App.Tasks[7].Note = "Bring the receipts";
+            DataGridView grid = Get<DataGridView>("taskListView");
+            grid.ClearSelection();
+            grid.Rows[4].Selected = grid.Rows[7].Selected = true;
+
+            string pdf = PrintFromMenu();
+
+            Assert.Equal(2, PdfPages(pdf));
+            string[] pages = { PdfText(pdf, 1), PdfText(pdf, 2) };
+            Assert.Single(pages, p => p.Contains("Task number 5") && p.Contains("Ring the plumber at noon"));
+            Assert.Single(pages, p => p.Contains("Task number 8") && p.Contains("Bring the receipts"));
+            Assert.DoesNotContain("Task number 1\n", pages[0] + pages[1]);
+            Assert.Contains("Page 2 of 2", pages[1]);
+            Assert.Equal(2, PreviewFromMenu());
+        }
+
+        [Fact]
+        public void PageSetupTurnsThePageAndHidesAColumn()
+        {
+            Start(80);
+            App.Settings.PrintListView = true;
+            string portrait = PrintFromMenu();
+
+            TestSupport.AnswerDialogs(() => Get<ToolStripItem>("pageSetupMenuItem").PerformClick(), setup =>
+            {
+                ((RadioButton)setup.Controls.Find("landscapeRadio", true)[0]).Checked = true;
+                TestSupport.AnswerDialogs(() => ((Button)setup.Controls.Find("columnsButton", true)[0]).PerformClick(), picker =>
+                {
+                    picker.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>().Single(i => i.Text == "Priority").Checked = false;
+                    ((MyImageButton)picker.Controls["okButton"]).Button.PerformClick();
+                });
+                ((Button)setup.AcceptButton).PerformClick();
+            });
+            string landscape = PrintFromMenu();
+
+            Assert.Contains("595 x 841", Poppler("pdfinfo", portrait));
+            Assert.Contains("841 x 595", Poppler("pdfinfo", landscape));
+            Assert.True(Rows(PdfText(landscape, 1), "Task number ") < Rows(PdfText(portrait, 1), "Task number "));
+            Assert.Contains("Priority", PdfText(portrait, 1));
+            Assert.DoesNotContain("Priority", PdfText(landscape));
+            Assert.DoesNotContain("Low", PdfText(landscape));
+            Assert.Contains("Due Date", PdfText(landscape, 1));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -26,7 +27,8 @@ namespace EldeTec.Tests
 
         /// <summary>
         /// Runs the action; each modal window that it opens is passed to respond, which must close
-        /// it. Returns the number of windows answered.
+        /// it (the newest first, so respond may answer a window it opens the same way). Returns the
+        /// number of windows answered.
         /// </summary>
         public static int AnswerDialogs(Action action, Action<Form> respond)
         {
@@ -34,7 +36,7 @@ namespace EldeTec.Tests
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += (sender, e) =>
             {
-                foreach (Form form in Application.OpenForms)
+                foreach (Form form in Application.OpenForms.Cast<Form>().Reverse())
                 {
                     if (form.Modal && form.Visible)
                     {

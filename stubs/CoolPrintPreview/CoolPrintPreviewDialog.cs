@@ -8,7 +8,7 @@ namespace CoolPrintPreview
 {
 	public class CoolPrintPreviewDialog : Form
 	{
-		readonly PrintPreviewControl _preview = new PrintPreviewControl { Dock = DockStyle.Fill };
+		readonly PrintPreviewControl _preview = new PreviewControl { Dock = DockStyle.Fill };
 		readonly ToolStripLabel _pageLabel = new ToolStripLabel();
 
 		public CoolPrintPreviewDialog(Control parentForm)
@@ -52,6 +52,23 @@ namespace CoolPrintPreview
 		{
 			_preview.StartPage = page < 0 ? 0 : page;
 			_pageLabel.Text = "Page " + (_preview.StartPage + 1);
+		}
+
+		/// <summary>
+		/// Mono's control renders the pages (on its first paint) through the document's own
+		/// controller when that is a PrintControllerWithStatusDialog, which prints them instead,
+		/// and otherwise leaves its preview controller in the document: the document keeps its
+		/// controller aside while the control paints.
+		/// </summary>
+		class PreviewControl : PrintPreviewControl
+		{
+			protected override void OnPaint(PaintEventArgs e)
+			{
+				PrintController own = Document == null ? null : Document.PrintController;
+				if (own != null) Document.PrintController = new StandardPrintController();
+				base.OnPaint(e);
+				if (own != null) Document.PrintController = own;
+			}
 		}
 	}
 }
