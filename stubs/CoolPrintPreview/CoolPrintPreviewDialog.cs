@@ -58,16 +58,34 @@ namespace CoolPrintPreview
 		/// Mono's control renders the pages (on its first paint) through the document's own
 		/// controller when that is a PrintControllerWithStatusDialog, which prints them instead,
 		/// and otherwise leaves its preview controller in the document: the document keeps its
-		/// controller aside while the control paints.
+		/// controller aside while the control paints. Mono's preview also draws every page on
+		/// paper of portrait shape: a landscape page is given paper of the turned size instead.
 		/// </summary>
 		class PreviewControl : PrintPreviewControl
 		{
 			protected override void OnPaint(PaintEventArgs e)
 			{
-				PrintController own = Document == null ? null : Document.PrintController;
-				if (own != null) Document.PrintController = new StandardPrintController();
+				PrintDocument document = Document;
+				PrintController own = document == null ? null : document.PrintController;
+				if (own != null)
+				{
+					document.PrintController = new StandardPrintController();
+					document.QueryPageSettings += Turn;
+				}
 				base.OnPaint(e);
-				if (own != null) Document.PrintController = own;
+				if (own != null)
+				{
+					document.PrintController = own;
+					document.QueryPageSettings -= Turn;
+				}
+			}
+
+			static void Turn(object sender, QueryPageSettingsEventArgs e)
+			{
+				if (!e.PageSettings.Landscape) return;
+				PaperSize paper = e.PageSettings.PaperSize;
+				e.PageSettings.PaperSize = new PaperSize(paper.PaperName, paper.Height, paper.Width);
+				e.PageSettings.Landscape = false;
 			}
 		}
 	}
