@@ -18,37 +18,14 @@ namespace EldeTec.Tests
     {
         MainForm form;
 
-        /// <summary>
-        /// Closes the window and, as a new process would start without them, takes its handlers
-        /// off the program's static events.
-        /// </summary>
         public void Dispose()
         {
-            if (form != null && !form.IsDisposed)
-                form.Close();
-            ForgetClosedWindow();
+            TestSupport.CloseWindow(form);
         }
 
-        static void ForgetClosedWindow()
-        {
-            foreach (Type type in new[] { typeof(App), typeof(Sync.ToodleSyncManager), typeof(Task) })
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-                    if (field.GetValue(null) is Delegate handlers)
-                        field.SetValue(null, Delegate.Combine(handlers.GetInvocationList().Where(h => !(h.Target is Control)).ToArray()));
-        }
-
-        /// <summary>
-        /// Starts the main window in a fresh settings folder, or again in the given one.
-        /// </summary>
         void Start(string home = null)
         {
-            home = home ?? Path.Combine(Path.GetTempPath(), "eldetec-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
-            ForgetClosedWindow();
-            form = new MainForm();
-            form.Show();
-            Application.DoEvents();
+            form = TestSupport.StartWindow(home);
         }
 
         T Get<T>(string name) where T : class

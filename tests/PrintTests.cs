@@ -19,14 +19,7 @@ namespace EldeTec.Tests
 
         public void Dispose()
         {
-            if (form == null) return;
-            form.Close();
-            // The window (which ends the program when it closes) leaves its handlers on the
-            // program's static events: they go, so that later tests' data is left alone.
-            foreach (FieldInfo field in typeof(App).GetFields(BindingFlags.NonPublic | BindingFlags.Static)
-                .Concat(typeof(ToodleSyncManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static)))
-                if (field.GetValue(null) is Delegate handlers)
-                    field.SetValue(null, handlers.GetInvocationList().Where(h => h.Target != form).Aggregate((Delegate)null, Delegate.Combine));
+            TestSupport.CloseWindow(form);
         }
 
         static RichTextBoxDocument Document(RichTextBox box)
@@ -94,11 +87,7 @@ namespace EldeTec.Tests
         /// <summary>Starts the main window in a fresh settings folder with the given tasks.</summary>
         void Start(int tasks)
         {
-            string home = Path.Combine(Path.GetTempPath(), "eldetec-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
-            form = new MainForm();
-            form.Show();
+            form = TestSupport.StartWindow();
             for (int i = 1; i <= tasks; i++)
                 App.Tasks.Add(new Task("Task number " + i));
             Application.DoEvents();

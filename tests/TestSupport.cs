@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -12,17 +13,57 @@ namespace EldeTec.Tests
     static class TestSupport
     {
         /// <summary>
-        /// Starts the program's data core as the main window does, with its settings folder in a
-        /// fresh temporary directory, or in the given one (to start a data set again).
+        /// Puts the program's settings folder in a fresh temporary directory, or in the given one
+        /// (to start a data set again).
         /// </summary>
-        public static App NewApp(string home = null)
+        static void UseHome(string home)
         {
             home = home ?? Path.Combine(Path.GetTempPath(), "eldetec-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+        }
+
+        /// <summary>
+        /// Starts the program's data core as the main window does.
+        /// </summary>
+        public static App NewApp(string home = null)
+        {
+            UseHome(home);
             App app = new App(null);
             app.Startup();
             return app;
+        }
+
+        /// <summary>
+        /// Opens the main window as the program starts it.
+        /// </summary>
+        public static MainForm StartWindow(string home = null)
+        {
+            ForgetClosedWindows();
+            UseHome(home);
+            MainForm form = new MainForm();
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        /// <summary>
+        /// Closes the window and, as a new process would start without them, takes closed windows'
+        /// handlers off the program's static events.
+        /// </summary>
+        public static void CloseWindow(MainForm form)
+        {
+            if (form != null && !form.IsDisposed)
+                form.Close();
+            ForgetClosedWindows();
+        }
+
+        static void ForgetClosedWindows()
+        {
+            foreach (Type type in new[] { typeof(App), typeof(Sync.ToodleSyncManager), typeof(Task) })
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                    if (field.GetValue(null) is Delegate handlers)
+                        field.SetValue(null, Delegate.Combine(handlers.GetInvocationList().Where(h => !(h.Target is Control)).ToArray()));
         }
 
         /// <summary>
