@@ -84,6 +84,8 @@ namespace EldeTec
                     break;
                 case ListChangedType.ItemAdded:
                     Trace.WriteLine("Mainform: Note List item added");
+                    // The first note brings back the note panel that an empty list hid.
+                    noteViewSplit.Panel2Collapsed = !App.Settings.ShowNotePanel;
                     break;
                 case ListChangedType.Reset:
                     // With no notes left the note panel is always hidden regardless of the saved

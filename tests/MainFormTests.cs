@@ -323,6 +323,7 @@ namespace EldeTec.Tests
             Answer(() => Click("nbNewProjectMenu"), "Ideas");
             Answer(() => Click("newNoteButton"), "Garden plan");
             Assert.Equal("Ideas", App.Notes[0].Project.Title);
+            Assert.False(Get<SplitContainer>("noteViewSplit").Panel2Collapsed);
             Raise(Get<ContextMenuStrip>("nbvContextMenu"), "OnOpening", new System.ComponentModel.CancelEventArgs());
             Assert.True(Get<ToolStripItem>("deleteNoteMenu").Enabled && Get<ToolStripItem>("duplicateNoteMenu").Enabled);
             Click("duplicateNoteMenu");
