@@ -832,10 +832,10 @@ namespace EldeTec
                     if ((originalTask != null) && (subtask || originalTask.IsSubtask))
                     {
                         t.MoveIntoGroup(originalTask);
-                        App.Tasks.Regroup();
                         // Opening the parent makes sure the new subtask is visible in the grid.
                         if (originalTask.HasSubtasks)
                             originalTask.IsOpen = true;
+                        App.Tasks.Regroup();
                     }
                     taskListView.CurrentTask = t;
                     App.Tasks.OnTaskAdded(t);

@@ -793,7 +793,7 @@ namespace EldeTec
 			if (e.RowIndex >= 0)
 			{
 				mouseDownIndex = e.RowIndex;
-                if (Columns[e.ColumnIndex].Name == "NoteIcon"
+                if (Columns[e.ColumnIndex].Name == "IconImage"
 					&& e.Button == MouseButtons.Left 
 			        && Control.ModifierKeys != Keys.Shift)
 				{
@@ -904,6 +904,7 @@ namespace EldeTec
 		{
 			DefaultCellStyle.SelectionBackColor = Color.SlateGray;
 			RedrawSelectedRows();
+			base.OnLeave(e);
 		}
 
 		protected override void OnDragEnter(DragEventArgs e)
@@ -932,7 +933,7 @@ namespace EldeTec
 			Point location = this.PointToClient(new Point(e.X, e.Y));
 			DataGridView.HitTestInfo hit = this.HitTest(location.X, location.Y);
 
-			int iconColIndex = FindColumn("NoteIcon").Index;
+			int iconColIndex = FindColumn("IconImage").Index;
 
 			int newHoverIndex = hit.RowIndex;
 			if (newHoverIndex == hoverIndex)
@@ -964,7 +965,7 @@ namespace EldeTec
 
 		protected override void OnDragLeave(EventArgs e)
 		{
-			int iconColIndex = FindColumn("NoteIcon").Index;
+			int iconColIndex = FindColumn("IconImage").Index;
             
 			lastHoverIndex = hoverIndex;
 			hoverIndex = -1;
@@ -982,7 +983,7 @@ namespace EldeTec
 		/// </summary>
 		protected override void OnDragDrop(DragEventArgs e)
 		{
-			int iconColIndex = FindColumn("NoteIcon").Index;
+			int iconColIndex = FindColumn("IconImage").Index;
 
 			lastHoverIndex = hoverIndex;
 			hoverIndex = -1;
@@ -1045,7 +1046,7 @@ namespace EldeTec
 
 
             string columnName = this.Columns[e.ColumnIndex].Name;
-			if (columnName == "Title" || columnName == "Project")
+			if (columnName == "NoteTitle" || columnName == "NoteProject")
 				this.BeginEdit(false);
 		}
 

@@ -1551,6 +1551,7 @@ namespace EldeTec
 				// The row pressed is remembered so that a drop back onto it can be treated as a
 				// click.
 				mouseDownIndex = e.RowIndex;
+				dropped = false;
 
 				if (Columns[e.ColumnIndex].Name == "TaskIcon")
 				{
@@ -1569,7 +1570,7 @@ namespace EldeTec
 						if (tasks != null && tasks.Length > 0)
 						{
 							List<Task> list = new List<Task>(tasks);
-							DoDragDrop(list, DragDropEffects.Move);
+							dropped = DoDragDrop(list, DragDropEffects.Move) != DragDropEffects.None;
 						}
 						return;
 					}
@@ -1628,6 +1629,7 @@ namespace EldeTec
 		{
 			DefaultCellStyle.SelectionBackColor = System.Drawing.Color.SlateGray;
 			RedrawSelectedRows();
+			base.OnLeave(e);
 		}
 
 		protected override void OnDragEnter(DragEventArgs e)
@@ -1769,6 +1771,9 @@ namespace EldeTec
 		}
 
 		int mouseDownIndex = -1;
+		// Set when a drag ends in a drop, so that the click Mono raises on the pressed cell afterwards
+		// is not taken as a second click.
+		bool dropped;
 		int lastHoverIndex = -1;
 		int hoverIndex = -1;
 
@@ -1788,6 +1793,11 @@ namespace EldeTec
 		
 		protected override void OnCellClick(DataGridViewCellEventArgs e)
 		{
+			if (dropped)
+			{
+				dropped = false;
+				return;
+			}
 			base.OnCellClick(e);
 
 			// Hide any popups
@@ -1821,7 +1831,7 @@ namespace EldeTec
 			const string frequencyColName = "Frequency";
 			const string tagColName = "TaskTag";
 			const string reminderColName = "Reminder";
-			const string titleColName = "Title";
+			const string titleColName = "Task";
 			const string iconColName = "TaskIcon";
 			const string starColName = "Star";
 			const string nextActionColName = "NextAction";
@@ -2048,7 +2058,8 @@ namespace EldeTec
 				if (e.RowIndex < tasks.Count)
 				{
 					Task t = tasks[e.RowIndex];
-					App.Tasks.OnTaskEdited(t);
+					// Reported once the grid has moved to the next cell, as the report rebuilds the rows.
+					BeginInvoke((MethodInvoker)delegate { App.Tasks.OnTaskEdited(t); });
 				}
 			}
 		}
@@ -2068,7 +2079,7 @@ namespace EldeTec
 			switch (Columns[e.ColumnIndex].Name)
 			{
 				// These columns toggle on click and never open an editor.
-				case "Done":
+				case "IsCompleted":
 				case "NextAction":
 				case "Star":
 					// Prevent editing of the cells that aren't editable

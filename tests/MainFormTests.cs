@@ -601,5 +601,78 @@ namespace EldeTec.Tests
                 Assert.Single(Answer(() => Click("getProxyInfoToolStripMenuItem"), "OK"));
             }
         }
+    
+
+        [Fact]
+        public void TickingDoneLeavesTheTaskThatMovesUpOpen()
+        {
+            Start();
+            Task book = Add("Read book");
+            Task car = Add("Wash car");
+            var grid = Get<TaskListView>("taskListView");
+            // A press on a cell begins its edit before the click.
+            grid.CurrentCell = grid.Rows[0].Cells["IsCompleted"];
+            grid.BeginEdit(false);
+            ClickCell(grid, "IsCompleted", 0);
+            ClickCell(grid, "Star", 0);
+            Assert.True(book.IsComplete);
+            Assert.True(car.Star);
+            Assert.False(car.IsComplete);
+        }
+
+        static void PressKey(Control control, Keys key)
+        {
+            typeof(Control).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { key });
+            Application.DoEvents();
+        }
+
+        [Fact]
+        public void TitleCellEditsEndWithEnterTabOrLeavingTheGrid()
+        {
+            Start();
+            Add("a");
+            Add("b");
+            var grid = Get<TaskListView>("taskListView");
+            string[] titles = { "c", "d", "e" };
+            foreach (string title in titles)
+            {
+                ClickCell(grid, "Task", 0);
+                Assert.True(grid.IsCurrentCellInEditMode);
+                grid.EditingControl.Text = title;
+                if (title == "c")
+                    PressKey(grid.EditingControl, Keys.Enter);
+                else if (title == "d")
+                    PressKey(grid.EditingControl, Keys.Tab);
+                else
+                    Raise(grid, "OnLeave", EventArgs.Empty);
+                Assert.False(grid.IsCurrentCellInEditMode);
+                Assert.Equal(title, App.Tasks[0].Title);
+            }
+        }
+
+        [Fact]
+        public void NoteTitleCellEditEndsWhenTheGridIsLeft()
+        {
+            Start();
+            Click("showNoteListToolStripMenuItem");
+            Answer(() => Click("newNoteButton"), "Garden");
+            var notes = Get<NotebookView>("notebookView");
+            ClickCell(notes, "NoteTitle", 0);
+            notes.EditingControl.Text = "Garden plan";
+            Raise(notes, "OnLeave", EventArgs.Empty);
+            Assert.Equal("Garden plan", App.Notes[0].Title);
+        }
+
+        [Fact]
+        public void NewSubtaskIsTheCurrentTask()
+        {
+            Start();
+            Add("Call Bob");
+            Add("Walk dog");
+            Select("Call Bob");
+            Answer(() => Click("childButton"), "Pay");
+            Assert.Same(Named("Call Bob"), Named("Pay").Parent);
+            Assert.Same(Named("Pay"), Get<TaskListView>("taskListView").CurrentTask);
+        }
     }
 }
