@@ -342,6 +342,9 @@ namespace EldeTec
 			}
 			finally
 			{
+				// A file that fails part way leaves the task and note lists' events off.
+				Tasks.RaiseListChangedEvents = true;
+				Notes.RaiseListChangedEvents = true;
 				ToodleSyncManager.IgnoreChangeEvents--;
 				Task.NotifyChanges = true;
 				Note.NotifyChanges = true;

@@ -522,8 +522,9 @@ namespace EldeTec {
 		}
 
 		void Tags_ListChanged(object sender, ListChangedEventArgs e) {
-			// Events whose index is outside the current tag nodes are ignored.
-			if (e.NewIndex >= 0 && e.NewIndex < tagTree.Nodes.Count) {
+			// A reset is always handled; other events whose index is outside the current tag nodes
+			// are ignored.
+			if (e.ListChangedType == ListChangedType.Reset || e.NewIndex >= 0 && e.NewIndex < tagTree.Nodes.Count) {
 				string tagName;
 				TreeNode node;
 				
@@ -563,7 +564,7 @@ namespace EldeTec {
 		protected void CustomFilters_ListChanged(object sender, ListChangedEventArgs e) {
 			// Unlike the tag and context handlers, this accepts an index equal to the node count,
 			// so an insert at the end is handled.
-			if (e.NewIndex >= 0 && e.NewIndex <=customTree.Nodes.Count) {
+			if (e.ListChangedType == ListChangedType.Reset || e.NewIndex >= 0 && e.NewIndex <=customTree.Nodes.Count) {
 				CustomFilter fi;
 				TreeNode node;
 				
@@ -601,7 +602,7 @@ namespace EldeTec {
 		}
 
 		void Contexts_ListChanged(object sender, ListChangedEventArgs e) {
-			if (e.NewIndex >= 0 && e.NewIndex < contextTree.Nodes.Count) {
+			if (e.ListChangedType == ListChangedType.Reset || e.NewIndex >= 0 && e.NewIndex < contextTree.Nodes.Count) {
 				Context con;
 				TreeNode node;
 				switch (e.ListChangedType) {
@@ -2002,6 +2003,7 @@ namespace EldeTec {
 				} // if
 				projects.Remove(proj);
 				SelectedNode = FindNodeByName("All Tasks", null);
+				RefreshNodeCounts();
 			} // if yes
 		}
 		
@@ -2096,6 +2098,7 @@ namespace EldeTec {
 				RemoveContextFromTasks(con);
 				Contexts.Remove(con);
 				SelectedNode = FindNodeByName("All Tasks", null);
+				RefreshNodeCounts();
 			} // if yes
 		}
 		
@@ -2109,6 +2112,7 @@ namespace EldeTec {
 				if (p.ShowDialog() == DialogResult.OK) {
 					RefreshProjects();
 					ApplyFilter();
+					RefreshNodeCounts();
 				}
 			}
 		}
@@ -2311,11 +2315,11 @@ namespace EldeTec {
 				} else if (node.Text == "Tags") {
 					sysItems.Add("&New Tag");
 					sysItems.Add("Delete &Unused Tags");
-                } else if (node.Text == "Completed") {
+                } else if (RemoveCountFromText(node.Text) == "Completed") {
                     sysItems.Add("&Delete all completed tasks");
                 } else if (node.Text == "Folders") {
                     sysItems.Add("&New Folder");
-				} else if (node.Text == "My Filters") {
+				} else if (RemoveCountFromText(node.Text) == "My Filters") {
 					sysItems.Add("&New Filter");
 				} else if (node.Text == "Goals") {
 					sysItems.Add("&New Goal");
@@ -2384,11 +2388,6 @@ namespace EldeTec {
 			ToolStripMenuItem autoCheck = new ToolStripMenuItem("&Auto Collapse");
 			autoCheck.Checked = App.Settings.AutoCollapse;
 			sysItems.Add(autoCheck);
-			
-			if (SelectedNode != null) {
-				// The menu is placed under the selected node, not at the mouse position.
-				ContextMenuStrip.Show(this, new Point(SelectedNode.Bounds.X, SelectedNode.Bounds.Y+SelectedNode.Bounds.Height));
-			}
 		}
 		
 		protected override void OnKeyDown(KeyEventArgs e) {
@@ -2462,7 +2461,7 @@ namespace EldeTec {
 						if (nodeText == "Status" || nodeText == "Priority")
 							return true;
 					} else {
-						nodeText = node.Text;
+						nodeText = RemoveCountFromText(node.Text);
 						// Root drop targets toggle Starred or Next Action, or assign the task to
 						// "Goals".
 						if (nodeText == "Starred" || nodeText == "Next Action" || nodeText == "Goals")
@@ -2555,7 +2554,7 @@ namespace EldeTec {
 					}
                 } else if ((string)node.Tag == "Tag") {
                     foreach (Task t in tasks) {
-                        t.Tag = TagManager.AddTagToString(node.Text, t.Tag);
+                        t.Tag = TagManager.AddTagToString(RemoveCountFromText(node.Text), t.Tag);
                     }
                 } else if ((string)node.Tag == "No Tag") {
                     foreach (Task t in tasks) {
@@ -2567,7 +2566,7 @@ namespace EldeTec {
 						case "Status":
 							// Status values are taken from the node's position: index 0 ("Next
 							// Action") gives 1, and each later node adds one.
-							StatusType newStatus = node.Text == "No Status" ? StatusType.None : (StatusType)node.Index+1;
+							StatusType newStatus = RemoveCountFromText(node.Text) == "No Status" ? StatusType.None : (StatusType)node.Index+1;
 							foreach (Task t in tasks) {
 								t.Status = newStatus;
 							}
@@ -2581,7 +2580,7 @@ namespace EldeTec {
 							break;
 					}
 				} else {
-					string nodeText = node.Text;
+					string nodeText = RemoveCountFromText(node.Text);
 					switch (nodeText) {
 						case "Next Action":
 							foreach (Task t in tasks) {
@@ -2808,6 +2807,9 @@ namespace EldeTec {
 		}
 		
 		private void CountThread_Completed(object sender, RunWorkerCompletedEventArgs e) {
+			// The flag is cleared only here, so no other count starts (and resets _hasDataChanged)
+			// before this one is shown, and a recount requested below starts a new worker.
+			_isBackgroundRunning = false;
 			NodeData[] data = (NodeData[])e.Result;
 			// Node labels are rewritten only when at least one count differed from the count
 			// parsed out of the label, so the tree does not repaint for an unchanged recount.
@@ -2886,10 +2888,6 @@ namespace EldeTec {
 				pos++;
 			}
 			e.Result = data;
-			// The flag is cleared on the worker thread before CountThread_Completed runs, so a
-			// recount requested from the completed handler starts a new worker instead of being
-			// deferred again.
-			_isBackgroundRunning = false;
 			Trace.WriteLine("Completing node count update at " + DateTime.Now);
 		}
 		#endregion
@@ -2941,7 +2939,7 @@ namespace EldeTec {
 				if (node.Tag is Goal && node.Parent.Tag is Goal) {
 					parentText = "Goals";
 				} else {
-					parentText = node.Parent.Text;
+					parentText = RemoveCountFromText(node.Parent.Text);
 				}
 			}
 			

@@ -265,6 +265,7 @@ namespace EldeTec
             {
                 notebookView.CurrentNote = lastDupe;
                 notebookView.SelectNote(lastDupe);
+                notebookFilterView.RefreshNodeCounts();
             }
         }
 

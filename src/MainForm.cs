@@ -703,6 +703,9 @@ namespace EldeTec
             clearSearchButton.Size = s;
 
             App.SetFontsIn(this, font1, statusStrip);
+            // Mono's grids copy their font into the cell style only once, when they are made.
+            taskListView.DefaultCellStyle.Font = font1;
+            notebookView.DefaultCellStyle.Font = font1;
             verticalSplit.SplitterWidth = height;
             taskViewSplit.SplitterWidth = height;
             noteViewSplit.SplitterWidth = height;

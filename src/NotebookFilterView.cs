@@ -241,9 +241,6 @@ namespace EldeTec {
 					items.Add("&Expand");
 				}
 			}
-			if (SelectedNode != null) {
-				ContextMenuStrip.Show(this, new Point(SelectedNode.Bounds.X, SelectedNode.Bounds.Y + SelectedNode.Bounds.Height));
-			}
 		}
 
 

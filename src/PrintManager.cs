@@ -737,6 +737,7 @@ namespace EldeTec
             if (App.Settings.PrintListView)
             {
                 _printDialog.Document = _printDocument;
+                _printDialog.PrinterSettings.PrintRange = PrintRange.AllPages;
                 _totalPages = Paginate();
                 _printDialog.AllowSomePages = true;
                 _printDocument.PrinterSettings.MinimumPage = 1;

@@ -51,6 +51,7 @@ namespace EldeTec
 		{
 			switch (e.ListChangedType)
 			{
+				case System.ComponentModel.ListChangedType.ItemAdded:
 				case System.ComponentModel.ListChangedType.ItemChanged:
 					ParseTags(App.Tasks[e.NewIndex].Tag);
 					break;

@@ -391,6 +391,7 @@ namespace EldeTec.Tests
             }));
             Assert.Equal(14f, App.Settings.FontSize);
             Assert.Equal(14f, grid.Font.SizeInPoints);
+            Assert.Equal(14f, grid.Rows[0].Cells["Task"].InheritedStyle.Font.SizeInPoints);
 
             Answer(() => Click("hotKeysToolStripMenuItem"), (Action<Form>)(f =>
             {
@@ -595,10 +596,14 @@ namespace EldeTec.Tests
                 Answer(() => Click("proxySettingsToolStripMenuItem"), (Action<Form>)(f =>
                 {
                     Find<CheckBox>(f, "useProxyBox").Checked = true;
+                    Find<CheckBox>(f, "useDefaultBox").Checked = false;
+                    Find<TextBox>(f, "addressBox").Text = "proxy.example:3128";
                     f.AcceptButton.PerformClick();
                 }));
                 Assert.True(App.Settings.UseProxy);
-                Assert.Single(Answer(() => Click("getProxyInfoToolStripMenuItem"), "OK"));
+                // The proxy is described for a service that is not on this machine.
+                App.Settings.ToodledoURL = "http://sync.example";
+                Assert.StartsWith("The proxy http://proxy.example:3128/ is used to reach http://sync.example/", Answer(() => Click("getProxyInfoToolStripMenuItem"), "OK").Single());
             }
         }
     
@@ -673,6 +678,171 @@ namespace EldeTec.Tests
             Answer(() => Click("childButton"), "Pay");
             Assert.Same(Named("Call Bob"), Named("Pay").Parent);
             Assert.Same(Named("Pay"), Get<TaskListView>("taskListView").CurrentTask);
+        }
+
+        /// <summary>
+        /// Right-clicks the node and clicks the item of that text in the menu that opens; each
+        /// window it opens takes the next answer as in Answer.
+        /// </summary>
+        void RightClick(FilterTreeView tree, TreeNode node, string item, params object[] answers)
+        {
+            Raise(tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, node.Bounds.X + 2, node.Bounds.Y + node.Bounds.Height / 2, 0));
+            ContextMenuStrip menu = tree.ContextMenuStrip;
+            Raise(menu, "OnOpening", new System.ComponentModel.CancelEventArgs());
+            ToolStripItem clicked = menu.Items.Cast<ToolStripItem>().First(i => i.Text == item);
+            Answer(() => Raise(menu, "OnItemClicked", new ToolStripItemClickedEventArgs(clicked)), answers);
+        }
+
+        /// <summary>
+        /// Drags the data onto the node as the window system delivers a drop.
+        /// </summary>
+        static void Drop(FilterTreeView tree, TreeNode node, object data)
+        {
+            node.EnsureVisible();
+            System.Drawing.Point at = tree.PointToScreen(new System.Drawing.Point(node.Bounds.X + 2, node.Bounds.Y + node.Bounds.Height / 2));
+            DragEventArgs e = new DragEventArgs(new DataObject(data), 0, at.X, at.Y, DragDropEffects.Move, DragDropEffects.Move);
+            Raise(tree, "OnDragEnter", e);
+            Raise(tree, "OnDragDrop", e);
+        }
+
+        /// <summary>
+        /// Waits for the trees' background count, then returns the node's label.
+        /// </summary>
+        string Label(FilterTreeView tree, string parent, string text)
+        {
+            FieldInfo counting = typeof(FilterTreeView).GetField("_isBackgroundRunning", BindingFlags.NonPublic | BindingFlags.Static);
+            for (int i = 0; i < 200 && (i < 10 || (bool)counting.GetValue(null) || !Node(tree, parent, text).Text.EndsWith(")")); i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return Node(tree, parent, text).Text;
+        }
+
+        [Fact]
+        public void RightClickMenusOfBothTreesRunTheirCommands()
+        {
+            Start();
+            var tree = Get<FilterTreeView>("filterTree");
+            RightClick(tree, Node(tree, null, "My Filters"), "&New Filter", (Action<Form>)(f =>
+            {
+                All<TextBox>(All<TitlePropertyControl>(f).First()).First().Text = "Stars";
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.Equal("Stars", App.CustomFilters.Single().Name);
+            Click("showNoteListToolStripMenuItem");
+            var notebook = Get<FilterTreeView>("notebookFilterView");
+            RightClick(notebook, Node(notebook, null, "Folders"), "&New Folder", "Ideas");
+            Assert.NotNull(Node(notebook, "Folders", "Ideas"));
+        }
+
+        [Fact]
+        public void DroppingTasksAndNotesOnTheFilterTreesChangesThem()
+        {
+            Start();
+            Add("Shelf", t => t.Tag = "diy");
+            Task paint = Add("Paint", t => t.Status = StatusType.Active);
+            var tree = Get<FilterTreeView>("filterTree");
+            var dragged = new List<Task> { paint };
+            Assert.Equal("diy (1)", Label(tree, "Tags", "diy"));
+            Drop(tree, Node(tree, "Tags", "diy"), dragged);
+            Assert.Equal("diy", paint.Tag);
+            Drop(tree, Node(tree, null, "Starred"), dragged);
+            Assert.True(paint.Star);
+            Drop(tree, Node(tree, null, "Next Action"), dragged);
+            Assert.Equal(StatusType.NextAction, paint.Status);
+            Drop(tree, Node(tree, "Status", "No Status"), dragged);
+            Assert.Equal(StatusType.None, paint.Status);
+
+            Click("showNoteListToolStripMenuItem");
+            Answer(() => Click("nbNewProjectMenu"), "Ideas");
+            Note note = new Note("Garden");
+            App.Notes.Add(note);
+            var notebook = Get<FilterTreeView>("notebookFilterView");
+            Drop(notebook, Node(notebook, "Folders", "Ideas"), new List<Note> { note });
+            Assert.Equal("Ideas", note.Project.Title);
+        }
+
+        [Fact]
+        public void TagsTypedIntoANewTaskJoinTheTagList()
+        {
+            Start();
+            Answer(() => Click("newTaskButton"), (Action<Form>)(f =>
+            {
+                All<TextBox>(All<TitlePropertyControl>(f).First()).First().Text = "Shelf";
+                All<TextBox>(All<TagsPropertyControl>(f).First()).First().Text = "diy, shop";
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.NotNull(Node(Get<FilterTreeView>("filterTree"), "Tags", "diy"));
+            Assert.NotNull(Node(Get<FilterTreeView>("filterTree"), "Tags", "shop"));
+        }
+
+        [Fact]
+        public void ContextTreeStaysInStepAfterARename()
+        {
+            Start();
+            foreach (string context in new[] { "Home", "Phone", "Work" })
+                Answer(() => Click("newContexMenuItem"), context);
+            Pick("Contexts", "Home");
+            Rename("renameContextMenuItem", "Zoo");
+            Pick("Contexts", "Phone");
+            Answer(() => Click("deleteContexMenuItem"), "Yes");
+            var contexts = Node(Get<FilterTreeView>("filterTree"), null, "Contexts").Nodes.Cast<TreeNode>();
+            Assert.Equal(new[] { "Work", "Zoo", "No Context" }, contexts.Select(n => FilterTreeView.RemoveCountFromText(n.Text)));
+        }
+
+        [Fact]
+        public void CountsFollowNewFiltersDeletesAndDuplicates()
+        {
+            Start();
+            var tree = Get<FilterTreeView>("filterTree");
+            Add("a", t => t.Star = true);
+            Add("b");
+            Answer(() => Click("newFilterToolStripMenuItem"), (Action<Form>)(f =>
+            {
+                All<TextBox>(All<TitlePropertyControl>(f).First()).First().Text = "Stars";
+                All<CustomFilterTermControl>(f).First().SelectedProperty = "Starred";
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.Equal("Stars (1)", Label(tree, "My Filters", "Stars"));
+
+            Answer(() => Click("newProjectMenuItem"), "Home");
+            Answer(() => Click("newContexMenuItem"), "Phone");
+            Add("c", t => t.Project = App.Projects.Find("Home"));
+            Add("d", t => t.Context = App.Contexts.Find("Phone"));
+            Assert.Equal("All Tasks (4)", Label(tree, null, "All Tasks"));
+            Pick("Folders", "Home");
+            Answer(() => Click("deleteProjectMenuItem"), "Yes", "Yes");
+            Assert.Equal("All Tasks (3)", Label(tree, null, "All Tasks"));
+            Pick("Contexts", "Phone");
+            Answer(() => Click("deleteContexMenuItem"), "Yes");
+            Assert.Equal("No Context (3)", Label(tree, "Contexts", "No Context"));
+
+            Click("showNoteListToolStripMenuItem");
+            Answer(() => Click("newNoteButton"), "Garden");
+            var notebook = Get<FilterTreeView>("notebookFilterView");
+            Get<NotebookView>("notebookView").SelectNote(App.Notes[0]);
+            Click("duplicateNoteMenu");
+            Assert.Equal("Inbox (2)", Label(notebook, "Folders", "Inbox"));
+        }
+
+        [Fact]
+        public void ADamagedTaskFileFallsBackToItsBackupAndKeepsWorking()
+        {
+            App app = TestSupport.NewApp();
+            string home = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            string file = Path.Combine(home, "EldeTec", "Tasks.xml");
+            App.Tasks.Add(new Task("kept"));
+            app.Save();
+            app.Save();
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<Title>kept</Title>", "<Title>kept</Title><ID>x</ID>"));
+
+            Assert.StartsWith("Unable to read the task file", Answer(() => Start(home), "OK").Single());
+            Assert.Equal("kept", Titles());
+            Answer(() => Click("newTaskButton"), "new");
+            Assert.Equal(2, Get<TaskListView>("taskListView").Rows.Count);
+            Assert.Empty(Answer(() => form.Close()));
+            Assert.Contains("new", File.ReadAllText(file));
         }
     }
 }

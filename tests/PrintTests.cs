@@ -158,6 +158,25 @@ namespace EldeTec.Tests
         }
 
         [Fact]
+        public void PrintingAllAfterASelectionPrintsEveryTask()
+        {
+            Start(80);
+            App.Settings.PrintListView = true;
+            DataGridView grid = Get<DataGridView>("taskListView");
+            grid.ClearSelection();
+            grid.Rows[4].Selected = true;
+            string selection = NextPdf(() => TestSupport.AnswerDialogs(() => Get<ToolStripItem>("printMenuItem").PerformClick(), dialog =>
+            {
+                Func<Control, System.Collections.Generic.IEnumerable<Control>> all = null;
+                all = c => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(all(k)));
+                all(dialog).OfType<RadioButton>().Single(r => r.Text.Contains("Selection")).Checked = true;
+                ((Button)dialog.AcceptButton).PerformClick();
+            }));
+            Assert.Equal(1, Rows(PdfText(selection), "Task number "));
+            Assert.Equal(80, Rows(PdfText(PrintFromMenu()), "Task number "));
+        }
+
+        [Fact]
         public void NotebookPrintsItsNoteList()
         {
             Start(0);

@@ -41,6 +41,8 @@ namespace EldeTec.Tests
         {
             ForgetClosedWindows();
             UseHome(home);
+            // As Application.Run does: background work (the tree counts) completes on this thread.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             MainForm form = new MainForm();
             form.Show();
             Application.DoEvents();
@@ -55,6 +57,9 @@ namespace EldeTec.Tests
         {
             if (form != null && !form.IsDisposed)
                 form.Close();
+            // The quit the closed window posts is taken off the queue, so the next window's first
+            // dialog is not ended by it.
+            Application.DoEvents();
             ForgetClosedWindows();
         }
 
@@ -64,6 +69,10 @@ namespace EldeTec.Tests
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
                     if (field.GetValue(null) is Delegate handlers)
                         field.SetValue(null, Delegate.Combine(handlers.GetInvocationList().Where(h => !(h.Target is Control)).ToArray()));
+            // So is the filter trees' count state: a count that a closed window left running never completes.
+            foreach (FieldInfo field in typeof(FilterTreeView).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                if (!field.IsInitOnly && !field.IsLiteral)
+                    field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
         }
 
         /// <summary>

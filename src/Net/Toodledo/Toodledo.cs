@@ -76,10 +76,14 @@ namespace EldeTec.Net.Toodledo
         }
 
         /// <summary>
-        /// Describes the proxy used to reach the service.
+        /// Describes the proxy that the saved settings give for reaching the service.
         /// </summary>
         public static string GetProxy()
         {
+            AllowSSL = App.Settings.AllowSSL;
+            UseProxy = App.Settings.UseProxy;
+            UseDefaultProxy = App.Settings.UseDefaultProxy;
+            ProxyAddress = App.Settings.ProxyAddress;
             Uri service = new Uri(BaseUrl);
             IWebProxy proxy = CreateProxy();
             Uri used = proxy == null ? service : proxy.GetProxy(service);
