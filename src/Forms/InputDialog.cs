@@ -12,6 +12,10 @@ namespace EldeTec.Forms
 		PictureBox pictureBox;
 		Label questionLabel;
 		TextBox answerBox;
+		Button okButton;
+		Button cancelButton;
+		FlowLayoutPanel buttons;
+		TableLayoutPanel table;
 
 		public string Question
 		{
@@ -30,36 +34,95 @@ namespace EldeTec.Forms
 
 		public InputDialog()
 		{
-			pictureBox = new PictureBox { Size = new Size(48, 48), SizeMode = PictureBoxSizeMode.Zoom };
-			questionLabel = new Label { AutoSize = true, Anchor = AnchorStyles.Left };
-			answerBox = new TextBox { Name = "answerBox", Dock = DockStyle.Fill };
-			Button okButton = new Button { Name = "okButton", Text = "OK", DialogResult = DialogResult.OK };
-			Button cancelButton = new Button { Name = "cancelButton", Text = "Cancel", DialogResult = DialogResult.Cancel };
-			FlowLayoutPanel buttons = new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft, Dock = DockStyle.Fill, AutoSize = true };
-			buttons.Controls.Add(cancelButton);
-			buttons.Controls.Add(okButton);
+			InitializeComponent();
+		}
 
-			TableLayoutPanel table = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, Padding = new Padding(10) };
-			table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-			table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
-			table.Controls.Add(pictureBox, 0, 0);
-			table.SetRowSpan(pictureBox, 2);
-			table.Controls.Add(questionLabel, 1, 0);
-			table.Controls.Add(answerBox, 1, 1);
-			table.Controls.Add(buttons, 0, 2);
-			table.SetColumnSpan(buttons, 2);
-
-			Controls.Add(table);
-			AcceptButton = okButton;
-			CancelButton = cancelButton;
-			ActiveControl = answerBox;
-			ClientSize = new Size(400, 130);
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MaximizeBox = false;
-			MinimizeBox = false;
-			ShowInTaskbar = false;
-			StartPosition = FormStartPosition.CenterParent;
-			Text = "EldeTec";
+		private void InitializeComponent()
+		{
+			this.pictureBox = new System.Windows.Forms.PictureBox();
+			this.questionLabel = new System.Windows.Forms.Label();
+			this.answerBox = new System.Windows.Forms.TextBox();
+			this.okButton = new System.Windows.Forms.Button();
+			this.cancelButton = new System.Windows.Forms.Button();
+			this.buttons = new System.Windows.Forms.FlowLayoutPanel();
+			this.table = new System.Windows.Forms.TableLayoutPanel();
+			this.buttons.SuspendLayout();
+			this.table.SuspendLayout();
+			this.SuspendLayout();
+			// 
+			// pictureBox
+			// 
+			this.pictureBox.Name = "pictureBox";
+			this.pictureBox.Size = new System.Drawing.Size(48, 48);
+			this.pictureBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
+			// 
+			// questionLabel
+			// 
+			this.questionLabel.Anchor = System.Windows.Forms.AnchorStyles.Left;
+			this.questionLabel.AutoSize = true;
+			this.questionLabel.Name = "questionLabel";
+			// 
+			// answerBox
+			// 
+			this.answerBox.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.answerBox.Name = "answerBox";
+			// 
+			// okButton
+			// 
+			this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
+			this.okButton.Name = "okButton";
+			this.okButton.Text = "OK";
+			// 
+			// cancelButton
+			// 
+			this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+			this.cancelButton.Name = "cancelButton";
+			this.cancelButton.Text = "Cancel";
+			// 
+			// buttons
+			// 
+			this.buttons.AutoSize = true;
+			this.buttons.Controls.Add(this.cancelButton);
+			this.buttons.Controls.Add(this.okButton);
+			this.buttons.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.buttons.FlowDirection = System.Windows.Forms.FlowDirection.RightToLeft;
+			this.buttons.Name = "buttons";
+			// 
+			// table
+			// 
+			this.table.ColumnCount = 2;
+			this.table.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.AutoSize));
+			this.table.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
+			this.table.Controls.Add(this.pictureBox, 0, 0);
+			this.table.Controls.Add(this.questionLabel, 1, 0);
+			this.table.Controls.Add(this.answerBox, 1, 1);
+			this.table.Controls.Add(this.buttons, 0, 2);
+			this.table.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.table.Name = "table";
+			this.table.Padding = new System.Windows.Forms.Padding(10);
+			this.table.SetRowSpan(this.pictureBox, 2);
+			this.table.SetColumnSpan(this.buttons, 2);
+			// 
+			// InputDialog
+			// 
+			this.Controls.Add(this.table);
+			this.AcceptButton = this.okButton;
+			this.CancelButton = this.cancelButton;
+			this.ActiveControl = this.answerBox;
+			this.ClientSize = new System.Drawing.Size(400, 130);
+			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			this.MaximizeBox = false;
+			this.MinimizeBox = false;
+			this.Name = "InputDialog";
+			this.ShowInTaskbar = false;
+			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			this.Text = "EldeTec";
+			this.buttons.ResumeLayout(false);
+			this.buttons.PerformLayout();
+			this.table.ResumeLayout(false);
+			this.table.PerformLayout();
+			this.ResumeLayout(false);
+			this.PerformLayout();
 		}
 
 		protected override void OnLoad(EventArgs e)

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace EldeTec.Forms
@@ -13,6 +12,12 @@ namespace EldeTec.Forms
 		TextBox emailBox;
 		TextBox passwordBox;
 		CheckBox rememberBox;
+		Button okButton;
+		Button cancelButton;
+		FlowLayoutPanel buttons;
+		Label emailLabel;
+		Label passwordLabel;
+		TableLayoutPanel table;
 
 		public string Email
 		{
@@ -45,41 +50,107 @@ namespace EldeTec.Forms
 
 		private void InitializeComponent()
 		{
-			TableLayoutPanel table = new TableLayoutPanel();
-			table.Dock = DockStyle.Fill;
-			table.ColumnCount = 2;
-			table.Padding = new Padding(10);
-			table.AutoSize = true;
-			table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-			table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
-
-			emailBox = new TextBox { Name = "emailBox", Dock = DockStyle.Fill };
-			passwordBox = new TextBox { Name = "passwordBox", Dock = DockStyle.Fill, UseSystemPasswordChar = true };
-			rememberBox = new CheckBox { Name = "rememberBox", Text = "Remember my password", AutoSize = true };
-			Button okButton = new Button { Name = "okButton", Text = "OK", DialogResult = DialogResult.OK };
-			Button cancelButton = new Button { Name = "cancelButton", Text = "Cancel", DialogResult = DialogResult.Cancel };
-			FlowLayoutPanel buttons = new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft, Dock = DockStyle.Fill, AutoSize = true };
-			buttons.Controls.Add(cancelButton);
-			buttons.Controls.Add(okButton);
-
-			table.Controls.Add(new Label { Text = "Email address", AutoSize = true, Anchor = AnchorStyles.Left }, 0, 0);
-			table.Controls.Add(emailBox, 1, 0);
-			table.Controls.Add(new Label { Text = "Password", AutoSize = true, Anchor = AnchorStyles.Left }, 0, 1);
-			table.Controls.Add(passwordBox, 1, 1);
-			table.Controls.Add(rememberBox, 1, 2);
-			table.Controls.Add(buttons, 0, 3);
-			table.SetColumnSpan(buttons, 2);
-
-			Controls.Add(table);
-			AcceptButton = okButton;
-			CancelButton = cancelButton;
-			ClientSize = new Size(420, 170);
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MaximizeBox = false;
-			MinimizeBox = false;
-			ShowInTaskbar = false;
-			StartPosition = FormStartPosition.CenterParent;
-			Text = "Sign in to Toodledo";
+			this.emailBox = new System.Windows.Forms.TextBox();
+			this.passwordBox = new System.Windows.Forms.TextBox();
+			this.rememberBox = new System.Windows.Forms.CheckBox();
+			this.okButton = new System.Windows.Forms.Button();
+			this.cancelButton = new System.Windows.Forms.Button();
+			this.buttons = new System.Windows.Forms.FlowLayoutPanel();
+			this.emailLabel = new System.Windows.Forms.Label();
+			this.passwordLabel = new System.Windows.Forms.Label();
+			this.table = new System.Windows.Forms.TableLayoutPanel();
+			this.buttons.SuspendLayout();
+			this.table.SuspendLayout();
+			this.SuspendLayout();
+			// 
+			// emailBox
+			// 
+			this.emailBox.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.emailBox.Name = "emailBox";
+			// 
+			// passwordBox
+			// 
+			this.passwordBox.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.passwordBox.Name = "passwordBox";
+			this.passwordBox.UseSystemPasswordChar = true;
+			// 
+			// rememberBox
+			// 
+			this.rememberBox.AutoSize = true;
+			this.rememberBox.Name = "rememberBox";
+			this.rememberBox.Text = "Remember my password";
+			// 
+			// okButton
+			// 
+			this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
+			this.okButton.Name = "okButton";
+			this.okButton.Text = "OK";
+			// 
+			// cancelButton
+			// 
+			this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+			this.cancelButton.Name = "cancelButton";
+			this.cancelButton.Text = "Cancel";
+			// 
+			// buttons
+			// 
+			this.buttons.AutoSize = true;
+			this.buttons.Controls.Add(this.cancelButton);
+			this.buttons.Controls.Add(this.okButton);
+			this.buttons.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.buttons.FlowDirection = System.Windows.Forms.FlowDirection.RightToLeft;
+			this.buttons.Name = "buttons";
+			// 
+			// emailLabel
+			// 
+			this.emailLabel.Anchor = System.Windows.Forms.AnchorStyles.Left;
+			this.emailLabel.AutoSize = true;
+			this.emailLabel.Name = "emailLabel";
+			this.emailLabel.Text = "Email address";
+			// 
+			// passwordLabel
+			// 
+			this.passwordLabel.Anchor = System.Windows.Forms.AnchorStyles.Left;
+			this.passwordLabel.AutoSize = true;
+			this.passwordLabel.Name = "passwordLabel";
+			this.passwordLabel.Text = "Password";
+			// 
+			// table
+			// 
+			this.table.AutoSize = true;
+			this.table.ColumnCount = 2;
+			this.table.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.AutoSize));
+			this.table.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
+			this.table.Controls.Add(this.emailLabel, 0, 0);
+			this.table.Controls.Add(this.emailBox, 1, 0);
+			this.table.Controls.Add(this.passwordLabel, 0, 1);
+			this.table.Controls.Add(this.passwordBox, 1, 1);
+			this.table.Controls.Add(this.rememberBox, 1, 2);
+			this.table.Controls.Add(this.buttons, 0, 3);
+			this.table.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.table.Name = "table";
+			this.table.Padding = new System.Windows.Forms.Padding(10);
+			this.table.SetColumnSpan(this.buttons, 2);
+			// 
+			// LoginDialog
+			// 
+			this.Controls.Add(this.table);
+			this.AcceptButton = this.okButton;
+			this.CancelButton = this.cancelButton;
+			this.ClientSize = new System.Drawing.Size(420, 170);
+			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			this.MaximizeBox = false;
+			this.MinimizeBox = false;
+			this.Name = "LoginDialog";
+			this.ShowInTaskbar = false;
+			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			this.Text = "Sign in to Toodledo";
+			this.buttons.ResumeLayout(false);
+			this.buttons.PerformLayout();
+			this.table.ResumeLayout(false);
+			this.table.PerformLayout();
+			this.ResumeLayout(false);
+			this.PerformLayout();
 		}
 	}
 }

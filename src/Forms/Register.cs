@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace EldeTec.Forms
@@ -12,35 +11,94 @@ namespace EldeTec.Forms
 	{
 		public LicenseManager eSeller;
 		TextBox keyBox;
+		Button okButton;
+		Button cancelButton;
+		FlowLayoutPanel buttons;
+		Label keyLabel;
+		TableLayoutPanel table;
 
 		public Register()
 		{
-			keyBox = new TextBox { Name = "keyBox", Dock = DockStyle.Fill };
-			Button okButton = new Button { Name = "okButton", Text = "Register" };
-			okButton.Click += okButton_Click;
-			Button cancelButton = new Button { Name = "cancelButton", Text = "Cancel", DialogResult = DialogResult.Cancel };
-			FlowLayoutPanel buttons = new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft, Dock = DockStyle.Fill, AutoSize = true };
-			buttons.Controls.Add(cancelButton);
-			buttons.Controls.Add(okButton);
+			InitializeComponent();
+		}
 
-			TableLayoutPanel table = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, Padding = new Padding(10) };
-			table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-			table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
-			table.Controls.Add(new Label { Text = "Licence key", AutoSize = true, Anchor = AnchorStyles.Left }, 0, 0);
-			table.Controls.Add(keyBox, 1, 0);
-			table.Controls.Add(buttons, 0, 1);
-			table.SetColumnSpan(buttons, 2);
-
-			Controls.Add(table);
-			AcceptButton = okButton;
-			CancelButton = cancelButton;
-			ClientSize = new Size(460, 100);
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MaximizeBox = false;
-			MinimizeBox = false;
-			ShowInTaskbar = false;
-			StartPosition = FormStartPosition.CenterParent;
-			Text = "Register EldeTec";
+		private void InitializeComponent()
+		{
+			this.keyBox = new System.Windows.Forms.TextBox();
+			this.okButton = new System.Windows.Forms.Button();
+			this.cancelButton = new System.Windows.Forms.Button();
+			this.buttons = new System.Windows.Forms.FlowLayoutPanel();
+			this.keyLabel = new System.Windows.Forms.Label();
+			this.table = new System.Windows.Forms.TableLayoutPanel();
+			this.buttons.SuspendLayout();
+			this.table.SuspendLayout();
+			this.SuspendLayout();
+			// 
+			// keyBox
+			// 
+			this.keyBox.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.keyBox.Name = "keyBox";
+			// 
+			// okButton
+			// 
+			this.okButton.Name = "okButton";
+			this.okButton.Text = "Register";
+			this.okButton.Click += new System.EventHandler(this.okButton_Click);
+			// 
+			// cancelButton
+			// 
+			this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+			this.cancelButton.Name = "cancelButton";
+			this.cancelButton.Text = "Cancel";
+			// 
+			// buttons
+			// 
+			this.buttons.AutoSize = true;
+			this.buttons.Controls.Add(this.cancelButton);
+			this.buttons.Controls.Add(this.okButton);
+			this.buttons.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.buttons.FlowDirection = System.Windows.Forms.FlowDirection.RightToLeft;
+			this.buttons.Name = "buttons";
+			// 
+			// keyLabel
+			// 
+			this.keyLabel.Anchor = System.Windows.Forms.AnchorStyles.Left;
+			this.keyLabel.AutoSize = true;
+			this.keyLabel.Name = "keyLabel";
+			this.keyLabel.Text = "Licence key";
+			// 
+			// table
+			// 
+			this.table.ColumnCount = 2;
+			this.table.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.AutoSize));
+			this.table.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
+			this.table.Controls.Add(this.keyLabel, 0, 0);
+			this.table.Controls.Add(this.keyBox, 1, 0);
+			this.table.Controls.Add(this.buttons, 0, 1);
+			this.table.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.table.Name = "table";
+			this.table.Padding = new System.Windows.Forms.Padding(10);
+			this.table.SetColumnSpan(this.buttons, 2);
+			// 
+			// Register
+			// 
+			this.Controls.Add(this.table);
+			this.AcceptButton = this.okButton;
+			this.CancelButton = this.cancelButton;
+			this.ClientSize = new System.Drawing.Size(460, 100);
+			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+			this.MaximizeBox = false;
+			this.MinimizeBox = false;
+			this.Name = "Register";
+			this.ShowInTaskbar = false;
+			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			this.Text = "Register EldeTec";
+			this.buttons.ResumeLayout(false);
+			this.buttons.PerformLayout();
+			this.table.ResumeLayout(false);
+			this.table.PerformLayout();
+			this.ResumeLayout(false);
+			this.PerformLayout();
 		}
 
 		protected override void OnLoad(EventArgs e)
