@@ -14,18 +14,39 @@ namespace EldeTec.Forms
 
 		public CustomFilterTermControl()
 		{
-			Name = "CustomFilterTermControl";
-			propertyCombo = new ComboBox { Name = "propertyCombo", DropDownStyle = ComboBoxStyle.DropDownList };
-			valueCombo = new ComboBox { Name = "valueCombo", DropDownStyle = ComboBoxStyle.DropDownList };
+			InitializeComponent();
 			string[] properties = { "Completed", "Starred", "Next Action", "Hotlist", "Due By", "Start By",
 				App.Settings.UseProjects ? "Project" : "Folder", "Context", "Goal", "Tag", "Priority", "Status" };
 			foreach (string property in properties)
 				propertyCombo.Items.Add(property);
 			foreach (string property in properties)
 				propertyCombo.Items.Add("Not " + property);
-			propertyCombo.SelectedIndexChanged += (sender, e) => FillValues();
-			Controls.Add(propertyCombo);
-			Controls.Add(valueCombo);
+		}
+
+		private void InitializeComponent()
+		{
+			this.propertyCombo = new System.Windows.Forms.ComboBox();
+			this.valueCombo = new System.Windows.Forms.ComboBox();
+			this.SuspendLayout();
+			// 
+			// propertyCombo
+			// 
+			this.propertyCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.propertyCombo.Name = "propertyCombo";
+			this.propertyCombo.SelectedIndexChanged += new System.EventHandler(this.propertyCombo_SelectedIndexChanged);
+			// 
+			// valueCombo
+			// 
+			this.valueCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.valueCombo.Name = "valueCombo";
+			// 
+			// CustomFilterTermControl
+			// 
+			this.Controls.Add(this.propertyCombo);
+			this.Controls.Add(this.valueCombo);
+			this.Name = "CustomFilterTermControl";
+			this.ResumeLayout(false);
+			this.PerformLayout();
 		}
 
 		public string SelectedProperty
@@ -50,7 +71,7 @@ namespace EldeTec.Forms
 			}
 		}
 
-		void FillValues()
+		void propertyCombo_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			valueCombo.Items.Clear();
 			switch (SelectedProperty.Replace("Not ", ""))

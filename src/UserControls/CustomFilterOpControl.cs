@@ -14,14 +14,39 @@ namespace EldeTec.UserControls
 
 		public CustomFilterOpControl()
 		{
-			Name = "CustomFilterOpControl";
-			opCombo = new ComboBox { Name = "opCombo", DropDownStyle = ComboBoxStyle.DropDownList, Width = 100 };
-			opCombo.Items.AddRange(new object[] { "And", "Or" });
+			InitializeComponent();
 			opCombo.SelectedIndex = 0;
-			trashButton = new Button { Name = "trashButton", Text = "Remove", AutoSize = true };
-			trashButton.Click += (sender, e) => { if (TrashPressed != null) TrashPressed(this, e); };
-			Controls.Add(opCombo);
-			Controls.Add(trashButton);
+		}
+
+		private void InitializeComponent()
+		{
+			this.opCombo = new System.Windows.Forms.ComboBox();
+			this.trashButton = new System.Windows.Forms.Button();
+			this.SuspendLayout();
+			// 
+			// opCombo
+			// 
+			this.opCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.opCombo.Items.AddRange(new object[] {
+			"And",
+			"Or"});
+			this.opCombo.Name = "opCombo";
+			this.opCombo.Width = 100;
+			// 
+			// trashButton
+			// 
+			this.trashButton.AutoSize = true;
+			this.trashButton.Name = "trashButton";
+			this.trashButton.Text = "Remove";
+			this.trashButton.Click += new System.EventHandler(this.trashButton_Click);
+			// 
+			// CustomFilterOpControl
+			// 
+			this.Controls.Add(this.opCombo);
+			this.Controls.Add(this.trashButton);
+			this.Name = "CustomFilterOpControl";
+			this.ResumeLayout(false);
+			this.PerformLayout();
 		}
 
 		public event EventHandler TrashPressed;
@@ -30,6 +55,12 @@ namespace EldeTec.UserControls
 		{
 			get { return (string)opCombo.SelectedItem; }
 			set { opCombo.SelectedItem = value; }
+		}
+
+		void trashButton_Click(object sender, EventArgs e)
+		{
+			if (TrashPressed != null)
+				TrashPressed(this, e);
 		}
 
 		protected override void OnLayout(LayoutEventArgs e)

@@ -15,14 +15,41 @@ namespace EldeTec.UserControls
 
 		public DatePropertyControl()
 		{
-			label = new Label { AutoSize = true, Left = 10 };
-			datePicker = new DatePicker { Name = "datePicker", Left = 13 };
-			timeCombo = new TimeCombo { Name = "timeCombo" };
-			datePicker.DateSelected += (sender, e) => OnSelectedDateChanged();
-			timeCombo.TimeSelected += timeCombo_TimeSelected;
-			Controls.Add(label);
-			Controls.Add(datePicker);
-			Controls.Add(timeCombo);
+			InitializeComponent();
+		}
+
+		private void InitializeComponent()
+		{
+			this.label = new System.Windows.Forms.Label();
+			this.datePicker = new EldeTec.DatePicker();
+			this.timeCombo = new EldeTec.UserControls.TimeCombo();
+			this.SuspendLayout();
+			// 
+			// label
+			// 
+			this.label.AutoSize = true;
+			this.label.Left = 10;
+			this.label.Name = "label";
+			// 
+			// datePicker
+			// 
+			this.datePicker.Left = 13;
+			this.datePicker.Name = "datePicker";
+			this.datePicker.DateSelected += new System.Windows.Forms.DateRangeEventHandler(this.datePicker_DateSelected);
+			// 
+			// timeCombo
+			// 
+			this.timeCombo.Name = "timeCombo";
+			this.timeCombo.TimeSelected += new System.EventHandler(this.timeCombo_TimeSelected);
+			// 
+			// DatePropertyControl
+			// 
+			this.Controls.Add(this.label);
+			this.Controls.Add(this.datePicker);
+			this.Controls.Add(this.timeCombo);
+			this.Name = "DatePropertyControl";
+			this.ResumeLayout(false);
+			this.PerformLayout();
 		}
 
 		public event EventHandler SelectedDateChanged;
@@ -51,6 +78,11 @@ namespace EldeTec.UserControls
 				datePicker.SelectedDate = value.Date;
 				timeCombo.SelectedTime = value;
 			}
+		}
+
+		void datePicker_DateSelected(object sender, DateRangeEventArgs e)
+		{
+			OnSelectedDateChanged();
 		}
 
 		void timeCombo_TimeSelected(object sender, EventArgs e)

@@ -16,15 +16,31 @@ namespace EldeTec.UserControls
 
 		public MyImageButton()
 		{
-			button = new Button();
-			button.Dock = DockStyle.Fill;
-			button.FlatStyle = FlatStyle.Flat;
-			button.FlatAppearance.BorderColor = SystemColors.ControlDark;
-			button.Click += (sender, e) => OnClick(e);
-			button.GotFocus += (sender, e) => { if (HighlightFocus) button.FlatAppearance.BorderColor = SystemColors.Highlight; };
-			button.LostFocus += (sender, e) => button.FlatAppearance.BorderColor = SystemColors.ControlDark;
-			toolTip = new ToolTip();
-			Controls.Add(button);
+			InitializeComponent();
+		}
+
+		private void InitializeComponent()
+		{
+			this.button = new System.Windows.Forms.Button();
+			this.toolTip = new System.Windows.Forms.ToolTip();
+			this.SuspendLayout();
+			// 
+			// button
+			// 
+			this.button.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.button.FlatAppearance.BorderColor = System.Drawing.SystemColors.ControlDark;
+			this.button.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+			this.button.Name = "button";
+			this.button.Click += new System.EventHandler(this.button_Click);
+			this.button.GotFocus += new System.EventHandler(this.button_GotFocus);
+			this.button.LostFocus += new System.EventHandler(this.button_LostFocus);
+			// 
+			// MyImageButton
+			// 
+			this.Controls.Add(this.button);
+			this.Name = "MyImageButton";
+			this.ResumeLayout(false);
+			this.PerformLayout();
 		}
 
 		/// <summary>
@@ -65,6 +81,22 @@ namespace EldeTec.UserControls
 		{
 			if (image != null && Width > 8 && Height > 8)
 				button.Image = new Bitmap(image, Width - 8, Height - 8);
+		}
+
+		void button_Click(object sender, EventArgs e)
+		{
+			OnClick(e);
+		}
+
+		void button_GotFocus(object sender, EventArgs e)
+		{
+			if (HighlightFocus)
+				button.FlatAppearance.BorderColor = SystemColors.Highlight;
+		}
+
+		void button_LostFocus(object sender, EventArgs e)
+		{
+			button.FlatAppearance.BorderColor = SystemColors.ControlDark;
 		}
 
 		protected override void Dispose(bool disposing)

@@ -15,7 +15,12 @@ namespace EldeTec.UserControls
 		public string NoteText
 		{
 			get { return ((NoteBox)box).Text; }
-			set { SetText(() => ((NoteBox)box).Text = value); }
+			set
+			{
+				settingText = true;
+				((NoteBox)box).Text = value;
+				settingText = false;
+			}
 		}
 
 		protected override void OnLayout(LayoutEventArgs e)

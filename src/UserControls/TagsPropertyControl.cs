@@ -9,13 +9,31 @@ namespace EldeTec.UserControls
 	public class TagsPropertyControl : TitlePropertyControl
 	{
 		// Made before the base constructor, whose layout passes already place it.
-		Button pickButton = new Button { Name = "pickButton", Text = "...", Width = 40 };
+		Button pickButton = new Button();
 
 		public TagsPropertyControl()
 		{
-			LabelText = "Tags";
-			pickButton.Click += pickButton_Click;
-			Controls.Add(pickButton);
+			InitializeComponent();
+		}
+
+		private void InitializeComponent()
+		{
+			this.SuspendLayout();
+			// 
+			// pickButton
+			// 
+			this.pickButton.Name = "pickButton";
+			this.pickButton.Text = "...";
+			this.pickButton.Width = 40;
+			this.pickButton.Click += new System.EventHandler(this.pickButton_Click);
+			// 
+			// TagsPropertyControl
+			// 
+			this.Controls.Add(this.pickButton);
+			this.LabelText = "Tags";
+			this.Name = "TagsPropertyControl";
+			this.ResumeLayout(false);
+			this.PerformLayout();
 		}
 
 		public string SelectedTags

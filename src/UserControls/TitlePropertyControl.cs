@@ -11,7 +11,8 @@ namespace EldeTec.UserControls
 	{
 		protected Label label;
 		protected TextBoxBase box;
-		bool settingText;
+		// Set while code changes the box's contents, which is not an edit.
+		protected bool settingText;
 
 		public TitlePropertyControl() : this(new MyTextBox())
 		{
@@ -19,12 +20,34 @@ namespace EldeTec.UserControls
 
 		protected TitlePropertyControl(TextBoxBase box)
 		{
-			label = new Label { AutoSize = true, Left = 10 };
 			this.box = box;
-			box.Left = 13;
-			box.TextChanged += (sender, e) => { if (!settingText) HasChanged = true; };
-			Controls.Add(label);
-			Controls.Add(box);
+			InitializeComponent();
+		}
+
+		private void InitializeComponent()
+		{
+			this.label = new System.Windows.Forms.Label();
+			this.SuspendLayout();
+			// 
+			// label
+			// 
+			this.label.AutoSize = true;
+			this.label.Left = 10;
+			this.label.Name = "label";
+			// 
+			// box
+			// 
+			this.box.Left = 13;
+			this.box.Name = "box";
+			this.box.TextChanged += new System.EventHandler(this.box_TextChanged);
+			// 
+			// TitlePropertyControl
+			// 
+			this.Controls.Add(this.label);
+			this.Controls.Add(this.box);
+			this.Name = "TitlePropertyControl";
+			this.ResumeLayout(false);
+			this.PerformLayout();
 		}
 
 		public bool HasChanged { get; private set; }
@@ -37,17 +60,18 @@ namespace EldeTec.UserControls
 		public string Title
 		{
 			get { return box.Text; }
-			set { SetText(() => box.Text = value); }
+			set
+			{
+				settingText = true;
+				box.Text = value;
+				settingText = false;
+			}
 		}
 
-		/// <summary>
-		/// Changes the box's contents without counting it as an edit.
-		/// </summary>
-		protected void SetText(Action set)
+		void box_TextChanged(object sender, EventArgs e)
 		{
-			settingText = true;
-			set();
-			settingText = false;
+			if (!settingText)
+				HasChanged = true;
 		}
 
 		protected override void OnLayout(LayoutEventArgs e)
