@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace EldeTec
@@ -11,22 +10,98 @@ namespace EldeTec
 	public class NoteView : UserControl
 	{
 		NoteBox noteBox;
+		ToolStrip bar;
+		ToolStripButton boldButton;
+		ToolStripButton italicButton;
+		ToolStripButton bulletButton;
+		ToolStripButton numberButton;
 		ToolStripButton closeButton;
 
 		public NoteView()
 		{
-			noteBox = new NoteBox { Name = "noteBox", Dock = DockStyle.Fill, BorderStyle = BorderStyle.None };
-			noteBox.TextChanged += (sender, e) => OnTextChanged(e);
-			noteBox.KeyDown += noteBox_KeyDown;
-			ToolStrip bar = new ToolStrip { GripStyle = ToolStripGripStyle.Hidden, Dock = DockStyle.Top };
-			bar.Items.Add(new ToolStripButton("B", null, (sender, e) => noteBox.ToggleBold()) { Font = new Font(bar.Font, FontStyle.Bold), ToolTipText = "Bold" });
-			bar.Items.Add(new ToolStripButton("I", null, (sender, e) => noteBox.ToggleItalic()) { Font = new Font(bar.Font, FontStyle.Italic), ToolTipText = "Italic" });
-			bar.Items.Add(new ToolStripButton("\u2022", null, (sender, e) => noteBox.StartBulletedList()) { ToolTipText = "Bullet List" });
-			bar.Items.Add(new ToolStripButton("1.", null, (sender, e) => noteBox.StartNumberedList()) { ToolTipText = "Ordered List" });
-			closeButton = new ToolStripButton("X", null, (sender, e) => { if (Closing != null) Closing(this, EventArgs.Empty); }) { Alignment = ToolStripItemAlignment.Right, ToolTipText = "Close", Available = false };
-			bar.Items.Add(closeButton);
-			Controls.Add(noteBox);
-			Controls.Add(bar);
+			InitializeComponent();
+		}
+
+		private void InitializeComponent()
+		{
+			this.noteBox = new EldeTec.NoteBox();
+			this.bar = new System.Windows.Forms.ToolStrip();
+			this.boldButton = new System.Windows.Forms.ToolStripButton();
+			this.italicButton = new System.Windows.Forms.ToolStripButton();
+			this.bulletButton = new System.Windows.Forms.ToolStripButton();
+			this.numberButton = new System.Windows.Forms.ToolStripButton();
+			this.closeButton = new System.Windows.Forms.ToolStripButton();
+			this.bar.SuspendLayout();
+			this.SuspendLayout();
+			// 
+			// noteBox
+			// 
+			this.noteBox.BorderStyle = System.Windows.Forms.BorderStyle.None;
+			this.noteBox.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.noteBox.Name = "noteBox";
+			this.noteBox.TextChanged += new System.EventHandler(this.noteBox_TextChanged);
+			this.noteBox.KeyDown += new System.Windows.Forms.KeyEventHandler(this.noteBox_KeyDown);
+			// 
+			// bar
+			// 
+			this.bar.Dock = System.Windows.Forms.DockStyle.Top;
+			this.bar.GripStyle = System.Windows.Forms.ToolStripGripStyle.Hidden;
+			this.bar.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+			this.boldButton,
+			this.italicButton,
+			this.bulletButton,
+			this.numberButton,
+			this.closeButton});
+			this.bar.Name = "bar";
+			// 
+			// boldButton
+			// 
+			this.boldButton.Font = new System.Drawing.Font(this.bar.Font, System.Drawing.FontStyle.Bold);
+			this.boldButton.Name = "boldButton";
+			this.boldButton.Text = "B";
+			this.boldButton.ToolTipText = "Bold";
+			this.boldButton.Click += new System.EventHandler(this.boldButton_Click);
+			// 
+			// italicButton
+			// 
+			this.italicButton.Font = new System.Drawing.Font(this.bar.Font, System.Drawing.FontStyle.Italic);
+			this.italicButton.Name = "italicButton";
+			this.italicButton.Text = "I";
+			this.italicButton.ToolTipText = "Italic";
+			this.italicButton.Click += new System.EventHandler(this.italicButton_Click);
+			// 
+			// bulletButton
+			// 
+			this.bulletButton.Name = "bulletButton";
+			this.bulletButton.Text = "\u2022";
+			this.bulletButton.ToolTipText = "Bullet List";
+			this.bulletButton.Click += new System.EventHandler(this.bulletButton_Click);
+			// 
+			// numberButton
+			// 
+			this.numberButton.Name = "numberButton";
+			this.numberButton.Text = "1.";
+			this.numberButton.ToolTipText = "Ordered List";
+			this.numberButton.Click += new System.EventHandler(this.numberButton_Click);
+			// 
+			// closeButton
+			// 
+			this.closeButton.Alignment = System.Windows.Forms.ToolStripItemAlignment.Right;
+			this.closeButton.Available = false;
+			this.closeButton.Name = "closeButton";
+			this.closeButton.Text = "X";
+			this.closeButton.ToolTipText = "Close";
+			this.closeButton.Click += new System.EventHandler(this.closeButton_Click);
+			// 
+			// NoteView
+			// 
+			this.Controls.Add(this.noteBox);
+			this.Controls.Add(this.bar);
+			this.Name = "NoteView";
+			this.bar.ResumeLayout(false);
+			this.bar.PerformLayout();
+			this.ResumeLayout(false);
+			this.PerformLayout();
 		}
 
 		public event EventHandler Closing;
@@ -55,6 +130,11 @@ namespace EldeTec
 			noteBox.Text = html;
 		}
 
+		void noteBox_TextChanged(object sender, EventArgs e)
+		{
+			OnTextChanged(e);
+		}
+
 		void noteBox_KeyDown(object sender, KeyEventArgs e)
 		{
 			if (e.KeyData == (Keys.Control | Keys.S))
@@ -64,6 +144,32 @@ namespace EldeTec
 					SaveRequired(this, EventArgs.Empty);
 			}
 			OnKeyDown(e);
+		}
+
+		void boldButton_Click(object sender, EventArgs e)
+		{
+			noteBox.ToggleBold();
+		}
+
+		void italicButton_Click(object sender, EventArgs e)
+		{
+			noteBox.ToggleItalic();
+		}
+
+		void bulletButton_Click(object sender, EventArgs e)
+		{
+			noteBox.StartBulletedList();
+		}
+
+		void numberButton_Click(object sender, EventArgs e)
+		{
+			noteBox.StartNumberedList();
+		}
+
+		void closeButton_Click(object sender, EventArgs e)
+		{
+			if (Closing != null)
+				Closing(this, EventArgs.Empty);
 		}
 	}
 }

@@ -16,12 +16,31 @@ namespace EldeTec
 
 		public TagPickerPopup()
 		{
-			listView = new ListView { Dock = DockStyle.Fill, CheckBoxes = true, View = View.List };
-			listView.ItemChecked += listView_ItemChecked;
-			listView.PreviewKeyDown += (sender, e) => e.IsInputKey |= e.KeyCode == Keys.Return || e.KeyCode == Keys.Escape;
-			listView.KeyDown += listView_KeyDown;
-			Controls.Add(listView);
-			Size = new System.Drawing.Size(150, 200);
+			InitializeComponent();
+		}
+
+		private void InitializeComponent()
+		{
+			this.listView = new System.Windows.Forms.ListView();
+			this.SuspendLayout();
+			// 
+			// listView
+			// 
+			this.listView.CheckBoxes = true;
+			this.listView.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.listView.Name = "listView";
+			this.listView.View = System.Windows.Forms.View.List;
+			this.listView.ItemChecked += new System.Windows.Forms.ItemCheckedEventHandler(this.listView_ItemChecked);
+			this.listView.PreviewKeyDown += new System.Windows.Forms.PreviewKeyDownEventHandler(this.listView_PreviewKeyDown);
+			this.listView.KeyDown += new System.Windows.Forms.KeyEventHandler(this.listView_KeyDown);
+			// 
+			// TagPickerPopup
+			// 
+			this.Controls.Add(this.listView);
+			this.Name = "TagPickerPopup";
+			this.Size = new System.Drawing.Size(150, 200);
+			this.ResumeLayout(false);
+			this.PerformLayout();
 		}
 
 		public event EventHandler TagPicked;
@@ -78,6 +97,11 @@ namespace EldeTec
 			foreach (ListViewItem item in listView.CheckedItems)
 				tags = TagManager.AddTagToString(item.Text, tags);
 			DisplayText = tags == "" ? "None" : tags;
+		}
+
+		void listView_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+		{
+			e.IsInputKey |= e.KeyCode == Keys.Return || e.KeyCode == Keys.Escape;
 		}
 
 		void listView_KeyDown(object sender, KeyEventArgs e)
