@@ -8,37 +8,158 @@ namespace CoolPrintPreview
 {
 	public class CoolPrintPreviewDialog : Form
 	{
-		readonly PrintPreviewControl _preview = new PreviewControl { Dock = DockStyle.Fill };
-		readonly ToolStripLabel _pageLabel = new ToolStripLabel();
+		PrintPreviewControl _preview;
+		ToolStrip _tools;
+		ToolStripButton _printButton;
+		ToolStripButton _previousButton;
+		ToolStripButton _nextButton;
+		ToolStripLabel _pageLabel;
+		ToolStripButton _wholePageButton;
+		ToolStripButton _zoomInButton;
+		ToolStripButton _zoomOutButton;
+		ToolStripButton _closeButton;
 
 		public CoolPrintPreviewDialog(Control parentForm)
 		{
-			Text = "Print Preview";
+			InitializeComponent();
 			if (parentForm != null && parentForm.FindForm() != null)
 			{
 				StartPosition = FormStartPosition.Manual;
 				Bounds = parentForm.FindForm().Bounds;
 			}
-
-			ToolStrip tools = new ToolStrip();
-			tools.Items.Add("Print", null, (s, e) => Document.Print());
-			tools.Items.Add("Previous", null, (s, e) => ShowPage(_preview.StartPage - 1));
-			tools.Items.Add("Next", null, (s, e) => ShowPage(_preview.StartPage + 1));
-			tools.Items.Add(_pageLabel);
-			tools.Items.Add("Whole page", null, (s, e) => _preview.AutoZoom = true);
-			tools.Items.Add("Zoom in", null, (s, e) => ZoomBy(1.25));
-			tools.Items.Add("Zoom out", null, (s, e) => ZoomBy(0.8));
-			tools.Items.Add("Close", null, (s, e) => Close());
-
-			Controls.Add(_preview);
-			Controls.Add(tools);
 			ShowPage(0);
+		}
+
+		private void InitializeComponent()
+		{
+			this._preview = new PreviewControl();
+			this._tools = new System.Windows.Forms.ToolStrip();
+			this._printButton = new System.Windows.Forms.ToolStripButton();
+			this._previousButton = new System.Windows.Forms.ToolStripButton();
+			this._nextButton = new System.Windows.Forms.ToolStripButton();
+			this._pageLabel = new System.Windows.Forms.ToolStripLabel();
+			this._wholePageButton = new System.Windows.Forms.ToolStripButton();
+			this._zoomInButton = new System.Windows.Forms.ToolStripButton();
+			this._zoomOutButton = new System.Windows.Forms.ToolStripButton();
+			this._closeButton = new System.Windows.Forms.ToolStripButton();
+			this._tools.SuspendLayout();
+			this.SuspendLayout();
+			// 
+			// _preview
+			// 
+			this._preview.Dock = System.Windows.Forms.DockStyle.Fill;
+			this._preview.Name = "_preview";
+			// 
+			// _tools
+			// 
+			this._tools.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+			this._printButton,
+			this._previousButton,
+			this._nextButton,
+			this._pageLabel,
+			this._wholePageButton,
+			this._zoomInButton,
+			this._zoomOutButton,
+			this._closeButton});
+			this._tools.Name = "_tools";
+			// 
+			// _printButton
+			// 
+			this._printButton.Name = "_printButton";
+			this._printButton.Text = "Print";
+			this._printButton.Click += new System.EventHandler(this._printButton_Click);
+			// 
+			// _previousButton
+			// 
+			this._previousButton.Name = "_previousButton";
+			this._previousButton.Text = "Previous";
+			this._previousButton.Click += new System.EventHandler(this._previousButton_Click);
+			// 
+			// _nextButton
+			// 
+			this._nextButton.Name = "_nextButton";
+			this._nextButton.Text = "Next";
+			this._nextButton.Click += new System.EventHandler(this._nextButton_Click);
+			// 
+			// _pageLabel
+			// 
+			this._pageLabel.Name = "_pageLabel";
+			// 
+			// _wholePageButton
+			// 
+			this._wholePageButton.Name = "_wholePageButton";
+			this._wholePageButton.Text = "Whole page";
+			this._wholePageButton.Click += new System.EventHandler(this._wholePageButton_Click);
+			// 
+			// _zoomInButton
+			// 
+			this._zoomInButton.Name = "_zoomInButton";
+			this._zoomInButton.Text = "Zoom in";
+			this._zoomInButton.Click += new System.EventHandler(this._zoomInButton_Click);
+			// 
+			// _zoomOutButton
+			// 
+			this._zoomOutButton.Name = "_zoomOutButton";
+			this._zoomOutButton.Text = "Zoom out";
+			this._zoomOutButton.Click += new System.EventHandler(this._zoomOutButton_Click);
+			// 
+			// _closeButton
+			// 
+			this._closeButton.Name = "_closeButton";
+			this._closeButton.Text = "Close";
+			this._closeButton.Click += new System.EventHandler(this._closeButton_Click);
+			// 
+			// CoolPrintPreviewDialog
+			// 
+			this.Controls.Add(this._preview);
+			this.Controls.Add(this._tools);
+			this.Name = "CoolPrintPreviewDialog";
+			this.Text = "Print Preview";
+			this._tools.ResumeLayout(false);
+			this._tools.PerformLayout();
+			this.ResumeLayout(false);
+			this.PerformLayout();
 		}
 
 		public PrintDocument Document
 		{
 			get { return _preview.Document; }
 			set { _preview.Document = value; ShowPage(0); }
+		}
+
+		void _printButton_Click(object sender, System.EventArgs e)
+		{
+			Document.Print();
+		}
+
+		void _previousButton_Click(object sender, System.EventArgs e)
+		{
+			ShowPage(_preview.StartPage - 1);
+		}
+
+		void _nextButton_Click(object sender, System.EventArgs e)
+		{
+			ShowPage(_preview.StartPage + 1);
+		}
+
+		void _wholePageButton_Click(object sender, System.EventArgs e)
+		{
+			_preview.AutoZoom = true;
+		}
+
+		void _zoomInButton_Click(object sender, System.EventArgs e)
+		{
+			ZoomBy(1.25);
+		}
+
+		void _zoomOutButton_Click(object sender, System.EventArgs e)
+		{
+			ZoomBy(0.8);
+		}
+
+		void _closeButton_Click(object sender, System.EventArgs e)
+		{
+			Close();
 		}
 
 		/// <summary>Mono's control answers a zoom of 0 while it zooms to the whole page.</summary>
