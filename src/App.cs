@@ -65,7 +65,6 @@ namespace EldeTec
 
 		#region Private Fields
 
-		readonly Form main;
 		Timer timer;
 		bool dirty;
 		bool loading;
@@ -80,7 +79,6 @@ namespace EldeTec
 
 		public App(Form main)
 		{
-			this.main = main;
 			Settings = Settings.Read(false);
 			Tasks = new TaskList();
 			Notes = new Notebook();
@@ -271,11 +269,9 @@ namespace EldeTec
 				File.Copy(fileName, Settings.TaskBackupFileName);
 			}
 
-			// Written to a temporary file first, so a failed write leaves the old file whole.
-			string temp = fileName + ".tmp";
 			XmlWriterSettings ws = new XmlWriterSettings();
 			ws.Indent = true;
-			using (XmlWriter w = XmlWriter.Create(temp, ws))
+			using (XmlWriter w = XmlWriter.Create(fileName, ws))
 			{
 				w.WriteStartDocument();
 				w.WriteStartElement(ROOT);
@@ -291,9 +287,6 @@ namespace EldeTec
 				w.WriteEndElement();
 				w.WriteEndDocument();
 			}
-			if (File.Exists(fileName))
-				File.Delete(fileName);
-			File.Move(temp, fileName);
 			Dirty = false;
 		}
 
