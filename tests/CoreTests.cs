@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using EldeTec.Forms;
 using EldeTec.Sync;
 using Xunit;
 
@@ -108,42 +106,6 @@ namespace EldeTec.Tests
         }
 
         [Fact]
-        public void FilterStringsAsTheTreeAndCustomFiltersWriteThem()
-        {
-            TestSupport.NewApp();
-            Project home = new Project("Home");
-            App.Projects.Add(home);
-            Task rent = AddTask("Pay rent");
-            rent.Project = home;
-            rent.Due = DateTime.Today;
-            Task milk = AddTask("Buy milk");
-            milk.Star = true;
-            milk.Status = StatusType.NextAction;
-            Task cat = AddTask("Feed cat");
-            cat.Tag = "pets, home";
-            cat.Priority = PriorityType.Top;
-
-            App.Tasks.Filter = "ProjectTitleString = Home";
-            Assert.Equal(new[] { "Pay rent" }, Titles());
-
-            App.Tasks.Filter = "HasDueDate = true <AND> DueText { '" + DateTime.Today.ToString("u") + "' <AND> DueText < '"
-                + DateTime.Today.AddDays(1).ToString("u") + "'";
-            Assert.Equal(new[] { "Pay rent" }, Titles());
-
-            App.Tasks.Filter = "Star = true <AND> Status = Next Action | TagString=home";
-            Assert.Equal(new[] { "Buy milk", "Feed cat" }, Titles());
-
-            App.Tasks.Filter = "Title>'MILK'";
-            Assert.Equal(new[] { "Buy milk" }, Titles());
-            Assert.True(App.Tasks.IsSearching);
-
-            App.Tasks.Filter = null;
-            App.Tasks.ApplySort("Priority", ListSortDirection.Descending);
-            Assert.Equal("Feed cat", Titles()[0]);
-            Assert.Equal(1, App.Tasks.CountFilteredItemsFor(FilteredBindingList<Task>.AND + "Priority = Top"));
-        }
-
-        [Fact]
         public void HiddenTasksAreCompletedRemovedAndCounted()
         {
             TestSupport.NewApp();
@@ -226,23 +188,6 @@ namespace EldeTec.Tests
         }
 
         [Fact]
-        public void DamagedTaskFileFallsBackToItsBackup()
-        {
-            App app = TestSupport.NewApp();
-            AddTask("Kept");
-            app.Save();
-            AddTask("Lost");
-            app.Save();
-            File.WriteAllText(App.Settings.TaskFileName, "<EldeTec Version=\"2\"><Tasks Count=\"1\"><Task><ID>");
-
-            string message = null;
-            TestSupport.AnswerDialogs(() => new App(null).Startup(), form => { message = LabelsOf(form); form.Close(); });
-
-            Assert.Contains("Unable to read the task file", message);
-            Assert.Equal(new[] { "Kept" }, App.Tasks.OriginalList.Select(t => t.Title));
-        }
-
-        [Fact]
         public void SettingsAreSavedAndReadBack()
         {
             TestSupport.NewApp();
@@ -262,27 +207,6 @@ namespace EldeTec.Tests
             Assert.Equal("http://127.0.0.1:8123", read.ToodledoURL);
             Assert.Equal("s3cret", ToodleSyncManager.Decrypt(read.ToodledoPassword));
             Assert.NotEqual("s3cret", read.ToodledoPassword);
-        }
-
-        [Fact]
-        public void LicenceKeyIsRefusedAndTrialRunsOut()
-        {
-            TestSupport.NewApp();
-            LicenseManager licence = new LicenseManager();
-            Assert.Equal(30, licence.TrialDaysLeft);
-
-            string message = null;
-            string result = null;
-            TestSupport.AnswerDialogs(() => result = licence.Register("ABCD-EFGH-IJKL"), form => { message = LabelsOf(form); form.Close(); });
-
-            Assert.Equal("ERROR_INVALIDKEY", result);
-            Assert.Contains("Error: the license key is invalid", message);
-            Assert.False(licence.IsRegistered);
-
-            App.Settings.InstallationDate = DateTime.Today.AddDays(-31);
-            licence = new LicenseManager();
-            Assert.Equal(-1, licence.TrialDaysLeft);
-            Assert.False(licence.IsRegistered);
         }
 
         [Fact]

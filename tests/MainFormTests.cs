@@ -17,10 +17,12 @@ namespace EldeTec.Tests
     public class MainFormTests : IDisposable
     {
         MainForm form;
+        SyncServer.Server server;
 
         public void Dispose()
         {
             TestSupport.CloseWindow(form);
+            server?.Dispose();
         }
 
         void Start(string home = null)
@@ -195,489 +197,10 @@ namespace EldeTec.Tests
             };
         }
 
-        [Fact]
-        public void TasksFromTheToolbarMenusAndGrid()
-        {
-            Start();
-            var grid = Get<TaskListView>("taskListView");
-            Answer(() => Click("newTaskButton"), "Buy milk");
-            Answer(() => Click("newTaskMenuItem"), "Call Bob");
-            Assert.Equal("Buy milk, Call Bob", Titles());
-            Answer(() => Click("childButton"), "Pay");
-            Assert.Equal(Named("Call Bob"), Named("Pay").Parent);
-            Select("Buy milk");
-            Click("duplicateTaskToolStripMenuItem");
-            Assert.Equal(2, App.Tasks.OriginalList.Count(t => t.Title == "Buy milk"));
-
-            grid.CurrentCell = grid.Rows[0].Cells["Task"];
-            grid.BeginEdit(true);
-            grid.EditingControl.Text = "Buy bread";
-            grid.EndEdit();
-            Assert.Equal("Buy bread", App.Tasks[0].Title);
-            Task bread = App.Tasks[0];
-            ClickCell(grid, "Star", 0);
-            ClickCell(grid, "NextAction", 0);
-            Assert.True(bread.Star && bread.IsNextAction);
-            ClickCell(grid, "IsCompleted", 0);
-            Assert.True(bread.IsComplete);
-            Assert.DoesNotContain(bread, App.Tasks);
-
-            Select("Buy milk");
-            Answer(() => Click("deleteButton"), "OK");
-            Assert.DoesNotContain("Buy milk", Titles());
-            Assert.Equal(new[] { "Really delete all completed tasks?\nThis command cannot be undone.", "Deleted 1 completed task" },
-                Answer(() => Click("deleteAllCompletedTasksToolStripMenuItem"), "OK", "OK"));
-            Assert.Equal(new[] { "Call Bob", "Pay" }, App.Tasks.OriginalList.Select(t => t.Title));
-
-            Answer(() => Click("newTaskButton"), "Walk dog");
-            Select("Call Bob", "Pay");
-            Click("ungroupTaskContextMenuItem");
-            Assert.Null(Named("Pay").Parent);
-            Select("Pay", "Walk dog");
-            Click("groupTasksContextMenuItem");
-            Assert.Equal(Named("Pay"), Named("Walk dog").Parent);
-        }
-
-        [Fact]
-        public void FilterTreeListsAndItsMenus()
-        {
-            Start();
-            Answer(() => Click("newProjectMenuItem"), "Home");
-            Answer(() => Click("newTaskButton"), "Fix roof");
-            Answer(() => Click("newContexMenuItem"), "Phone");
-            Answer(() => Click("newTaskButton"), "Ring Ann");
-            Answer(() => Click("newTagMenuItem"), "urgent");
-            Answer(() => Click("newTaskButton"), "Pay tax");
-            Answer(() => Click("newGoalToolStripMenuItem"), "Get fit");
-            Answer(() => Click("newTaskButton"), "Run");
-            Answer(() => Click("newFilterToolStripMenuItem"), (Action<Form>)(f =>
-            {
-                All<TextBox>(All<TitlePropertyControl>(f).First()).First().Text = "Stars";
-                All<CustomFilterTermControl>(f).First().SelectedProperty = "Starred";
-                f.AcceptButton.PerformClick();
-            }));
-            Named("Run").Star = true;
-            Named("Run").Due = DateTime.Today.AddDays(1);
-            App.Tasks.OnTaskEdited(Named("Run"));
-
-            var tree = Get<FilterTreeView>("filterTree");
-            Assert.Equal("Fix roof", Pick("Folders", "Home"));
-            Assert.Equal("Home (1)", tree.SelectedNode.Text);
-            Assert.Equal("Ring Ann", Pick("Contexts", "Phone"));
-            Assert.Equal("Pay tax", Pick("Tags", "urgent"));
-            Assert.Equal("Run", Pick("Goals", "Get fit"));
-            Assert.Equal("Run", Pick("My Filters", "Stars"));
-            Assert.Equal("Run", Pick("Due by", "Tomorrow"));
-            Assert.Equal("Fix roof, Ring Ann, Pay tax", Pick("Due by", "Undated"));
-            Assert.Equal("Fix roof, Ring Ann, Pay tax, Run", Pick("Status", "No Status"));
-            Assert.Equal("All Tasks (4)", Node(tree, null, "All Tasks").Text);
-
-            Pick("Folders", "Home");
-            Rename("renameProjectMenuItem", "House");
-            Assert.Equal("House", Named("Fix roof").Project.Title);
-            Pick("Contexts", "Phone");
-            Rename("renameContextMenuItem", "Mobile");
-            Assert.Equal("Mobile", Named("Ring Ann").Context.Title);
-            Pick("Tags", "urgent");
-            Rename("renameTagMenuItem", "soon");
-            Assert.Equal("soon", Named("Pay tax").Tag);
-            Pick("Goals", "Get fit");
-            Rename("renameGoalToolStripMenuItem", "Be fit");
-            Assert.Equal("Be fit", Named("Run").Goal.Title);
-
-            Pick("Folders", "House");
-            Answer(() => Click("deleteProjectMenuItem"), "Yes", "No");
-            Assert.True(Named("Fix roof").Project.IsNull);
-            Answer(() => Click("newProjectMenuItem"), "Attic");
-            Answer(() => Click("projectArchiveToolStripMenuItem1"), (Action<Form>)(f =>
-            {
-                Find<ListBox>(f, "inUseListBox").SelectedIndex = 0;
-                Find<Button>(f, "archiveButton").PerformClick();
-                f.AcceptButton.PerformClick();
-            }));
-            Assert.True(App.Projects.Find("Attic").Archived);
-            Assert.Null(Node(tree, "Folders", "Attic") ?? Node(tree, "Folders", "House"));
-
-            Pick("Contexts", "Mobile");
-            Answer(() => Click("deleteContexMenuItem"), "Yes");
-            Assert.True(Named("Ring Ann").Context.IsNull);
-            Pick("Tags", "soon");
-            Answer(() => Click("deleteTagMenuItem"), "Yes");
-            Assert.Equal("", Named("Pay tax").Tag);
-            Pick("Goals", "Be fit");
-            Answer(() => Click("deleteGoalToolStripMenuItem"), "Yes");
-            Assert.True(Named("Run").Goal.IsNull);
-            Pick("My Filters", "Stars");
-            Answer(() => Click("deleteFilterToolStripMenuItem"), "Yes");
-            Assert.Empty(App.CustomFilters);
-            Assert.Null(Node(tree, "Goals", "Be fit") ?? Node(tree, "Tags", "soon") ?? Node(tree, "Contexts", "Mobile"));
-        }
-
-        [Fact]
-        public void NotebookTab()
-        {
-            Start();
-            var notes = Get<NotebookView>("notebookView");
-            Click("showNoteListToolStripMenuItem");
-            Assert.True(form.IsNoteView);
-            Answer(() => Click("nbNewProjectMenu"), "Ideas");
-            Answer(() => Click("newNoteButton"), "Garden plan");
-            Assert.Equal("Ideas", App.Notes[0].Project.Title);
-            Assert.False(Get<SplitContainer>("noteViewSplit").Panel2Collapsed);
-            Raise(Get<ContextMenuStrip>("nbvContextMenu"), "OnOpening", new System.ComponentModel.CancelEventArgs());
-            Assert.True(Get<ToolStripItem>("deleteNoteMenu").Enabled && Get<ToolStripItem>("duplicateNoteMenu").Enabled);
-            Click("duplicateNoteMenu");
-            Assert.Equal(2, App.Notes.Count);
-            notes.SelectNote(notes.CurrentNote);
-            Answer(() => Click("notePropertiesMenu"), "Shed plan");
-            Assert.Equal(new[] { "Garden plan", "Shed plan" }, App.Notes.Select(n => n.Title).OrderBy(t => t));
-            Answer(() => Click("toolStripMenuItem26"), "OK");
-            Assert.Equal("Garden plan", App.Notes.Single().Title);
-            Answer(() => Click("toolStripMenuItem24"), "Seeds");
-            Pick(null, "All Notes", Get<FilterTreeView>("notebookFilterView"));
-            Assert.Equal(2, notes.Rows.Count);
-
-            var split = Get<SplitContainer>("noteViewSplit");
-            Click("notesBelowButton");
-            Assert.Equal(Orientation.Horizontal, split.Orientation);
-            Click("nbNotesRightMenu");
-            Assert.Equal(Orientation.Vertical, split.Orientation);
-            Click("nbShowNotePanelToolStripMenuItem");
-            Assert.True(split.Panel2Collapsed);
-            Click("nbShowNotePanelToolStripMenuItem");
-            Assert.False(split.Panel2Collapsed);
-            Click("nbShowFilterPanelToolStripMenuItem1");
-            Assert.True(Get<SplitContainer>("verticalSplit").Panel1Collapsed);
-            Click("filterToolstripButton");
-            Assert.False(Get<SplitContainer>("verticalSplit").Panel1Collapsed);
-        }
-
-        [Fact]
-        public void ViewOptions()
-        {
-            Start();
-            foreach (string title in new[] { "b", "c", "a" })
-                Answer(() => Click("newTaskButton"), title);
-            var grid = Get<TaskListView>("taskListView");
-
-            Click("showHideColumnsToolStripMenuItem");
-            var columns = (ContextMenuStrip)typeof(TaskListView).GetField("headerContextMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(grid);
-            Raise(columns, "OnItemClicked", new ToolStripItemClickedEventArgs(columns.Items.Cast<ToolStripItem>().First(i => i.Text == "Due Date")));
-            columns.Close();
-            Assert.False(grid.Columns["DueDate"].Visible);
-            Click("showDefaultColumnsToolStripMenuItem");
-            Assert.True(grid.Columns["DueDate"].Visible);
-            bool auto = App.Settings.AutoWidths;
-            Click("autoColumnWidthsToolStripMenuItem");
-            Assert.Equal(!auto, grid.AutoSizeColumnsMode == DataGridViewAutoSizeColumnsMode.Fill);
-            Click("autoColumnWidthsToolStripMenuItem");
-            Assert.Equal(auto, grid.AutoSizeColumnsMode == DataGridViewAutoSizeColumnsMode.Fill);
-
-            Click("useProjectsToolStripMenuItem");
-            Assert.Equal("Project", grid.Columns["Project"].HeaderText);
-            Assert.NotNull(Node(Get<FilterTreeView>("filterTree"), null, "Projects"));
-            Click("useFoldersToolStripMenuItem");
-            Assert.Equal("Folder", grid.Columns["Project"].HeaderText);
-            Click("useGoalListToolStripMenuItem");
-            Assert.NotNull(Node(Get<FilterTreeView>("filterTree"), "Goals", "Lifetime Goals"));
-            Click("useGoalHierarchyToolStripMenuItem");
-            Assert.True(App.Settings.UseGoalHierarchy);
-
-            Answer(() => Click("fontMenuItem"), (Action<Form>)(f =>
-            {
-                var size = All<PropertyControl>(f).First(l => l.Title == "Size");
-                Find<ComboBox>(size, "comboBox").SelectedItem = 14f;
-                SaveHeader(f);
-            }));
-            Assert.Equal(14f, App.Settings.FontSize);
-            Assert.Equal(14f, grid.Font.SizeInPoints);
-            Assert.Equal(14f, grid.Rows[0].Cells["Task"].InheritedStyle.Font.SizeInPoints);
-
-            Answer(() => Click("hotKeysToolStripMenuItem"), (Action<Form>)(f =>
-            {
-                Raise(Find<TextBox>(f, "openKeyTextbox"), "OnPreviewKeyDown", new PreviewKeyDownEventArgs(Keys.Y | Keys.Control | Keys.Alt));
-                f.AcceptButton.PerformClick();
-            }));
-            Assert.Equal(Keys.Y, App.Settings.OpenHotKeyCode);
-
-            Answer(() => Click("sortTasksToolStripMenuItem"), (Action<Form>)(f =>
-            {
-                Find<ComboBox>(f, "comboBox1").SelectedItem = "Task";
-                f.AcceptButton.PerformClick();
-            }));
-            Assert.Equal("a, b, c", Titles());
-
-            Click("showNoteListToolStripMenuItem");
-            foreach (string title in new[] { "y", "x" })
-                Answer(() => Click("newNoteButton"), title);
-            Answer(() => Click("sortNotesToolStripMenuItem"), (Action<Form>)(f =>
-            {
-                Find<ComboBox>(f, "comboBox1").SelectedItem = "Title";
-                f.AcceptButton.PerformClick();
-            }));
-            Assert.Equal(new[] { "x", "y" }, App.Notes.Select(n => n.Title));
-        }
-
-        [Fact]
-        public void SearchAndShowOptions()
-        {
-            Start();
-            Task alpha = Add("alpha", t => t.Note = "zeta");
-            Add("beta", t => t.Priority = PriorityType.Negative);
-            Add("gamma", t => t.IsComplete = true);
-            Add("later", t => t.Start = DateTime.Today.AddDays(5));
-            Add("kid", t => t.Star = true).MoveIntoGroup(alpha);
-            App.Tasks.OnTaskEdited(alpha);
-            Assert.Equal("alpha, later", Pick(null, "All Tasks"));
-            Click("showFutureStartsToolStripMenuItem");
-            Click("showNegativePriorityToolStripMenuItem");
-            Get<CheckBox>("showCompleted").Checked = true;
-            Assert.Equal("alpha, beta, gamma", Titles());
-            Assert.Equal("kid", Pick(null, "Starred"));
-            Click("filterSubtasksWithParentsToolStripMenuItem");
-            Assert.Equal("", Titles());
-            Click("showCompletedMenuItem");
-            Assert.False(App.Settings.ShowComplete);
-
-            var search = Get<TextBox>("searchText");
-            search.Text = "alp";
-            PictureClick("searchButton");
-            Assert.Equal("alpha", Titles());
-            search.Text = "zeta";
-            PictureClick("searchButton");
-            Assert.Equal("", Titles());
-            PictureClick("deepSearchButton");
-            Assert.Equal("alpha", Titles());
-            PictureClick("clearSearchButton");
-            Assert.Equal("", search.Text);
-        }
-
-        [Fact]
-        public void FileMenu()
-        {
-            Start();
-            string home = Path.Combine(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), "EldeTec");
-            string other = Path.Combine(home, "Other.xml");
-            Add("keep");
-            Click("saveMenuItem");
-            Assert.Contains("keep", File.ReadAllText(Path.Combine(home, "Tasks.xml")));
-            Answer(() => Click("saveAsToolStripMenuItem"), FileName(other));
-            Assert.Equal("EldeTec - " + other, form.Text);
-            Add("more");
-            Assert.Equal(new[] { "Do you want to save the current task file before opening another one?" },
-                Answer(() => Click("useDefaultTaskFileToolStripMenuItem"), "Yes"));
-            Assert.Equal("EldeTec", form.Text);
-            Assert.Equal("keep", string.Join(", ", App.Tasks.OriginalList.Select(t => t.Title)));
-            Answer(() => Click("openToolStripMenuItem1"), FileName(other));
-            Assert.Equal("keep, more", string.Join(", ", App.Tasks.OriginalList.Select(t => t.Title)));
-            Assert.Equal(other, App.Settings.TaskFileName);
-
-            Click("autoSaveMenuItem");
-            Assert.False(App.Settings.AutoSave);
-            Click("autoSaveMenuItem");
-            Assert.True(App.Settings.AutoSave);
-            Add("last");
-            Assert.Empty(Answer(() => form.Close()));
-            Assert.Contains("last", File.ReadAllText(other));
-        }
-
-        [Fact]
-        public void HelpMenuAndUpdates()
-        {
-            Start();
-            Assert.StartsWith("Unable to link to www.eldetec.example/help.", Answer(() => Click("helpMenuItem"), "OK").Single());
-            Assert.StartsWith("Unable to link to www.eldetec.example/help.", Answer(() => Click("helpButton"), "OK").Single());
-            Assert.StartsWith("Unable to link to www.eldetec.example.", Answer(() => Click("eldeTecOnlineMenuItem"), "OK").Single());
-            Assert.Equal(new[] { "Error: the license key is invalid" }, Answer(() => Click("registerEldeTecMenuItem"), (Action<Form>)(f =>
-            {
-                All<TextBox>(f).First().Text = "ABCD-1234";
-                f.BeginInvoke((Action)f.AcceptButton.PerformClick);
-            }), "OK", (Action<Form>)(f => f.CancelButton.PerformClick())));
-            Answer(() => Click("aboutTaskAngeMenuItem"), (string)null);
-
-            // The version file is served here as the update server would.
-            var listener = new System.Net.HttpListener();
-            int port = FreePort();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            string version = null;
-            AsyncCallback serve = null;
-            listener.BeginGetContext(serve = r =>
-            {
-                var context = listener.EndGetContext(r);
-                byte[] body = System.Text.Encoding.UTF8.GetBytes(version);
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-                listener.BeginGetContext(serve, null);
-            }, null);
-            App.Settings.UpdateURL = "http://127.0.0.1:" + port + "/version.xml";
-            version = "<Update App=\"EldeTec\"><Version>9.9</Version><Build>99999</Build><Message_1.0>Get 9.9</Message_1.0><URL_1.0>http://127.0.0.1:1/dl</URL_1.0></Update>";
-            // Yes opens the download page; with no browser here its address is shown.
-            Assert.Equal(new[] { "Get 9.9", "Please visit our download page at http://127.0.0.1:1/dl" },
-                Answer(() => Click("checkForUpdateMenuItem"), "Yes", "OK"));
-            version = "<Update App=\"EldeTec\"><Version>1.0</Version><Build>0</Build></Update>";
-            Assert.Equal(new[] { "You have the latest version. Thank you for checking." }, Answer(() => Click("checkForUpdateMenuItem"), "OK"));
-            listener.Stop();
-            App.Settings.UpdateURL = "http://127.0.0.1:1/version.xml";
-            Assert.Equal(new[] { "Update information is not currently available. Please try later" }, Answer(() => Click("checkForUpdateMenuItem"), "OK"));
-        }
-
-        [Fact]
-        public void RestartBringsBackTheWindowAndTheTrialRunsOut()
-        {
-            Start();
-            string home = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            Add("a");
-            form.Size = new System.Drawing.Size(900, 640);
-            Raise(form, "OnResizeEnd", EventArgs.Empty);
-            Get<SplitContainer>("verticalSplit").SplitterDistance = 300;
-            Click("notesRightButton");
-            Pick(null, "Starred");
-            Click("showNoteListToolStripMenuItem");
-            Pick("Folders", "Inbox", Get<FilterTreeView>("notebookFilterView"));
-            App.Settings.InstallationDate = DateTime.Today.AddDays(-31);
-            form.Close();
-
-            Start(home);
-            Assert.Equal("Inbox", FilterTreeView.RemoveCountFromText(Get<FilterTreeView>("notebookFilterView").SelectedNode.Text));
-            Click("taskListToolStripMenuItem");
-            Assert.Equal("Starred", FilterTreeView.RemoveCountFromText(Get<FilterTreeView>("filterTree").SelectedNode.Text));
-            Assert.Equal(new System.Drawing.Size(900, 640), form.Size);
-            Assert.Equal(300, Get<SplitContainer>("verticalSplit").SplitterDistance);
-            Assert.Equal(Orientation.Vertical, Get<SplitContainer>("taskViewSplit").Orientation);
-            string expired = "To continue using EldeTec, you must purchase it. \nPlease visit www.eldetec.example";
-            Assert.Equal(new[] { expired }, Answer(() => Click("newTaskButton"), "OK"));
-            Assert.Equal(new[] { expired }, Answer(() => Click("syncButton"), "OK"));
-            Click("showNoteListToolStripMenuItem");
-            Assert.Equal(new[] { expired }, Answer(() => Click("newNoteButton"), "OK"));
-        }
-
-        [Fact]
-        public void SyncMenuAgainstTheStandInServer()
-        {
-            using (var server = new SyncServer.Server(FreePort()))
-            {
-                server.Start();
-                // The sync session lives as long as the process: start it afresh as a new process would.
-                const BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
-                var session = (Net.Toodledo.Toodledo)typeof(Sync.ToodleSyncManager).GetField("Session", statics).GetValue(null);
-                session.AppID = session.Email = session.Password = null;
-                session.ClearCache();
-                typeof(Sync.ToodleSyncManager).GetField("_password", statics).SetValue(null, null);
-                Start();
-                App.Settings.ToodledoURL = server.Url;
-                Task task = Add("Sync me");
-                var said = new List<string>();
-                Action<Form> account = f =>
-                {
-                    if (f is LoginDialog login)
-                        (login.Email, login.Password) = ("ann@example.com", "secret");
-                    if (f is MessageForm message)
-                        said.Add(message.Message);
-                    f.AcceptButton.PerformClick();
-                };
-                TestSupport.AnswerDialogs(() => Click("syncMenuItem"), account);
-                Assert.Contains(said, m => m.Contains("created your account"));
-                Assert.True(task.ID > 0);
-                Assert.StartsWith("Sync completed", Get<ToolStripStatusLabel>("leftStatus").Text);
-                Assert.Equal("ann@example.com", Get<ToolStripMenuItem>("usernameToolStripMenuItem").Text);
-
-                task.Title = "Synced";
-                App.Tasks.OnTaskEdited(task);
-                TestSupport.AnswerDialogs(() => Click("syncButton"), account);
-                TestSupport.AnswerDialogs(() => Click("renewSyncMenuItem"), account);
-                Assert.Equal("Synced", App.Tasks.OriginalList.Single().Title);
-
-                Click("autoSyncMenuItem");
-                Assert.False(App.Settings.AutoSync || Get<ToolStripItem>("instantSyncToolStripMenuItem").Enabled);
-                Click("autoSyncMenuItem");
-                Click("instantSyncToolStripMenuItem");
-                Assert.True(App.Settings.AutoSync && App.Settings.InstantSync);
-                Answer(() => Click("proxySettingsToolStripMenuItem"), (Action<Form>)(f =>
-                {
-                    Find<CheckBox>(f, "useProxyBox").Checked = true;
-                    Find<CheckBox>(f, "useDefaultBox").Checked = false;
-                    Find<TextBox>(f, "addressBox").Text = "proxy.example:3128";
-                    f.AcceptButton.PerformClick();
-                }));
-                Assert.True(App.Settings.UseProxy);
-                // The proxy is described for a service that is not on this machine.
-                App.Settings.ToodledoURL = "http://sync.example";
-                Assert.StartsWith("The proxy http://proxy.example:3128/ is used to reach http://sync.example/", Answer(() => Click("getProxyInfoToolStripMenuItem"), "OK").Single());
-            }
-        }
-    
-
-        [Fact]
-        public void TickingDoneLeavesTheTaskThatMovesUpOpen()
-        {
-            Start();
-            Task book = Add("Read book");
-            Task car = Add("Wash car");
-            var grid = Get<TaskListView>("taskListView");
-            // A press on a cell begins its edit before the click.
-            grid.CurrentCell = grid.Rows[0].Cells["IsCompleted"];
-            grid.BeginEdit(false);
-            ClickCell(grid, "IsCompleted", 0);
-            ClickCell(grid, "Star", 0);
-            Assert.True(book.IsComplete);
-            Assert.True(car.Star);
-            Assert.False(car.IsComplete);
-        }
-
         static void PressKey(Control control, Keys key)
         {
             typeof(Control).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { key });
             Application.DoEvents();
-        }
-
-        [Fact]
-        public void TitleCellEditsEndWithEnterTabOrLeavingTheGrid()
-        {
-            Start();
-            Add("a");
-            Add("b");
-            var grid = Get<TaskListView>("taskListView");
-            string[] titles = { "c", "d", "e" };
-            foreach (string title in titles)
-            {
-                ClickCell(grid, "Task", 0);
-                Assert.True(grid.IsCurrentCellInEditMode);
-                grid.EditingControl.Text = title;
-                if (title == "c")
-                    PressKey(grid.EditingControl, Keys.Enter);
-                else if (title == "d")
-                    PressKey(grid.EditingControl, Keys.Tab);
-                else
-                    Raise(grid, "OnLeave", EventArgs.Empty);
-                Assert.False(grid.IsCurrentCellInEditMode);
-                Assert.Equal(title, App.Tasks[0].Title);
-            }
-        }
-
-        [Fact]
-        public void NoteTitleCellEditEndsWhenTheGridIsLeft()
-        {
-            Start();
-            Click("showNoteListToolStripMenuItem");
-            Answer(() => Click("newNoteButton"), "Garden");
-            var notes = Get<NotebookView>("notebookView");
-            ClickCell(notes, "NoteTitle", 0);
-            notes.EditingControl.Text = "Garden plan";
-            Raise(notes, "OnLeave", EventArgs.Empty);
-            Assert.Equal("Garden plan", App.Notes[0].Title);
-        }
-
-        [Fact]
-        public void NewSubtaskIsTheCurrentTask()
-        {
-            Start();
-            Add("Call Bob");
-            Add("Walk dog");
-            Select("Call Bob");
-            Answer(() => Click("childButton"), "Pay");
-            Assert.Same(Named("Call Bob"), Named("Pay").Parent);
-            Assert.Same(Named("Pay"), Get<TaskListView>("taskListView").CurrentTask);
         }
 
         /// <summary>
@@ -717,6 +240,387 @@ namespace EldeTec.Tests
                 System.Threading.Thread.Sleep(20);
             }
             return Node(tree, parent, text).Text;
+        }
+
+        /// <summary>
+        /// Starts the stand-in sync server and the window pointed at it. The sync session lives
+        /// as long as the process: it is started afresh as a new process would.
+        /// </summary>
+        void StartOnServer()
+        {
+            server = new SyncServer.Server(FreePort());
+            server.Start();
+            const BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
+            var session = (Net.Toodledo.Toodledo)typeof(Sync.ToodleSyncManager).GetField("Session", statics).GetValue(null);
+            session.AppID = session.Email = session.Password = null;
+            session.ClearCache();
+            typeof(Sync.ToodleSyncManager).GetField("_password", statics).SetValue(null, null);
+            Start();
+            App.Settings.ToodledoURL = server.Url;
+        }
+
+        /// <summary>
+        /// Clicks the sync item; the login window gets the account and each message is answered
+        /// OK. Returns the messages shown.
+        /// </summary>
+        List<string> Sync(string item)
+        {
+            var said = new List<string>();
+            TestSupport.AnswerDialogs(() => Click(item), f =>
+            {
+                if (f is LoginDialog login)
+                    (login.Email, login.Password) = ("ann@example.com", "secret");
+                if (f is MessageForm message)
+                    said.Add(message.Message);
+                f.AcceptButton.PerformClick();
+            });
+            return said;
+        }
+
+        /// <summary>
+        /// Lets the program's minute timer tick now.
+        /// </summary>
+        void Tick()
+        {
+            var timer = (Timer)typeof(App).GetField("timer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Get<App>("app"));
+            bool ticked = false;
+            EventHandler seen = (sender, e) => ticked = true;
+            timer.Tick += seen;
+            timer.Interval = 10;
+            for (int i = 0; i < 200 && !ticked; i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            timer.Interval = 60000;
+            timer.Tick -= seen;
+            Assert.True(ticked);
+        }
+
+        // Tasks
+
+        [Fact]
+        public void NewTaskFromToolbarAndMenu()
+        {
+            Start();
+            Answer(() => Click("newTaskButton"), "Buy milk");
+            Answer(() => Click("newTaskMenuItem"), "Call Bob");
+            Assert.Equal("Buy milk, Call Bob", Titles());
+        }
+
+        [Fact]
+        public void NewSubtaskIsTheCurrentTask()
+        {
+            Start();
+            Add("Call Bob");
+            Add("Walk dog");
+            Select("Call Bob");
+            Answer(() => Click("childButton"), "Pay");
+            Assert.Same(Named("Call Bob"), Named("Pay").Parent);
+            Assert.Same(Named("Pay"), Get<TaskListView>("taskListView").CurrentTask);
+        }
+
+        [Fact]
+        public void TagsTypedIntoANewTaskJoinTheTagList()
+        {
+            Start();
+            Answer(() => Click("newTaskButton"), (Action<Form>)(f =>
+            {
+                All<TextBox>(All<TitlePropertyControl>(f).First()).First().Text = "Shelf";
+                All<TextBox>(All<TagsPropertyControl>(f).First()).First().Text = "diy, shop";
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.NotNull(Node(Get<FilterTreeView>("filterTree"), "Tags", "diy"));
+            Assert.NotNull(Node(Get<FilterTreeView>("filterTree"), "Tags", "shop"));
+        }
+
+        [Fact]
+        public void DuplicateTask()
+        {
+            Start();
+            Add("Buy milk");
+            Select("Buy milk");
+            Click("duplicateTaskToolStripMenuItem");
+            Assert.Equal(2, App.Tasks.OriginalList.Count(t => t.Title == "Buy milk"));
+        }
+
+        [Fact]
+        public void TitleCellEditsEndWithEnterTabOrLeavingTheGrid()
+        {
+            Start();
+            Add("a");
+            Add("b");
+            var grid = Get<TaskListView>("taskListView");
+            string[] titles = { "c", "d", "e" };
+            foreach (string title in titles)
+            {
+                ClickCell(grid, "Task", 0);
+                Assert.True(grid.IsCurrentCellInEditMode);
+                grid.EditingControl.Text = title;
+                if (title == "c")
+                    PressKey(grid.EditingControl, Keys.Enter);
+                else if (title == "d")
+                    PressKey(grid.EditingControl, Keys.Tab);
+                else
+                    Raise(grid, "OnLeave", EventArgs.Empty);
+                Assert.False(grid.IsCurrentCellInEditMode);
+                Assert.Equal(title, App.Tasks[0].Title);
+            }
+        }
+
+        [Fact]
+        public void StarAndNextActionCells()
+        {
+            Start();
+            Task bread = Add("Buy bread");
+            var grid = Get<TaskListView>("taskListView");
+            ClickCell(grid, "Star", 0);
+            ClickCell(grid, "NextAction", 0);
+            Assert.True(bread.Star && bread.IsNextAction);
+        }
+
+        [Fact]
+        public void TickingDoneLeavesTheTaskThatMovesUpOpen()
+        {
+            Start();
+            Task book = Add("Read book");
+            Task car = Add("Wash car");
+            var grid = Get<TaskListView>("taskListView");
+            // A press on a cell begins its edit before the click.
+            grid.CurrentCell = grid.Rows[0].Cells["IsCompleted"];
+            grid.BeginEdit(false);
+            ClickCell(grid, "IsCompleted", 0);
+            Assert.True(book.IsComplete);
+            Assert.DoesNotContain(book, App.Tasks);
+            ClickCell(grid, "Star", 0);
+            Assert.True(car.Star);
+            Assert.False(car.IsComplete);
+        }
+
+        [Fact]
+        public void TaskNoteIsShownAndSavedWithCtrlS()
+        {
+            Start();
+            Task call = Add("Call", t => t.Note = "<i>Call</i> Bob");
+            Add("Walk dog");
+            Select("Walk dog");
+            Select("Call");
+            var view = Get<NoteView>("noteTextBox");
+            Assert.Equal("<i>Call</i> Bob", view.Text);
+            view.Text = "Ring Bob";
+            Raise(All<NoteBox>(view).First(), "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.S));
+            Assert.Equal("Ring Bob", call.Note);
+        }
+
+        [Fact]
+        public void DeleteTask()
+        {
+            Start();
+            Add("Buy milk");
+            Add("Call Bob");
+            Select("Buy milk");
+            Answer(() => Click("deleteButton"), "OK");
+            Assert.Equal("Call Bob", Titles());
+        }
+
+        [Fact]
+        public void DeleteAllCompletedTasks()
+        {
+            Start();
+            Add("Buy bread", t => t.IsComplete = true);
+            Add("Call Bob");
+            Assert.Equal(new[] { "Really delete all completed tasks?\nThis command cannot be undone.", "Deleted 1 completed task" },
+                Answer(() => Click("deleteAllCompletedTasksToolStripMenuItem"), "OK", "OK"));
+            Assert.Equal(new[] { "Call Bob" }, App.Tasks.OriginalList.Select(t => t.Title));
+        }
+
+        [Fact]
+        public void GroupAndUngroupTasks()
+        {
+            Start();
+            Add("Call Bob");
+            Add("Walk dog");
+            Select("Call Bob");
+            Answer(() => Click("childButton"), "Pay");
+            Select("Call Bob", "Pay");
+            Click("ungroupTaskContextMenuItem");
+            Assert.Null(Named("Pay").Parent);
+            Select("Pay", "Walk dog");
+            Click("groupTasksContextMenuItem");
+            Assert.Equal(Named("Pay"), Named("Walk dog").Parent);
+        }
+
+        // The filter tree
+
+        [Fact]
+        public void NewRenameDeleteProject()
+        {
+            Start();
+            var tree = Get<FilterTreeView>("filterTree");
+            Answer(() => Click("newProjectMenuItem"), "Home");
+            Answer(() => Click("newTaskButton"), "Fix roof");
+            Add("Ring Ann");
+            Assert.Equal("Fix roof", Pick("Folders", "Home"));
+            Assert.Equal("Home (1)", tree.SelectedNode.Text);
+            Rename("renameProjectMenuItem", "House");
+            Assert.Equal("House", Named("Fix roof").Project.Title);
+            Answer(() => Click("deleteProjectMenuItem"), "Yes", "No");
+            Assert.True(Named("Fix roof").Project.IsNull);
+            Assert.Null(Node(tree, "Folders", "House"));
+        }
+
+        [Fact]
+        public void ProjectArchive()
+        {
+            Start();
+            var tree = Get<FilterTreeView>("filterTree");
+            Answer(() => Click("newProjectMenuItem"), "Attic");
+            Answer(() => Click("projectArchiveToolStripMenuItem1"), (Action<Form>)(f =>
+            {
+                Find<ListBox>(f, "inUseListBox").SelectedIndex = 0;
+                Find<Button>(f, "archiveButton").PerformClick();
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.True(App.Projects.Find("Attic").Archived);
+            Assert.Null(Node(tree, "Folders", "Attic"));
+            Answer(() => Click("projectArchiveToolStripMenuItem1"), (Action<Form>)(f =>
+            {
+                Find<ListBox>(f, "archivedListBox").SelectedIndex = 0;
+                Find<Button>(f, "outButton").PerformClick();
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.False(App.Projects.Find("Attic").Archived);
+            Assert.NotNull(Node(tree, "Folders", "Attic"));
+        }
+
+        [Fact]
+        public void NewRenameDeleteContext()
+        {
+            Start();
+            Answer(() => Click("newContexMenuItem"), "Phone");
+            Answer(() => Click("newTaskButton"), "Ring Ann");
+            Add("Fix roof");
+            Assert.Equal("Ring Ann", Pick("Contexts", "Phone"));
+            Rename("renameContextMenuItem", "Mobile");
+            Assert.Equal("Mobile", Named("Ring Ann").Context.Title);
+            Answer(() => Click("deleteContexMenuItem"), "Yes");
+            Assert.True(Named("Ring Ann").Context.IsNull);
+            Assert.Null(Node(Get<FilterTreeView>("filterTree"), "Contexts", "Mobile"));
+        }
+
+        [Fact]
+        public void ContextTreeStaysInStepAfterARename()
+        {
+            Start();
+            foreach (string context in new[] { "Home", "Phone", "Work" })
+                Answer(() => Click("newContexMenuItem"), context);
+            Pick("Contexts", "Home");
+            Rename("renameContextMenuItem", "Zoo");
+            Pick("Contexts", "Phone");
+            Answer(() => Click("deleteContexMenuItem"), "Yes");
+            var contexts = Node(Get<FilterTreeView>("filterTree"), null, "Contexts").Nodes.Cast<TreeNode>();
+            Assert.Equal(new[] { "Work", "Zoo", "No Context" }, contexts.Select(n => FilterTreeView.RemoveCountFromText(n.Text)));
+        }
+
+        [Fact]
+        public void NewRenameDeleteTag()
+        {
+            Start();
+            Answer(() => Click("newTagMenuItem"), "urgent");
+            Answer(() => Click("newTaskButton"), "Pay tax");
+            Add("Fix roof");
+            Assert.Equal("Pay tax", Pick("Tags", "urgent"));
+            Rename("renameTagMenuItem", "soon");
+            Assert.Equal("soon", Named("Pay tax").Tag);
+            Answer(() => Click("deleteTagMenuItem"), "Yes");
+            Assert.Equal("", Named("Pay tax").Tag);
+            Assert.Null(Node(Get<FilterTreeView>("filterTree"), "Tags", "soon"));
+        }
+
+        [Fact]
+        public void NewRenameDeleteGoal()
+        {
+            Start();
+            Answer(() => Click("newGoalToolStripMenuItem"), "Get fit");
+            Answer(() => Click("newTaskButton"), "Run");
+            Add("Fix roof");
+            Assert.Equal("Run", Pick("Goals", "Get fit"));
+            Rename("renameGoalToolStripMenuItem", "Be fit");
+            Assert.Equal("Be fit", Named("Run").Goal.Title);
+            Answer(() => Click("deleteGoalToolStripMenuItem"), "Yes");
+            Assert.True(Named("Run").Goal.IsNull);
+            Assert.Null(Node(Get<FilterTreeView>("filterTree"), "Goals", "Be fit"));
+        }
+
+        [Fact]
+        public void GoalHierarchy()
+        {
+            Start();
+            Click("useGoalListToolStripMenuItem");
+            Assert.NotNull(Node(Get<FilterTreeView>("filterTree"), "Goals", "Lifetime Goals"));
+            Click("useGoalHierarchyToolStripMenuItem");
+            Assert.True(App.Settings.UseGoalHierarchy);
+            // A new goal goes one level below the selected goal and contributes to it.
+            Answer(() => Click("newGoalToolStripMenuItem"), "Health");
+            Answer(() => Click("newGoalToolStripMenuItem"), "Run 5k");
+            Goal run = App.Goals.Find("Run 5k");
+            Assert.Equal(new object[] { GoalType.LongTerm, App.Goals.Find("Health").ID }, new object[] { run.Level, run.ContributesID });
+            Assert.False(App.Settings.GoalDialogRect.IsEmpty);
+        }
+
+        [Fact]
+        public void NewEditDeleteCustomFilter()
+        {
+            Start();
+            Answer(() => Click("newContexMenuItem"), "Home");
+            Context home = App.Contexts.Find("Home");
+            Add("high at home", t => (t.Priority, t.Context) = (PriorityType.High, home));
+            Add("high", t => t.Priority = PriorityType.High);
+            Add("starred", t => t.Star = true);
+            Add("starred done", t => (t.Star, t.IsComplete) = (true, true));
+            Add("top", t => t.Priority = PriorityType.Top);
+            Answer(() => Click("newFilterToolStripMenuItem"), (Action<Form>)(f =>
+            {
+                All<TextBox>(All<TitlePropertyControl>(f).First()).First().Text = "Mine";
+                Button add = All<Button>(f).First(b => b.Text == "Add Rule...");
+                add.PerformClick();
+                add.PerformClick();
+                add.PerformClick();
+                var terms = All<CustomFilterTermControl>(f).ToArray();
+                terms[0].SelectedProperty = "Priority";
+                terms[0].SelectedValue = PriorityType.High;
+                terms[1].SelectedProperty = "Context";
+                terms[1].SelectedValue = home;
+                terms[2].SelectedProperty = "Starred";
+                terms[3].SelectedProperty = "Not Completed";
+                All<CustomFilterOpControl>(f).ElementAt(1).SelectedOperator = "Or";
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.Equal("high at home, starred", Pick("My Filters", "Mine"));
+
+            string saved = App.CustomFilters.Find("Mine").Filter;
+            Answer(() => Click("editFilterToolStripMenuItem"), (Action<Form>)(f =>
+            {
+                Assert.Equal(new[] { "Priority", "Context", "Starred", "Not Completed" }, All<CustomFilterTermControl>(f).Select(t => t.SelectedProperty));
+                Assert.Equal(new[] { "And", "Or", "And" }, All<CustomFilterOpControl>(f).Select(o => o.SelectedOperator));
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.Equal(saved, App.CustomFilters.Find("Mine").Filter);
+            Answer(() => Click("deleteFilterToolStripMenuItem"), "Yes");
+            Assert.Empty(App.CustomFilters);
+        }
+
+        [Fact]
+        public void DueDateAndStatusFilters()
+        {
+            Start();
+            Add("Fix roof");
+            Add("Run", t => t.Due = DateTime.Today.AddDays(1));
+            Add("Pay tax", t => t.Status = StatusType.Active);
+            Assert.Equal("Run", Pick("Due by", "Tomorrow"));
+            Assert.Equal("Fix roof, Pay tax", Pick("Due by", "Undated"));
+            Assert.Equal("Fix roof, Run", Pick("Status", "No Status"));
+            Assert.Equal("All Tasks (3)", Node(Get<FilterTreeView>("filterTree"), null, "All Tasks").Text);
         }
 
         [Fact]
@@ -764,34 +668,6 @@ namespace EldeTec.Tests
         }
 
         [Fact]
-        public void TagsTypedIntoANewTaskJoinTheTagList()
-        {
-            Start();
-            Answer(() => Click("newTaskButton"), (Action<Form>)(f =>
-            {
-                All<TextBox>(All<TitlePropertyControl>(f).First()).First().Text = "Shelf";
-                All<TextBox>(All<TagsPropertyControl>(f).First()).First().Text = "diy, shop";
-                f.AcceptButton.PerformClick();
-            }));
-            Assert.NotNull(Node(Get<FilterTreeView>("filterTree"), "Tags", "diy"));
-            Assert.NotNull(Node(Get<FilterTreeView>("filterTree"), "Tags", "shop"));
-        }
-
-        [Fact]
-        public void ContextTreeStaysInStepAfterARename()
-        {
-            Start();
-            foreach (string context in new[] { "Home", "Phone", "Work" })
-                Answer(() => Click("newContexMenuItem"), context);
-            Pick("Contexts", "Home");
-            Rename("renameContextMenuItem", "Zoo");
-            Pick("Contexts", "Phone");
-            Answer(() => Click("deleteContexMenuItem"), "Yes");
-            var contexts = Node(Get<FilterTreeView>("filterTree"), null, "Contexts").Nodes.Cast<TreeNode>();
-            Assert.Equal(new[] { "Work", "Zoo", "No Context" }, contexts.Select(n => FilterTreeView.RemoveCountFromText(n.Text)));
-        }
-
-        [Fact]
         public void CountsFollowNewFiltersDeletesAndDuplicates()
         {
             Start();
@@ -826,6 +702,328 @@ namespace EldeTec.Tests
             Assert.Equal("Inbox (2)", Label(notebook, "Folders", "Inbox"));
         }
 
+        // The notebook
+
+        [Fact]
+        public void NewNoteFromToolbarAndMenu()
+        {
+            Start();
+            Click("showNoteListToolStripMenuItem");
+            Assert.True(form.IsNoteView);
+            Answer(() => Click("nbNewProjectMenu"), "Ideas");
+            Answer(() => Click("newNoteButton"), "Garden plan");
+            Assert.Equal("Ideas", App.Notes[0].Project.Title);
+            Assert.False(Get<SplitContainer>("noteViewSplit").Panel2Collapsed);
+            Answer(() => Click("toolStripMenuItem24"), "Seeds");
+            Pick(null, "All Notes", Get<FilterTreeView>("notebookFilterView"));
+            Assert.Equal(2, Get<NotebookView>("notebookView").Rows.Count);
+        }
+
+        [Fact]
+        public void DuplicateNote()
+        {
+            Start();
+            Click("showNoteListToolStripMenuItem");
+            Answer(() => Click("newNoteButton"), "Garden plan");
+            Raise(Get<ContextMenuStrip>("nbvContextMenu"), "OnOpening", new System.ComponentModel.CancelEventArgs());
+            Assert.True(Get<ToolStripItem>("deleteNoteMenu").Enabled && Get<ToolStripItem>("duplicateNoteMenu").Enabled);
+            Click("duplicateNoteMenu");
+            Assert.Equal(new[] { "Garden plan", "Garden plan" }, App.Notes.Select(n => n.Title));
+        }
+
+        [Fact]
+        public void NoteProperties()
+        {
+            Start();
+            Click("showNoteListToolStripMenuItem");
+            Answer(() => Click("newNoteButton"), "Garden plan");
+            var notes = Get<NotebookView>("notebookView");
+            notes.SelectNote(notes.CurrentNote);
+            Answer(() => Click("notePropertiesMenu"), "Shed plan");
+            Assert.Equal("Shed plan", App.Notes.Single().Title);
+        }
+
+        [Fact]
+        public void DeleteNote()
+        {
+            Start();
+            Click("showNoteListToolStripMenuItem");
+            Answer(() => Click("newNoteButton"), "Garden plan");
+            Answer(() => Click("newNoteButton"), "Shed plan");
+            var notes = Get<NotebookView>("notebookView");
+            notes.SelectNote(notes.CurrentNote);
+            Answer(() => Click("toolStripMenuItem26"), "OK");
+            Assert.Equal("Garden plan", App.Notes.Single().Title);
+        }
+
+        [Fact]
+        public void NoteTitleCellEditEndsWhenTheGridIsLeft()
+        {
+            Start();
+            Click("showNoteListToolStripMenuItem");
+            Answer(() => Click("newNoteButton"), "Garden");
+            var notes = Get<NotebookView>("notebookView");
+            ClickCell(notes, "NoteTitle", 0);
+            notes.EditingControl.Text = "Garden plan";
+            Raise(notes, "OnLeave", EventArgs.Empty);
+            Assert.Equal("Garden plan", App.Notes[0].Title);
+        }
+
+        [Fact]
+        public void NotePanelAndFilterPanelLayout()
+        {
+            Start();
+            Click("showNoteListToolStripMenuItem");
+            // The layout commands need something to show.
+            Answer(() => Click("newNoteButton"), "Garden plan");
+            var split = Get<SplitContainer>("noteViewSplit");
+            Click("notesBelowButton");
+            Assert.Equal(Orientation.Horizontal, split.Orientation);
+            Click("nbNotesRightMenu");
+            Assert.Equal(Orientation.Vertical, split.Orientation);
+            Click("nbShowNotePanelToolStripMenuItem");
+            Assert.True(split.Panel2Collapsed);
+            Click("nbShowNotePanelToolStripMenuItem");
+            Assert.False(split.Panel2Collapsed);
+            Click("nbShowFilterPanelToolStripMenuItem1");
+            Assert.True(Get<SplitContainer>("verticalSplit").Panel1Collapsed);
+            Click("filterToolstripButton");
+            Assert.False(Get<SplitContainer>("verticalSplit").Panel1Collapsed);
+        }
+
+        [Fact]
+        public void SortNotes()
+        {
+            Start();
+            Click("showNoteListToolStripMenuItem");
+            foreach (string title in new[] { "y", "x" })
+                Answer(() => Click("newNoteButton"), title);
+            Answer(() => Click("sortNotesToolStripMenuItem"), (Action<Form>)(f =>
+            {
+                Find<ComboBox>(f, "comboBox1").SelectedItem = "Title";
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.Equal(new[] { "x", "y" }, App.Notes.Select(n => n.Title));
+        }
+
+        // View options
+
+        [Fact]
+        public void ShowHideColumns()
+        {
+            Start();
+            var grid = Get<TaskListView>("taskListView");
+            Click("showHideColumnsToolStripMenuItem");
+            var columns = (ContextMenuStrip)typeof(TaskListView).GetField("headerContextMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(grid);
+            Raise(columns, "OnItemClicked", new ToolStripItemClickedEventArgs(columns.Items.Cast<ToolStripItem>().First(i => i.Text == "Due Date")));
+            columns.Close();
+            Assert.False(grid.Columns["DueDate"].Visible);
+            Click("showDefaultColumnsToolStripMenuItem");
+            Assert.True(grid.Columns["DueDate"].Visible);
+        }
+
+        [Fact]
+        public void AutoColumnWidths()
+        {
+            Start();
+            var grid = Get<TaskListView>("taskListView");
+            bool auto = App.Settings.AutoWidths;
+            Click("autoColumnWidthsToolStripMenuItem");
+            Assert.Equal(!auto, grid.AutoSizeColumnsMode == DataGridViewAutoSizeColumnsMode.Fill);
+            Click("autoColumnWidthsToolStripMenuItem");
+            Assert.Equal(auto, grid.AutoSizeColumnsMode == DataGridViewAutoSizeColumnsMode.Fill);
+        }
+
+        [Fact]
+        public void UseProjectsOrFolders()
+        {
+            Start();
+            var grid = Get<TaskListView>("taskListView");
+            Click("useProjectsToolStripMenuItem");
+            Assert.Equal("Project", grid.Columns["Project"].HeaderText);
+            Assert.NotNull(Node(Get<FilterTreeView>("filterTree"), null, "Projects"));
+            Click("useFoldersToolStripMenuItem");
+            Assert.Equal("Folder", grid.Columns["Project"].HeaderText);
+        }
+
+        [Fact]
+        public void Font()
+        {
+            Start();
+            Add("a");
+            var grid = Get<TaskListView>("taskListView");
+            object[] sample = null;
+            Answer(() => Click("fontMenuItem"), (Action<Form>)(f =>
+            {
+                var lists = All<PropertyControl>(f);
+                Find<ComboBox>(lists.First(l => l.Title == "Size"), "comboBox").SelectedItem = 14f;
+                Find<ComboBox>(lists.First(l => l.Title == "Style"), "comboBox").SelectedItem = System.Drawing.FontStyle.Bold;
+                var font = All<TextBox>(All<FontSampleControl>(f).First()).First().Font;
+                sample = new object[] { font.SizeInPoints, font.Bold };
+                SaveHeader(f);
+            }));
+            Assert.Equal(new object[] { 14f, true }, sample);
+            Assert.Equal(14f, App.Settings.FontSize);
+            Assert.Equal(14f, grid.Font.SizeInPoints);
+            Assert.True(grid.Font.Bold);
+            Assert.Equal(14f, grid.Rows[0].Cells["Task"].InheritedStyle.Font.SizeInPoints);
+        }
+
+        [Fact]
+        public void HotKeys()
+        {
+            Start();
+            string shown = null;
+            Answer(() => Click("hotKeysToolStripMenuItem"), (Action<Form>)(f =>
+            {
+                Raise(Find<TextBox>(f, "openKeyTextbox"), "OnPreviewKeyDown", new PreviewKeyDownEventArgs(Keys.Y | Keys.Control | Keys.Alt));
+                Raise(Find<TextBox>(f, "newKeyTextbox"), "OnPreviewKeyDown", new PreviewKeyDownEventArgs(Keys.OemMinus | Keys.Shift));
+                shown = Find<TextBox>(f, "newKeyTextbox").Text;
+                f.AcceptButton.PerformClick();
+            }));
+            var settings = App.Settings;
+            Assert.Equal(new object[] { Keys.Y, "Y", (int)(HotKeyDialog.HotKeyModifiers.Control | HotKeyDialog.HotKeyModifiers.Alt) },
+                new object[] { settings.OpenHotKeyCode, settings.OpenHotKeyDisplay, settings.OpenHotKeyMods });
+            Assert.Equal(new object[] { Keys.OemMinus, (int)HotKeyDialog.HotKeyModifiers.Shift }, new object[] { settings.NewHotKeyCode, settings.NewHotKeyMods });
+            Assert.Equal("Shift+" + settings.NewHotKeyDisplay, shown);
+        }
+
+        [Fact]
+        public void SortTasks()
+        {
+            Start();
+            Add("b", t => t.Priority = PriorityType.Low);
+            Add("a", t => t.Priority = PriorityType.Low);
+            Add("c", t => t.Priority = PriorityType.Top);
+            Answer(() => Click("sortTasksToolStripMenuItem"), (Action<Form>)(f =>
+            {
+                Find<ComboBox>(f, "comboBox1").SelectedItem = "Priority";
+                Find<RadioButton>(f, "descending1").Checked = true;
+                Find<ComboBox>(f, "comboBox2").SelectedItem = "Task";
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.Equal("c, a, b", Titles());
+        }
+
+        // Search and show options
+
+        [Fact]
+        public void ShowCompletedFutureAndNegativePriorityTasks()
+        {
+            Start();
+            Add("alpha");
+            Add("beta", t => t.Priority = PriorityType.Negative);
+            Add("gamma", t => t.IsComplete = true);
+            Add("later", t => t.Start = DateTime.Today.AddDays(5));
+            Assert.Equal("alpha, later", Pick(null, "All Tasks"));
+            Click("showFutureStartsToolStripMenuItem");
+            Click("showNegativePriorityToolStripMenuItem");
+            Get<CheckBox>("showCompleted").Checked = true;
+            Assert.Equal("alpha, beta, gamma", Titles());
+            Click("showCompletedMenuItem");
+            Assert.False(App.Settings.ShowComplete);
+        }
+
+        [Fact]
+        public void FilterSubtasksWithParents()
+        {
+            Start();
+            Task alpha = Add("alpha");
+            Add("kid", t => t.Star = true).MoveIntoGroup(alpha);
+            App.Tasks.OnTaskEdited(alpha);
+            Assert.Equal("kid", Pick(null, "Starred"));
+            Click("filterSubtasksWithParentsToolStripMenuItem");
+            Assert.Equal("", Titles());
+        }
+
+        [Fact]
+        public void Search()
+        {
+            Start();
+            Add("alpha");
+            Add("beta");
+            var search = Get<TextBox>("searchText");
+            search.Text = "alp";
+            PictureClick("searchButton");
+            Assert.Equal("alpha", Titles());
+            PictureClick("clearSearchButton");
+            Assert.Equal("", search.Text);
+        }
+
+        [Fact]
+        public void DeepSearch()
+        {
+            Start();
+            Add("alpha", t => t.Note = "zeta");
+            Add("beta");
+            Get<TextBox>("searchText").Text = "zeta";
+            PictureClick("searchButton");
+            Assert.Equal("", Titles());
+            PictureClick("deepSearchButton");
+            Assert.Equal("alpha", Titles());
+        }
+
+        // The task file
+
+        [Fact]
+        public void SaveAndSaveAs()
+        {
+            Start();
+            string home = Path.Combine(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), "EldeTec");
+            string other = Path.Combine(home, "Other.xml");
+            Add("keep");
+            Click("saveMenuItem");
+            Assert.Contains("keep", File.ReadAllText(Path.Combine(home, "Tasks.xml")));
+            Answer(() => Click("saveAsToolStripMenuItem"), FileName(other));
+            Assert.Equal("EldeTec - " + other, form.Text);
+            Assert.Contains("keep", File.ReadAllText(other));
+        }
+
+        [Fact]
+        public void UseDefaultTaskFile()
+        {
+            Start();
+            string other = Path.Combine(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), "EldeTec", "Other.xml");
+            Add("keep");
+            Click("saveMenuItem");
+            Answer(() => Click("saveAsToolStripMenuItem"), FileName(other));
+            Add("more");
+            Assert.Equal(new[] { "Do you want to save the current task file before opening another one?" },
+                Answer(() => Click("useDefaultTaskFileToolStripMenuItem"), "Yes"));
+            Assert.Equal("EldeTec", form.Text);
+            Assert.Equal("keep", string.Join(", ", App.Tasks.OriginalList.Select(t => t.Title)));
+            Assert.Contains("more", File.ReadAllText(other));
+        }
+
+        [Fact]
+        public void OpenFile()
+        {
+            Start();
+            string home = Path.Combine(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), "EldeTec");
+            string other = Path.Combine(home, "Other.xml");
+            Add("keep");
+            Click("saveMenuItem");
+            File.Copy(Path.Combine(home, "Tasks.xml"), other);
+            Add("more");
+            Answer(() => Click("openToolStripMenuItem1"), "No", FileName(other));
+            Assert.Equal("keep", string.Join(", ", App.Tasks.OriginalList.Select(t => t.Title)));
+            Assert.Equal(other, App.Settings.TaskFileName);
+        }
+
+        [Fact]
+        public void AutoSave()
+        {
+            Start();
+            string file = Path.Combine(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), "EldeTec", "Tasks.xml");
+            Click("autoSaveMenuItem");
+            Assert.False(App.Settings.AutoSave);
+            Click("autoSaveMenuItem");
+            Assert.True(App.Settings.AutoSave);
+            Add("last");
+            Assert.Empty(Answer(() => form.Close()));
+            Assert.Contains("last", File.ReadAllText(file));
+        }
+
         [Fact]
         public void ADamagedTaskFileFallsBackToItsBackupAndKeepsWorking()
         {
@@ -834,6 +1032,7 @@ namespace EldeTec.Tests
             string file = Path.Combine(home, "EldeTec", "Tasks.xml");
             App.Tasks.Add(new Task("kept"));
             app.Save();
+            App.Tasks.Add(new Task("lost"));
             app.Save();
             File.WriteAllText(file, File.ReadAllText(file).Replace("<Title>kept</Title>", "<Title>kept</Title><ID>x</ID>"));
 
@@ -843,6 +1042,177 @@ namespace EldeTec.Tests
             Assert.Equal(2, Get<TaskListView>("taskListView").Rows.Count);
             Assert.Empty(Answer(() => form.Close()));
             Assert.Contains("new", File.ReadAllText(file));
+        }
+
+        // Help, licence and restart
+
+        [Fact]
+        public void HelpAndEldeTecOnlineShowTheirAddressesWithoutABrowser()
+        {
+            Start();
+            Assert.StartsWith("Unable to link to www.eldetec.example/help.", Answer(() => Click("helpMenuItem"), "OK").Single());
+            Assert.StartsWith("Unable to link to www.eldetec.example.", Answer(() => Click("eldeTecOnlineMenuItem"), "OK").Single());
+        }
+
+        [Fact]
+        public void CheckForUpdates()
+        {
+            Start();
+            // The version file is served here as the update server would.
+            var listener = new System.Net.HttpListener();
+            int port = FreePort();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            string version = null;
+            AsyncCallback serve = null;
+            listener.BeginGetContext(serve = r =>
+            {
+                var context = listener.EndGetContext(r);
+                byte[] body = System.Text.Encoding.UTF8.GetBytes(version);
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+                listener.BeginGetContext(serve, null);
+            }, null);
+            App.Settings.UpdateURL = "http://127.0.0.1:" + port + "/version.xml";
+            version = "<Update App=\"EldeTec\"><Version>9.9</Version><Build>99999</Build><Message_1.0>Get 9.9</Message_1.0><URL_1.0>http://127.0.0.1:1/dl</URL_1.0></Update>";
+            // Yes opens the download page; with no browser here its address is shown.
+            Assert.Equal(new[] { "Get 9.9", "Please visit our download page at http://127.0.0.1:1/dl" },
+                Answer(() => Click("checkForUpdateMenuItem"), "Yes", "OK"));
+            version = "<Update App=\"EldeTec\"><Version>1.0</Version><Build>0</Build></Update>";
+            Assert.Equal(new[] { "You have the latest version. Thank you for checking." }, Answer(() => Click("checkForUpdateMenuItem"), "OK"));
+            listener.Stop();
+            App.Settings.UpdateURL = "http://127.0.0.1:1/version.xml";
+            Assert.Equal(new[] { "Update information is not currently available. Please try later" }, Answer(() => Click("checkForUpdateMenuItem"), "OK"));
+        }
+
+        [Fact]
+        public void RegisterRefusesAKeyWithTheLicenceMessage()
+        {
+            Start();
+            Assert.Equal(new[] { "Error: the license key is invalid" }, Answer(() => Click("registerEldeTecMenuItem"), (Action<Form>)(f =>
+            {
+                All<TextBox>(f).First().Text = "ABCD-1234";
+                f.BeginInvoke((Action)f.AcceptButton.PerformClick);
+            }), "OK", (Action<Form>)(f => f.CancelButton.PerformClick())));
+            Assert.True(string.IsNullOrEmpty(App.Settings.LicenseKey));
+        }
+
+        [Fact]
+        public void AboutShowsTheTrialDaysLeftAndOffersRegistration()
+        {
+            Start();
+            string licence = null;
+            Answer(() => Click("aboutTaskAngeMenuItem"), (Action<Form>)(f =>
+            {
+                licence = Find<Label>(f, "licenceLabel").Text;
+                Find<Button>(f, "registerButton").PerformClick();
+            }), (Action<Form>)(f => f.CancelButton.PerformClick()));
+            Assert.Equal("Trial version: 30 days left", licence);
+        }
+
+        [Fact]
+        public void RestartRestoresTheWindow()
+        {
+            Start();
+            string home = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Add("a");
+            form.Size = new System.Drawing.Size(900, 640);
+            Raise(form, "OnResizeEnd", EventArgs.Empty);
+            Get<SplitContainer>("verticalSplit").SplitterDistance = 300;
+            Click("notesRightButton");
+            Pick(null, "Starred");
+            Click("showNoteListToolStripMenuItem");
+            Pick("Folders", "Inbox", Get<FilterTreeView>("notebookFilterView"));
+            form.Close();
+
+            Start(home);
+            Assert.Equal("Inbox", FilterTreeView.RemoveCountFromText(Get<FilterTreeView>("notebookFilterView").SelectedNode.Text));
+            Click("taskListToolStripMenuItem");
+            Assert.Equal("Starred", FilterTreeView.RemoveCountFromText(Get<FilterTreeView>("filterTree").SelectedNode.Text));
+            Assert.Equal(new System.Drawing.Size(900, 640), form.Size);
+            Assert.Equal(300, Get<SplitContainer>("verticalSplit").SplitterDistance);
+            Assert.Equal(Orientation.Vertical, Get<SplitContainer>("taskViewSplit").Orientation);
+        }
+
+        [Fact]
+        public void TrialEndStopsNewWork()
+        {
+            Start();
+            string home = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            App.Settings.InstallationDate = DateTime.Today.AddDays(-31);
+            form.Close();
+
+            Start(home);
+            Assert.Equal(new[] { "To continue using EldeTec, you must purchase it. \nPlease visit www.eldetec.example" },
+                Answer(() => Click("newTaskButton"), "OK"));
+            Assert.Empty(App.Tasks.OriginalList);
+        }
+
+        // Sync
+
+        [Fact]
+        public void SyncCreatesTheAccountOnTheFirstSync()
+        {
+            StartOnServer();
+            Task task = Add("Sync me");
+            List<string> said = Sync("syncMenuItem");
+            Assert.Equal(2, said.Count);
+            Assert.Contains("create an account", said[0]);
+            Assert.Contains("created your account", said[1]);
+            Assert.True(task.ID > 0);
+            Assert.StartsWith("Sync completed", Get<ToolStripStatusLabel>("leftStatus").Text);
+            Assert.Equal("ann@example.com", Get<ToolStripMenuItem>("usernameToolStripMenuItem").Text);
+            Assert.Equal("ann@example.com", App.Settings.ToodledoUsername);
+        }
+
+        [Fact]
+        public void RenewSync()
+        {
+            StartOnServer();
+            Task task = Add("Sync me");
+            Sync("syncMenuItem");
+            task.Title = "Synced";
+            App.Tasks.OnTaskEdited(task);
+            Sync("syncButton");
+            Sync("renewSyncMenuItem");
+            Assert.Equal("Synced", App.Tasks.OriginalList.Single().Title);
+        }
+
+        [Fact]
+        public void AutoAndInstantSync()
+        {
+            StartOnServer();
+            Sync("syncMenuItem");
+            Click("autoSyncMenuItem");
+            Assert.False(App.Settings.AutoSync || Get<ToolStripItem>("instantSyncToolStripMenuItem").Enabled);
+            Click("autoSyncMenuItem");
+            // Without instant sync a change waits for the half-hourly sync.
+            Task task = Add("Soon");
+            Tick();
+            Assert.True(task.ID < 0);
+            Click("instantSyncToolStripMenuItem");
+            Assert.True(App.Settings.AutoSync && App.Settings.InstantSync);
+            task.Title = "Now";
+            App.Tasks.OnTaskEdited(task);
+            Tick();
+            Assert.True(task.ID > 0);
+        }
+
+        [Fact]
+        public void ProxySettingsAndInformation()
+        {
+            Start();
+            Answer(() => Click("proxySettingsToolStripMenuItem"), (Action<Form>)(f =>
+            {
+                Find<CheckBox>(f, "useProxyBox").Checked = true;
+                Find<CheckBox>(f, "useDefaultBox").Checked = false;
+                Find<TextBox>(f, "addressBox").Text = "proxy.example:3128";
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.True(App.Settings.UseProxy);
+            // The proxy is described for a service that is not on this machine.
+            App.Settings.ToodledoURL = "http://sync.example";
+            Assert.StartsWith("The proxy http://proxy.example:3128/ is used to reach http://sync.example/", Answer(() => Click("getProxyInfoToolStripMenuItem"), "OK").Single());
         }
     }
 }

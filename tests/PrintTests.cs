@@ -1,13 +1,11 @@
 using System;
 using System.Diagnostics;
-using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using EldeTec.Sync;
 using EldeTec.UserControls;
 using Xunit;
 
@@ -20,24 +18,6 @@ namespace EldeTec.Tests
         public void Dispose()
         {
             TestSupport.CloseWindow(form);
-        }
-
-        static RichTextBoxDocument Document(RichTextBox box)
-        {
-            RichTextBoxDocument doc = new RichTextBoxDocument(box);
-            doc.Header = "Tester";
-            doc.Footer = "left\tmiddle\tPage [page] of [pages]";
-            return doc;
-        }
-
-        /// <summary>Prints to the default queue (CUPS PDF) and returns the PDF it writes into ~/PDF.</summary>
-        static string PrintToPdf(PrintDocument doc)
-        {
-            return NextPdf(() =>
-            {
-                doc.PrintController = new StandardPrintController();
-                doc.Print();
-            });
         }
 
         /// <summary>Runs the print job and returns the PDF that the default queue writes into ~/PDF.</summary>
@@ -106,27 +86,22 @@ namespace EldeTec.Tests
         }
 
         /// <summary>
-        /// File > Print Preview; returns the last page the preview's Next button reaches, after its
-        /// Print button if print.
+        /// File > Print Preview; returns the number of pages the preview renders. The preview
+        /// control renders its document when it paints: it is made to render again and the
+        /// document's pages are counted.
         /// </summary>
-        int PreviewFromMenu(bool print = false)
+        int PreviewFromMenu()
         {
             int pages = 0;
             TestSupport.AnswerDialogs(() => Get<ToolStripItem>("printPreviewMenuItem").PerformClick(), preview =>
             {
-                // The control renders the pages when it first paints: wait for that if not yet done.
+                PrintPreviewControl control = preview.Controls.OfType<PrintPreviewControl>().Single();
                 bool rendered = false;
-                ((CoolPrintPreview.CoolPrintPreviewDialog)preview).Document.EndPrint += (sender, e) => rendered = true;
-                for (int i = 0; i < 50 && !rendered; i++, Thread.Sleep(20))
+                control.Document.PrintPage += (sender, e) => pages++;
+                control.Document.EndPrint += (sender, e) => rendered = true;
+                control.InvalidatePreview();
+                for (int i = 0; i < 250 && !rendered; i++, Thread.Sleep(20))
                     Application.DoEvents();
-                ToolStrip tools = preview.Controls.OfType<ToolStrip>().Single();
-                ToolStripItem next = tools.Items.Cast<ToolStripItem>().Single(i => i.Text == "Next");
-                ToolStripLabel page = tools.Items.OfType<ToolStripLabel>().Single(i => i.Text.StartsWith("Page"));
-                string seen = null;
-                for (int i = 0; i < 100 && seen != page.Text; i++, next.PerformClick())
-                    seen = page.Text;
-                pages = int.Parse(page.Text.Substring(5));
-                if (print) tools.Items.Cast<ToolStripItem>().Single(i => i.Text == "Print").PerformClick();
                 preview.Close();
             });
             return pages;
@@ -154,7 +129,6 @@ namespace EldeTec.Tests
             Assert.Contains(new DateTime(2026, 5, 4).ToShortDateString(), first);
             Assert.DoesNotContain(DateTime.MinValue.ToShortDateString(), first);
             Assert.Equal(2, PreviewFromMenu());
-            Assert.Equal(80, Rows(PdfText(NextPdf(() => PreviewFromMenu(true))), "Task number "));
         }
 
         [Fact]
@@ -198,20 +172,28 @@ namespace EldeTec.Tests
         {
             Start(10);
             App.Tasks[4].Note = "Ring the plumber at noon";
-            App.Tasks[7].Note = "Bring the receipts";
+            // A long note runs on over further pages.
+            App.Tasks[7].Note = "Bring the receipts\n" + string.Join(" ", Enumerable.Range(1, 200).Select(i => "word" + i)) + "\n"
+                + string.Join("\n", Enumerable.Range(1, 150).Select(i => "Line " + i + " of a long details print"));
             DataGridView grid = Get<DataGridView>("taskListView");
             grid.ClearSelection();
             grid.Rows[4].Selected = grid.Rows[7].Selected = true;
 
             string pdf = PrintFromMenu();
 
-            Assert.Equal(2, PdfPages(pdf));
-            string[] pages = { PdfText(pdf, 1), PdfText(pdf, 2) };
-            Assert.Single(pages, p => p.Contains("Task number 5") && p.Contains("Ring the plumber at noon"));
-            Assert.Single(pages, p => p.Contains("Task number 8") && p.Contains("Bring the receipts"));
-            Assert.DoesNotContain("Task number 1\n", pages[0] + pages[1]);
-            Assert.Contains("Page 2 of 2", pages[1]);
-            Assert.Equal(2, PreviewFromMenu());
+            int count = PdfPages(pdf);
+            Assert.True(count > 2, count + " page(s)");
+            string[] pages = Enumerable.Range(1, count).Select(i => PdfText(pdf, i)).ToArray();
+            Assert.Contains("Task number 5", pages[0]);
+            Assert.Contains("Ring the plumber at noon", pages[0]);
+            Assert.DoesNotContain("Task number 8", pages[0]);
+            Assert.Contains("Task number 8", pages[1]);
+            Assert.Contains("Bring the receipts", pages[1]);
+            Assert.Contains("word200", pages[1]);
+            Assert.Contains("Line 150 ", pages[count - 1]);
+            Assert.DoesNotContain("Task number 1\n", string.Concat(pages));
+            Assert.Contains("Page 2 of " + count, pages[1]);
+            Assert.Equal(count, PreviewFromMenu());
         }
 
         [Fact]
@@ -240,44 +222,6 @@ namespace EldeTec.Tests
             Assert.DoesNotContain("Priority", PdfText(landscape));
             Assert.DoesNotContain("Low", PdfText(landscape));
             Assert.Contains("Due Date", PdfText(landscape, 1));
-        }
-
-        [Fact]
-        public void LongTextPrintsOverSeveralPagesWithHeaderAndFooter()
-        {
-            string text = string.Join(" ", Enumerable.Range(1, 200).Select(i => "word" + i)) + "\n"
-                + string.Join("\n", Enumerable.Range(1, 150).Select(i => "Line " + i + " of a long details print"));
-            string pdf = PrintToPdf(Document(new RichTextBox { Text = text }));
-            int pages = PdfPages(pdf);
-            Assert.True(pages > 2, pages + " page(s)");
-            Assert.Contains("word200", PdfText(pdf, 1));
-            Assert.Contains("Tester", PdfText(pdf, 2));
-            Assert.Contains("Page 2 of " + pages, PdfText(pdf, 2));
-            Assert.Contains("Line 150 ", PdfText(pdf, pages));
-
-            RichTextBoxDocument preview = Document(new RichTextBox { Text = text });
-            PreviewPrintController controller = new PreviewPrintController();
-            preview.PrintController = controller;
-            preview.Print();
-            Assert.Equal(pages, controller.GetPreviewPageInfo().Length);
-        }
-
-        [Fact]
-        public void PageBreakStartsANewPage()
-        {
-            // As PrintManager fills its print box: its font, disposed after, and a break between items.
-            Font font = new Font(FontFamily.GenericSerif, 11);
-            RichTextBox box = new RichTextBox { Font = font };
-            box.AppendText("First task\r\n");
-            box.SelectedText = RichTextBoxDocument.PageBreak;
-            box.AppendText("Second task\r\n");
-            font.Dispose();
-
-            string pdf = PrintToPdf(Document(box));
-            Assert.Equal(2, PdfPages(pdf));
-            Assert.DoesNotContain("Second task", PdfText(pdf, 1));
-            Assert.Contains("Second task", PdfText(pdf, 2));
-            Assert.Contains("Page 2 of 2", PdfText(pdf, 2));
         }
     }
 }

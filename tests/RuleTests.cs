@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -10,17 +11,44 @@ namespace EldeTec.Tests
     /// </summary>
     public class RuleTests
     {
-        [Fact]
-        public void FilterStringsParseIntoClausesAndOrEntries()
+        static string[] Titles()
         {
-            var infos = FilteredBindingList<Task>.SimpleParseFilterString(
-                "IsComplete = false <AND> Title>'a <AND> b | c' | Priority!Top  <AND>  StartText{'x'<AND>Star}true");
+            return App.Tasks.Cast<Task>().Select(t => t.Title).ToArray();
+        }
 
-            Assert.Equal(new[] { "IsComplete", "Title", null, "Priority", "StartText", "Star" }, infos.Select(i => i.PropName).ToArray());
-            Assert.Equal(new[] { FilterOperator.EqualTo, FilterOperator.GreaterThan, FilterOperator.Or, FilterOperator.Not,
-                FilterOperator.NotLessThan, FilterOperator.NotGreaterThan }, infos.Select(i => i.OperatorValue).ToArray());
-            Assert.Equal(new object[] { "false", "a <AND> b | c", null, "Top", "x", "true" }, infos.Select(i => i.CompareValue).ToArray());
-            Assert.Null(FilteredBindingList<Task>.SimpleParseFilterString("  "));
+        [Fact]
+        public void FilterStringsAsTheTreeAndCustomFiltersWriteThem()
+        {
+            TestSupport.NewApp();
+            Project home = new Project("Home");
+            App.Projects.Add(home);
+            App.Tasks.Add(new Task("Pay rent") { Project = home, Due = DateTime.Today });
+            App.Tasks.Add(new Task("Buy milk") { Star = true, Status = StatusType.NextAction });
+            App.Tasks.Add(new Task("Feed cat") { Tag = "pets, home", Priority = PriorityType.Top });
+
+            App.Tasks.Filter = "ProjectTitleString = Home";
+            Assert.Equal(new[] { "Pay rent" }, Titles());
+
+            App.Tasks.Filter = "HasDueDate = true <AND> DueText { '" + DateTime.Today.ToString("u") + "' <AND> DueText < '"
+                + DateTime.Today.AddDays(1).ToString("u") + "'";
+            Assert.Equal(new[] { "Pay rent" }, Titles());
+
+            App.Tasks.Filter = "Star = true <AND> Status = Next Action | TagString=home";
+            Assert.Equal(new[] { "Buy milk", "Feed cat" }, Titles());
+
+            App.Tasks.Filter = "Title>'MILK'";
+            Assert.Equal(new[] { "Buy milk" }, Titles());
+            Assert.True(App.Tasks.IsSearching);
+            // Separators inside the quotes are part of the searched text.
+            App.Tasks.Filter = "Title>'milk | cat'";
+            Assert.Empty(Titles());
+            App.Tasks.Filter = "Title>'buy <AND> milk'";
+            Assert.Empty(Titles());
+
+            App.Tasks.Filter = null;
+            App.Tasks.ApplySort("Priority", ListSortDirection.Descending);
+            Assert.Equal("Feed cat", Titles()[0]);
+            Assert.Equal(1, App.Tasks.CountFilteredItemsFor(FilteredBindingList<Task>.AND + "Priority = Top"));
         }
 
         [Fact]

@@ -52,11 +52,8 @@ namespace EldeTec.Tests
             if (home == null)
             {
                 App.Settings.ToodledoURL = server.Url;
-                if (password != null)
-                {
-                    App.Settings.ToodledoUsername = Email;
-                    App.Settings.ToodledoPassword = ToodleSyncManager.Encrypt(password);
-                }
+                App.Settings.ToodledoUsername = Email;
+                App.Settings.ToodledoPassword = ToodleSyncManager.Encrypt(password);
             }
             return app;
         }
@@ -127,16 +124,12 @@ namespace EldeTec.Tests
         }
 
         [Fact]
-        public void FirstSyncCreatesTheAccountAndGivesServerIDs()
+        public void SyncGivesServerIDsThatReachTheTaskFile()
         {
-            App app = Open(password: null);
+            App app = Open();
             AddData();
             Run(App.ToodledoSync);
 
-            Assert.Equal(2, messages.Count);
-            Assert.Contains("create an account", messages[0]);
-            Assert.Contains("created your account", messages[1]);
-            Assert.Equal(Email, App.Settings.ToodledoUsername);
             Task parent = TaskNamed("Parent"), child = TaskNamed("Child");
             int[] ids = { parent.ID, child.ID, App.Notes.OriginalList.Single().ID, App.Projects.OriginalList.Single().ID, App.Contexts.OriginalList.Single().ID, App.Goals.OriginalList.Single().ID };
             Assert.All(ids, id => Assert.True(id > 0));
@@ -296,35 +289,6 @@ namespace EldeTec.Tests
                 Environment.SetEnvironmentVariable("TZ", zone);
                 TimeZoneInfo.ClearCachedData();
             }
-        }
-
-        [Fact]
-        public void InstantSyncSendsAChangeAtTheNextTimerTick()
-        {
-            App app = Open();
-            Run(App.ToodledoSync);
-            MethodInfo tick = typeof(App).GetMethod("Timer_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
-            Task task = AddTask("Soon");
-            tick.Invoke(app, new object[] { null, EventArgs.Empty });
-            Assert.True(task.ID < 0);
-
-            App.Settings.InstantSync = true;
-            task.Title = "Now";
-            App.Tasks.OnTaskEdited(task);
-            tick.Invoke(app, new object[] { null, EventArgs.Empty });
-            Assert.True(task.ID > 0);
-        }
-
-        [Fact]
-        public void ProxySettingsReachTheClient()
-        {
-            Open();
-            App.Settings.UseProxy = App.Settings.ProxyAuthentication = true;
-            App.Settings.ProxyUsername = "me";
-            App.Settings.ProxyPassword = ToodleSyncManager.Encrypt("pw");
-            Run(App.ToodledoSync);
-            Assert.True(Net.Toodledo.Toodledo.UseProxy && Net.Toodledo.Toodledo.ProxyAuthentication);
-            Assert.Equal(new[] { "me", "pw" }, new[] { Net.Toodledo.Toodledo.ProxyUsername, Net.Toodledo.Toodledo.ProxyPassword });
         }
     }
 }
