@@ -1566,6 +1566,9 @@ namespace EldeTec {
 		}
 		
 		protected virtual void ContextMenuStrip_ItemClicked(object sender, ToolStripItemClickedEventArgs e) {
+			// The menu is closed before its command runs, so that it is not left open behind a
+			// dialog the command shows.
+			ContextMenuStrip.Close();
 			if (activeNode == null) return;
 			// Commands are matched on the menu text. The labels added in ContextMenuStrip_Opening
 			// must match these strings exactly.
@@ -2123,6 +2126,7 @@ namespace EldeTec {
 				if (p.ShowDialog() == DialogResult.OK) {
 					RefreshGoals();
 					ApplyFilter();
+					RefreshNodeCounts();
 				}
 			}
 		}
@@ -2657,11 +2661,14 @@ namespace EldeTec {
 						}
                         // The return skips the base drop handler after a goal move.
                         this.RefreshGoals();
+						RefreshNodeCounts();
 						return;
 					}
 				}
 			}
 			
+			// What was dropped has changed the counts (the notebook's drops come here too).
+			RefreshNodeCounts();
 			base.OnDragDrop(e);
 		}
 		

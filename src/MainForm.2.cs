@@ -852,6 +852,9 @@ namespace EldeTec
 
         void EditTaskCommand()
         {
+            // An open cell is closed first, so that it does not write its old text over the
+            // dialog's changes.
+            taskListView.EndEdit();
             Task task = taskListView.CurrentTask;
             Task[] tasks = taskListView.SelectedTasks;
             // Editing goes ahead if either a current task or a selection exists; with several

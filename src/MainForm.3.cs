@@ -550,6 +550,7 @@ namespace EldeTec
                         count++;
                     }
                 }
+                App.Tasks.OnTasksDidDelete();
                 // The count picks the wording: zero gives a notice, one uses the singular, and any
                 // other number uses the plural, as in "Deleted 3 completed tasks".
                 switch (count)

@@ -548,6 +548,9 @@ namespace EldeTec
 
         private void EditNoteCommand()
         {
+            // An open cell is closed first, so that it does not write its old text over the
+            // dialog's changes.
+            notebookView.EndEdit();
             Note note = notebookView.CurrentNote;
             Note[] notes = notebookView.SelectedNotes;
             // Runs when there is a current note, a selection, or both. Multiple-edit mode needs

@@ -618,7 +618,7 @@ namespace EldeTec
 
 	    void Tasks_TasksDidDelete(object sender, EventArgs e)
 		{
-		    notebookFilterView.RefreshNodeCounts();
+		    filterTree.RefreshNodeCounts();
 		}
 
 		void Tasks_TasksEdited(object sender, TasksEventArgs e)

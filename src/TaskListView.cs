@@ -2042,6 +2042,9 @@ namespace EldeTec
 		}
 
 
+		// The value of the cell being edited, as it was when the edit began.
+		object editValue;
+
 		protected override void OnCellEndEdit(DataGridViewCellEventArgs e)
 		{
 			base.OnCellEndEdit(e);
@@ -2050,12 +2053,12 @@ namespace EldeTec
 				return;
 
 			// IsCellEditing is set only after an edit actually began, so the task is reported as
-			// edited once per real edit.
+			// edited once per real edit: one that changed the cell's value.
 			if (IsCellEditing)
 			{
 				IsCellEditing = false;
 				TaskList tasks = (TaskList)((BindingSource)this.DataSource).DataSource;
-				if (e.RowIndex < tasks.Count)
+				if (e.RowIndex < tasks.Count && !Equals(editValue, this[e.ColumnIndex, e.RowIndex].Value))
 				{
 					Task t = tasks[e.RowIndex];
 					// Reported once the grid has moved to the next cell, as the report rebuilds the rows.
@@ -2105,6 +2108,7 @@ namespace EldeTec
 			}
 			base.OnCellBeginEdit(e);
 			IsCellEditing = true;
+			editValue = this[e.ColumnIndex, e.RowIndex].Value;
 		}
 
 		protected override void OnCurrentCellChanged(EventArgs e)

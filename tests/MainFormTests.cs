@@ -211,9 +211,10 @@ namespace EldeTec.Tests
         {
             Raise(tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, node.Bounds.X + 2, node.Bounds.Y + node.Bounds.Height / 2, 0));
             ContextMenuStrip menu = tree.ContextMenuStrip;
-            Raise(menu, "OnOpening", new System.ComponentModel.CancelEventArgs());
+            menu.Show(tree, node.Bounds.X + 2, node.Bounds.Bottom);
             ToolStripItem clicked = menu.Items.Cast<ToolStripItem>().First(i => i.Text == item);
             Answer(() => Raise(menu, "OnItemClicked", new ToolStripItemClickedEventArgs(clicked)), answers);
+            Assert.False(menu.Visible);
         }
 
         /// <summary>
@@ -345,6 +346,35 @@ namespace EldeTec.Tests
         }
 
         [Fact]
+        public void TaskProperties()
+        {
+            Start();
+            Add("Buy milk");
+            var grid = Get<TaskListView>("taskListView");
+            // A click on the title opens its cell; the dialog's title stands when the cell closes.
+            ClickCell(grid, "Task", 0);
+            Answer(() => Click("taskPropertiesMenuItem"), "Buy bread");
+            Raise(grid, "OnLeave", EventArgs.Empty);
+            Assert.Equal("Buy bread", Titles());
+        }
+
+        [Fact]
+        public void SelectingTasksByTheirTitles()
+        {
+            Start();
+            for (int i = 1; i <= 8; i++)
+                Add("Task " + i);
+            var grid = Get<TaskListView>("taskListView");
+            ClickCell(grid, "Task", 4);
+            // A shift-click on another title closes the open cell, then selects the range.
+            grid.EndEdit();
+            for (int i = 4; i < 8; i++)
+                grid.Rows[i].Selected = true;
+            Application.DoEvents();
+            Assert.Equal("Task 5, Task 6, Task 7, Task 8", string.Join(", ", grid.SelectedTasks.Select(t => t.Title).OrderBy(t => t)));
+        }
+
+        [Fact]
         public void TitleCellEditsEndWithEnterTabOrLeavingTheGrid()
         {
             Start();
@@ -432,6 +462,7 @@ namespace EldeTec.Tests
             Assert.Equal(new[] { "Really delete all completed tasks?\nThis command cannot be undone.", "Deleted 1 completed task" },
                 Answer(() => Click("deleteAllCompletedTasksToolStripMenuItem"), "OK", "OK"));
             Assert.Equal(new[] { "Call Bob" }, App.Tasks.OriginalList.Select(t => t.Title));
+            Assert.Equal("Completed (0)", Label(Get<FilterTreeView>("filterTree"), null, "Completed"));
         }
 
         [Fact]
@@ -569,6 +600,29 @@ namespace EldeTec.Tests
         }
 
         [Fact]
+        public void GoalArchive()
+        {
+            Start();
+            Answer(() => Click("newGoalToolStripMenuItem"), "Get fit");
+            Add("Run", t => t.Goal = App.Goals.Find("Get fit"));
+            Answer(() => Click("goalArchiveToolStripMenuItem"), (Action<Form>)(f =>
+            {
+                Find<ListBox>(f, "inUseListBox").SelectedIndex = 0;
+                Find<Button>(f, "archiveButton").PerformClick();
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.True(App.Goals.Find("Get fit").Archived);
+            Assert.Null(Node(Get<FilterTreeView>("filterTree"), "Goals", "Get fit"));
+            Answer(() => Click("goalArchiveToolStripMenuItem"), (Action<Form>)(f =>
+            {
+                Find<ListBox>(f, "archivedListBox").SelectedIndex = 0;
+                Find<Button>(f, "outButton").PerformClick();
+                f.AcceptButton.PerformClick();
+            }));
+            Assert.Equal("Get fit (1)", Label(Get<FilterTreeView>("filterTree"), "Goals", "Get fit"));
+        }
+
+        [Fact]
         public void NewEditDeleteCustomFilter()
         {
             Start();
@@ -651,12 +705,19 @@ namespace EldeTec.Tests
             Assert.Equal("diy (1)", Label(tree, "Tags", "diy"));
             Drop(tree, Node(tree, "Tags", "diy"), dragged);
             Assert.Equal("diy", paint.Tag);
+            Assert.Equal("diy (2)", Label(tree, "Tags", "diy"));
             Drop(tree, Node(tree, null, "Starred"), dragged);
             Assert.True(paint.Star);
+            Assert.Equal("Starred (1)", Label(tree, null, "Starred"));
             Drop(tree, Node(tree, null, "Next Action"), dragged);
             Assert.Equal(StatusType.NextAction, paint.Status);
             Drop(tree, Node(tree, "Status", "No Status"), dragged);
             Assert.Equal(StatusType.None, paint.Status);
+            // A goal dropped on the Goals root contributes to none, and keeps its count.
+            Answer(() => Click("newGoalToolStripMenuItem"), "Get fit");
+            paint.Goal = App.Goals.Find("Get fit");
+            Drop(tree, Node(tree, null, "Goals"), Node(tree, "Goals", "Get fit"));
+            Assert.Equal("Get fit (1)", Label(tree, "Goals", "Get fit"));
 
             Click("showNoteListToolStripMenuItem");
             Answer(() => Click("nbNewProjectMenu"), "Ideas");
@@ -665,6 +726,7 @@ namespace EldeTec.Tests
             var notebook = Get<FilterTreeView>("notebookFilterView");
             Drop(notebook, Node(notebook, "Folders", "Ideas"), new List<Note> { note });
             Assert.Equal("Ideas", note.Project.Title);
+            Assert.Equal("Ideas (1)", Label(notebook, "Folders", "Ideas"));
         }
 
         [Fact]
@@ -739,7 +801,9 @@ namespace EldeTec.Tests
             Answer(() => Click("newNoteButton"), "Garden plan");
             var notes = Get<NotebookView>("notebookView");
             notes.SelectNote(notes.CurrentNote);
+            ClickCell(notes, "NoteTitle", 0);
             Answer(() => Click("notePropertiesMenu"), "Shed plan");
+            Raise(notes, "OnLeave", EventArgs.Empty);
             Assert.Equal("Shed plan", App.Notes.Single().Title);
         }
 
