@@ -964,7 +964,6 @@ namespace EldeTec
                     App.Tasks.Remove(task);
                 }
                 App.Tasks.OnTasksDidDelete();
-                filterTree.RefreshNodeCounts();
             }
         }
 
