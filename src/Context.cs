@@ -34,6 +34,7 @@ namespace EldeTec
         }
     }
 
+    [TypeConverter(typeof(TitleTypeConverter))]
     public class Context : INotifyPropertyChanged, IComparable, IDefault
     {
         #region Public Static Fields

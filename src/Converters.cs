@@ -161,3 +161,54 @@ public class ReminderTypeConverter : EnumTypeConverter
         return base.ConvertFrom(context, culture, value);
     }
 }
+
+/// <summary>
+/// Reads a folder, context or goal back from its title, the text that the grids' combo cells
+/// show. Mono's grid hands that text to the task through this converter.
+/// </summary>
+public class TitleTypeConverter : TypeConverter
+{
+    Type type;
+
+    public TitleTypeConverter(Type type)
+    {
+        this.type = type;
+    }
+
+    public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+    {
+        return sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
+    }
+
+    public override Object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture,
+        Object value)
+    {
+        string title = value as string;
+        if (title == null)
+            return base.ConvertFrom(context, culture, value);
+        // The null item heads each combo list and is not in the program's lists.
+        if (type == typeof(Project))
+            return title == Project.NullProject.Title ? Project.NullProject : App.Projects.Find(title);
+        if (type == typeof(Context))
+            return title == Context.NullContext.Title ? Context.NullContext : App.Contexts.Find(title);
+        return title == Goal.NullGoal.Title ? Goal.NullGoal : App.Goals.Find(title);
+    }
+}
+
+/// <summary>
+/// Reads a start or due time back from the text of the task grid's time combos, as its
+/// OnCellParsing does: no text or "None" is no time.
+/// </summary>
+public class TimeTypeConverter : TimeSpanConverter
+{
+    public override Object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture,
+        Object value)
+    {
+        string time = value as string;
+        if (time == null)
+            return base.ConvertFrom(context, culture, value);
+        if (time == "" || time == "None")
+            return TimeSpan.Zero;
+        return DateTime.Parse(time).TimeOfDay;
+    }
+}

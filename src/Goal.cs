@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 
 namespace EldeTec
 {
+    [TypeConverter(typeof(TitleTypeConverter))]
     public class Goal : INotifyPropertyChanged, System.IComparable, IDefault
     {
         public bool IsDefault

@@ -1056,6 +1056,7 @@ namespace EldeTec
 				new ContextMenuWrapper((TextBox)e.Control);
 			else
                 e.Control.ContextMenuStrip = ContextMenuStrip;
+			TaskListView.SelectCellValue(e.Control as ComboBox, CurrentCell);
 
 			base.OnEditingControlShowing(e);
 		}

@@ -7,6 +7,7 @@ namespace EldeTec
     /// <summary>
     /// A project (a folder on the sync service) that tasks and notes belong to.
     /// </summary>
+    [TypeConverter(typeof(TitleTypeConverter))]
     public class Project : INotifyPropertyChanged, IComparable, IDefault
     {
         #region Public Static Fields

@@ -766,7 +766,7 @@ namespace EldeTec {
         }
       }
       set {
-        if (value != project) {
+        if (value != Project) {
           Project oldProject = project;
           ProjectID = value == null ? 0 : value.ID;
           project = value;
@@ -792,7 +792,7 @@ namespace EldeTec {
         }
       }
       set {
-        if (value != context) {
+        if (value != Context) {
           Context oldContext = context;
           ContextID = value == null ? 0 : value.ID;
           context = value;
@@ -884,7 +884,7 @@ namespace EldeTec {
         }
       }
       set {
-        if (value != goal) {
+        if (value != Goal) {
           Goal oldGoal = goal;
           GoalID = value == null ? 0 : value.ID;
           goal = value;
@@ -1239,6 +1239,7 @@ namespace EldeTec {
       }
     }
 
+    [TypeConverter(typeof(TimeTypeConverter))]
     public TimeSpan DueTime {
       get {
         if (Due != DateTime.MinValue) {
@@ -1287,6 +1288,7 @@ namespace EldeTec {
       }
     }
 
+    [TypeConverter(typeof(TimeTypeConverter))]
     public TimeSpan StartTime {
       get {
         if (Start != DateTime.MinValue) {

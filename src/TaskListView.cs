@@ -2038,7 +2038,28 @@ namespace EldeTec
             {
                 e.Control.ContextMenuStrip = ContextMenuStrip;
             }
+			SelectCellValue(e.Control as ComboBox, CurrentCell);
 			base.OnEditingControlShowing(e);
+		}
+
+
+		/// <summary>
+		/// Opens a combo editor on the cell's own value; under Mono it opens on the list's current
+		/// item, and ending the edit saves what it shows. A time that the list lacks is kept as the
+		/// editor's text.
+		/// </summary>
+		public static void SelectCellValue(ComboBox combo, DataGridViewCell cell)
+		{
+			if (combo == null)
+				return;
+			string text = Convert.ToString(cell.FormattedValue);
+			int index = combo.FindStringExact(text);
+			combo.SelectedIndex = index;
+			if (index < 0 && text != "")
+			{
+				combo.DropDownStyle = ComboBoxStyle.DropDown;
+				combo.Text = text;
+			}
 		}
 
 

@@ -375,7 +375,7 @@ namespace EldeTec.Tests
         }
 
         [Fact]
-        public void TitleCellEditsEndWithEnterTabOrLeavingTheGrid()
+        public void TitleAndComboCellEditsEndWithEnterTabOrLeavingTheGrid()
         {
             Start();
             Add("a");
@@ -396,6 +396,43 @@ namespace EldeTec.Tests
                 Assert.False(grid.IsCurrentCellInEditMode);
                 Assert.Equal(title, App.Tasks[0].Title);
             }
+
+            // A click on a combo cell and then on another row leaves the task as it was; a pick
+            // is saved, the grid moves on and the tree counts follow.
+            App.Projects.Add(new Project("Garden"));
+            App.Contexts.Add(new Context("Home"));
+            App.Goals.Add(new Goal("Get fit"));
+            Task task = Named("b");
+            task.Priority = PriorityType.Medium;
+            task.Due = DateTime.Today.AddDays(1);
+            string nine = DateTime.Today.AddHours(9).ToString("t");
+            string[,] picks = { { "Priority", "Low" }, { "Project", "Garden" }, { "Context", "Home" }, { "Goal", "Get fit" }, { "DueTime", nine } };
+            for (int i = 0; i < picks.GetLength(0); i++)
+                foreach (string pick in new[] { null, picks[i, 1] })
+                {
+                    DateTime modified = task.Modified;
+                    grid.Columns[picks[i, 0]].Visible = true;
+                    ClickCell(grid, picks[i, 0], App.Tasks.IndexOf(task));
+                    ComboBox combo = (ComboBox)grid.EditingControl;
+                    if (pick != null)
+                        combo.SelectedIndex = combo.FindStringExact(pick);
+                    grid.CurrentCell = grid.Rows[1 - App.Tasks.IndexOf(task)].Cells["Task"];
+                    Assert.False(grid.IsCurrentCellInEditMode);
+                    Application.DoEvents();
+                    if (pick == null)
+                        Assert.Equal(modified, task.Modified);
+                }
+            var tree = Get<FilterTreeView>("filterTree");
+            Assert.Equal(PriorityType.Low, task.Priority);
+            Assert.Equal("Garden (1)", Label(tree, "Folders", "Garden"));
+            Assert.Equal("Home (1)", Label(tree, "Contexts", "Home"));
+            Assert.Equal("Get fit (1)", Label(tree, "Goals", "Get fit"));
+            Assert.Equal(DateTime.Today.AddDays(1).AddHours(9), task.Due);
+            // A time that the list lacks is kept.
+            task.Due = DateTime.Today.AddDays(1).AddMinutes(555);
+            ClickCell(grid, "DueTime", App.Tasks.IndexOf(task));
+            grid.CurrentCell = grid.Rows[1 - App.Tasks.IndexOf(task)].Cells["Task"];
+            Assert.Equal(DateTime.Today.AddDays(1).AddMinutes(555), task.Due);
         }
 
         [Fact]
@@ -821,7 +858,7 @@ namespace EldeTec.Tests
         }
 
         [Fact]
-        public void NoteTitleCellEditEndsWhenTheGridIsLeft()
+        public void NoteTitleAndFolderCellEditsEndWhenTheGridIsLeft()
         {
             Start();
             Click("showNoteListToolStripMenuItem");
@@ -831,6 +868,15 @@ namespace EldeTec.Tests
             notes.EditingControl.Text = "Garden plan";
             Raise(notes, "OnLeave", EventArgs.Empty);
             Assert.Equal("Garden plan", App.Notes[0].Title);
+
+            App.Projects.Add(new Project("House"));
+            ClickCell(notes, "NoteProject", 0);
+            ComboBox combo = (ComboBox)notes.EditingControl;
+            combo.SelectedIndex = combo.FindStringExact("House");
+            Raise(notes, "OnLeave", EventArgs.Empty);
+            Assert.False(notes.IsCurrentCellInEditMode);
+            Assert.Equal("House", App.Notes[0].Project.Title);
+            Assert.Equal("House (1)", Label(Get<FilterTreeView>("notebookFilterView"), "Folders", "House"));
         }
 
         [Fact]
