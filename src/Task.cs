@@ -810,7 +810,7 @@ namespace EldeTec {
           return parent;
         }
         else if (parent == null) {
-          parent = App.Tasks.Find(parentID);
+          parent = App.Tasks.FindUnfiltered(parentID);
           return parent;
         }
         else {

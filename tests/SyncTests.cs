@@ -19,6 +19,7 @@ namespace EldeTec.Tests
         const string Email = "ann@example.com", Password = "secret";
         readonly SyncServer.Server server;
         readonly List<string> messages = new List<string>();
+        bool remember = true;
 
         public SyncTests()
         {
@@ -47,6 +48,7 @@ namespace EldeTec.Tests
             session.AppID = session.Email = session.Password = null;
             session.ClearCache();
             typeof(ToodleSyncManager).GetField("_password", statics).SetValue(null, null);
+            typeof(ToodleSyncManager).GetField("_rememberPassword", statics).SetValue(null, true);
 
             App app = TestSupport.NewApp(home);
             if (home == null)
@@ -76,6 +78,7 @@ namespace EldeTec.Tests
                 {
                     login.Email = Email;
                     login.Password = Password;
+                    login.Remember = remember;
                 }
                 MessageForm message = form as MessageForm;
                 if (message != null)
@@ -245,6 +248,13 @@ namespace EldeTec.Tests
             Open();
             Run(App.ToodledoSync);
             Assert.Equal("Ann's", App.Tasks.OriginalList.Single().Title);
+
+            // Signed in with Remember unticked, the sync keeps no password.
+            Open(password: "");
+            remember = false;
+            Run(App.ToodledoSync);
+            Assert.Equal("Ann's", App.Tasks.OriginalList.Single().Title);
+            Assert.Equal("", App.Settings.ToodledoPassword);
         }
 
         [Fact]

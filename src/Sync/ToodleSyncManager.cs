@@ -52,6 +52,7 @@ namespace EldeTec.Sync
 		private DateTime					_lastNoteDelete;
 		static private string				_username;
 		static private string				_password;
+		static private bool					_rememberPassword		= true;
 		private DateTime					_lastSync;
 
 		private List<int>					_addedContexts;
@@ -476,6 +477,8 @@ namespace EldeTec.Sync
 		#region Notes change methods
 		private void Notes_Removing(object sender, ListChangedEventArgs e)
 		{
+			if (_ignoreChangeEvents > 0)
+				return;
 			Note c = App.Notes[e.NewIndex];
 			_deletedNotes.Add( c.ID );
 		}
@@ -655,6 +658,8 @@ namespace EldeTec.Sync
 
 		void Tasks_Removing( object sender , ListChangedEventArgs e )
 		{
+			if ( _ignoreChangeEvents > 0 )
+				return;
 			Task c = App.Tasks[ e.NewIndex ];
 			_deletedTasks.Add( c.ID );
 		}
@@ -721,16 +726,17 @@ namespace EldeTec.Sync
 		private void SaveSessionSettings()
 		{
 			// The settings are written only when a session value differs from what is stored. The
-			// password is compared in its encrypted form.
+			// password is compared in its encrypted form, and kept only when Remember was ticked.
 			if (App.Settings.WhenTokenExpires != Session.WhenTokenExpires ||
 				App.Settings.ToodledoUserID != Session.UserID ||
 				App.Settings.SessionToken != Session.SessionToken ||
-				App.Settings.ToodledoPassword != Encrypt(Session.Password))
+				(_rememberPassword && App.Settings.ToodledoPassword != Encrypt(Session.Password)))
 			{
 				App.Settings.SessionToken = Session.SessionToken;
 				App.Settings.WhenTokenExpires = Session.WhenTokenExpires;
 				App.Settings.ToodledoUserID = Session.UserID;
-				App.Settings.ToodledoPassword = Encrypt(Session.Password);
+				if (_rememberPassword)
+					App.Settings.ToodledoPassword = Encrypt(Session.Password);
 				App.Settings.ProAccount = Toodledo.ProAccount;
 				App.Settings.Save();
 			}
@@ -3511,6 +3517,7 @@ namespace EldeTec.Sync
 				OnUsernameChanged( );
 				// The password is saved only when Remember is ticked. The username is always
 				// saved.
+				_rememberPassword = dialog.Remember;
 				if ( dialog.Remember )
 				{
 					App.Settings.ToodledoPassword = Encrypt( _password );
@@ -3555,7 +3562,7 @@ namespace EldeTec.Sync
 		/// </summary>
 		private Net.Toodledo.Task FindToodleTask( IEnumerable<Net.Toodledo.Task> tasks , int id )
 		{
-			foreach ( Net.Toodledo.Task t in tasks )
+			foreach ( Net.Toodledo.Task t in tasks ?? new Net.Toodledo.Task[ 0 ] )
 			{
 				if ( t.ID == id )
 					return t;
@@ -3565,7 +3572,7 @@ namespace EldeTec.Sync
 
 		private Net.Toodledo.Note FindToodleNote(IEnumerable<Net.Toodledo.Note> notes, int id)
 		{
-			foreach (Net.Toodledo.Note t in notes)
+			foreach (Net.Toodledo.Note t in notes ?? new Net.Toodledo.Note[0])
 			{
 				if (t.ID == id)
 					return t;
