@@ -79,6 +79,9 @@ namespace EldeTec {
             PopulateHeaders();
             PopulateDropdowns();
             monthGridView.DataSource = _weekList;
+            // Draws the month of the date set so far ("none" shows today's month), so a click maps
+            // to a shown day.
+            ShowDate(_selectedDate != DateTime.MinValue ? _selectedDate : _currentDate);
             headerLayoutPanel.SizeChanged += HeaderLayoutPanel_SizeChanged;
             DoLayout();
             ResizeMe();

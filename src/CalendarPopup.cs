@@ -96,8 +96,8 @@ namespace EldeTec {
             int gridWidth = calendar1.Right + 10;
             calendar1.Top = 10;
             int gridHeight = calendar1.Bottom + 10;
-            this.Height = gridHeight;
-            Width = gridWidth;
+            // The calendar's edges are client coordinates, so they size the client area.
+            ClientSize = new Size(gridWidth, gridHeight);
         }
 
         #region layout

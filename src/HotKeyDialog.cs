@@ -382,10 +382,12 @@ namespace EldeTec
                 return k.ToString();
 
             //  Everything else...
-            // Mono has no MapVirtualKey: the key's name stands in for its character there.
+            // Mono has no MapVirtualKey: the key's name stands in for its character there, as it
+            // does for a key that has no character (0).
             try
             {
-                return ((char)MapVirtualKey(k, MAPVK_VK_TO_CHAR)).ToString();
+                uint c = MapVirtualKey(k, MAPVK_VK_TO_CHAR);
+                return c != 0 ? ((char)c).ToString() : k.ToString();
             }
             catch (EntryPointNotFoundException)
             {

@@ -143,6 +143,11 @@ namespace EldeTec
 				{
 					components.Dispose();
 				}
+				// The popup is no child of this control, so it and its content are released here.
+				if (popup != null)
+				{
+					popup.Dispose();
+				}
 			}
 			base.Dispose( disposing );
 		}

@@ -163,7 +163,7 @@ namespace EldeTec
         {
             get
             {
-                if (_selectedItem.Equals(DefaultItem))
+                if (Equals(_selectedItem, DefaultItem))
                     return true;
                 return false;
             }
@@ -208,6 +208,8 @@ namespace EldeTec
             // The left and right insets are equal. A width of 713 gives a list 687 wide.
             comboBox.Width = this.Width - textLeft * 2;
 
+            // Taken off first, so repeated layout passes keep a single handler.
+            this.comboBox.KeyDown -= new KeyEventHandler(this.ComboBox_KeyDown);
             this.comboBox.KeyDown += new KeyEventHandler(this.ComboBox_KeyDown);
 
 
@@ -341,7 +343,7 @@ namespace EldeTec
                 }
                 e.Graphics.DrawString(name, e.Font, brush, e.Bounds, StringFormat.GenericDefault);
             }
-            if (e.State == DrawItemState.Focus)
+            if ((e.State & DrawItemState.Focus) == DrawItemState.Focus)
             {
                 e.DrawFocusRectangle();
             }
@@ -354,8 +356,8 @@ namespace EldeTec
         /// <returns>true to filter the message, false to dispatch it.</returns>
         public bool PreFilterMessage(ref Message m)
         {
-            //Mouse Wheel
-            if (m.Msg == 522)
+            //Mouse Wheel, only when aimed at this control's list
+            if (m.Msg == 522 && comboBox.IsHandleCreated && m.HWnd == comboBox.Handle)
             {
 
                 // While the list is closed, the wheel message goes to the parent instead, so the

@@ -61,6 +61,7 @@ namespace EldeTec
 
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
             // Ticks are applied here rather than in the constructor because SelectedTags is set
             // after construction.
             CheckSelectedTags();

@@ -29,6 +29,9 @@ namespace EldeTec {
         case Keys.Return: {
           e.Handled = true;
           e.SuppressKeyPress = true;
+          // With no time selected there is nothing to pick.
+          if (listView.SelectedItems.Count == 0)
+            break;
           // DisplayText is set before closing so that PropertyChanged hands the time to the picker
           // first.
           this.DisplayText  = listView.SelectedItems[0].Text;

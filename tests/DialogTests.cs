@@ -89,6 +89,9 @@ namespace EldeTec.Tests
                 All<TextBox>(Find<TagsPropertyControl>(form, "Tags"))[0].Text = "home, urgent";
                 All<NoteBox>(form)[0].AppendText("Book the hotel");
                 All<MyImageButton>(All<StatusFlagsControl>(form)[0]).First(b => b.Name == "starButton").Button.PerformClick();
+                // The wheel turned over the title box is left to it, not taken by a list's filter.
+                Message wheel = Message.Create(All<TextBox>(Find<TitlePropertyControl>(form, "Title"))[0].Handle, 522, IntPtr.Zero, IntPtr.Zero);
+                Assert.False(((IMessageFilter)Find<PropertyControl>(form, "Folder")).PreFilterMessage(ref wheel));
                 Save(form);
                 Assert.Equal(DialogResult.OK, form.DialogResult);
             }
@@ -135,7 +138,14 @@ namespace EldeTec.Tests
             {
                 TestSupport.AnswerDialogs(() => All<Button>(form).First(b => (string)b.Tag == "ShowFields").PerformClick(), picker =>
                 {
-                    All<ListView>(picker)[0].Items.Cast<ListViewItem>().First(i => i.Text == "Goal").Checked = false;
+                    ListView list = All<ListView>(picker)[0];
+                    list.Items.Cast<ListViewItem>().First(i => i.Text == "Goal").Checked = false;
+                    // Pressed on the empty space below the rows and released over the first row:
+                    // no row moves.
+                    System.Drawing.Rectangle last = list.Items[list.Items.Count - 1].Bounds, first = list.Items[0].Bounds;
+                    Raise(list, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, first.X + 5, last.Bottom + 10, 0));
+                    Raise(list, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, first.X + 5, first.Y + 2, 0));
+                    Assert.Equal("Folder", list.Items[0].Text);
                     Save(picker);
                 });
                 Assert.False(Find<PropertyControl>(form, "Goal").Visible);
@@ -171,6 +181,24 @@ namespace EldeTec.Tests
         }
 
         [Fact]
+        public void MessageAsksAbortRetryOrIgnore()
+        {
+            SomeLists();
+            foreach (var (button, answer) in new[] { ("okButton", DialogResult.Abort), ("cancelButton", DialogResult.Retry), ("cancelButton2", DialogResult.Ignore) })
+            {
+                DialogResult result = DialogResult.None;
+                string[] labels = null;
+                TestSupport.AnswerDialogs(() => result = MessageForm.Show("Disk not ready", "EldeTec", MessageBoxButtons.AbortRetryIgnore), message =>
+                {
+                    labels = new[] { "okButton", "cancelButton", "cancelButton2" }.Select(name => Find<Button>(message, name)).Where(b => b.Visible).Select(b => b.Text).ToArray();
+                    Find<Button>(message, button).PerformClick();
+                });
+                Assert.Equal(new[] { "Abort", "Retry", "Ignore" }, labels);
+                Assert.Equal(answer, result);
+            }
+        }
+
+        [Fact]
         public void PicksADateATimeAndTags()
         {
             SomeLists();
@@ -179,14 +207,23 @@ namespace EldeTec.Tests
                 DatePicker datePicker = new DatePicker();
                 TimePicker timePicker = new TimePicker { Top = 50 };
                 TagsPropertyControl tags = new TagsPropertyControl { Top = 100, Width = 300 };
-                form.Controls.AddRange(new Control[] { datePicker, timePicker, tags });
+                Calendar calendar = new Calendar { Top = 150 };
+                form.Controls.AddRange(new Control[] { datePicker, timePicker, tags, calendar });
                 Open(form);
+
+                // A day clicked in a calendar that has not been moved is a day of this month.
+                DataGridView days = Find<DataGridView>(calendar, "monthGridView");
+                Raise(days, "OnCellClick", new DataGridViewCellEventArgs(3, 2));
+                Assert.Equal(new DateTime(DateTime.Today.Year, DateTime.Today.Month, int.Parse((string)days[3, 2].Value)), calendar.SelectedDate);
 
                 DateTime picked = DateTime.MinValue;
                 TestSupport.AnswerDialogs(() => Raise(Find<TextBox>(datePicker, "textBox"), "OnKeyDown", new KeyEventArgs(Keys.F4)), popup =>
                 {
                     DataGridView month = Find<DataGridView>(popup, "monthGridView");
                     Assert.True(month.Width > 100);
+                    // The calendar fits inside the popup's client area with its margin.
+                    Control shown = All<Calendar>(popup)[0];
+                    Assert.True(popup.ClientSize.Width >= shown.Right + 10 && popup.ClientSize.Height >= shown.Bottom + 10);
                     picked = new DateTime(DateTime.Today.Year, DateTime.Today.Month, int.Parse((string)month[3, 2].Value));
                     Raise(month, "OnCellClick", new DataGridViewCellEventArgs(3, 2));
                 });
@@ -195,9 +232,18 @@ namespace EldeTec.Tests
 
                 Raise(timePicker.Picture, "OnClick", EventArgs.Empty);
                 ListView times = All<ListView>(timePicker.Content)[0];
+                // Return with no time selected picks nothing.
+                Raise(times, "OnKeyDown", new KeyEventArgs(Keys.Return));
                 times.Items[21].Selected = true;
                 Raise(times, "OnClick", EventArgs.Empty);
                 Assert.Equal(new DateTime(1, 1, 1, 10, 30, 0).ToShortTimeString(), timePicker.SelectedText);
+                // Typed digits that are no HHMM time become "None".
+                foreach (string typed in new[] { "1275", "2400" })
+                {
+                    timePicker.TextBox.Text = typed;
+                    Raise(timePicker.TextBox, "OnValidating", new System.ComponentModel.CancelEventArgs());
+                    Assert.Equal("None", timePicker.SelectedText);
+                }
 
                 tags.SelectedTags = "home";
                 TestSupport.AnswerDialogs(() => Find<Button>(tags, "pickButton").PerformClick(), picker =>

@@ -203,16 +203,22 @@ namespace EldeTec.Tests
             App.Settings.PrintListView = true;
             string portrait = PrintFromMenu();
 
+            // The second of the columns with a blank header, such as the star.
+            DataGridViewColumn blank = Get<TaskListView>("taskListView").Columns.Cast<DataGridViewColumn>().Where(c => c.HeaderText == "").OrderBy(c => c.DisplayIndex).ElementAt(1);
+            Assert.True(App.Settings.ColumnPrintVisibilities[blank.Index]);
             TestSupport.AnswerDialogs(() => Get<ToolStripItem>("pageSetupMenuItem").PerformClick(), setup =>
             {
                 ((RadioButton)setup.Controls.Find("landscapeRadio", true)[0]).Checked = true;
                 TestSupport.AnswerDialogs(() => ((Button)setup.Controls.Find("columnsButton", true)[0]).PerformClick(), picker =>
                 {
-                    picker.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>().Single(i => i.Text == "Priority").Checked = false;
+                    ListViewItem[] rows = picker.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>().ToArray();
+                    rows.Single(i => i.Text == "Priority").Checked = false;
+                    rows.Where(i => i.Text == "").ElementAt(1).Checked = false;
                     ((MyImageButton)picker.Controls["okButton"]).Button.PerformClick();
                 });
                 ((Button)setup.AcceptButton).PerformClick();
             });
+            Assert.False(App.Settings.ColumnPrintVisibilities[blank.Index]);
             string landscape = PrintFromMenu();
 
             Assert.Contains("595 x 841", Poppler("pdfinfo", portrait));

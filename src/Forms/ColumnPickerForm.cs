@@ -62,6 +62,7 @@ namespace EldeTec.Forms
 
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
         }
 
         # endregion
@@ -129,6 +130,7 @@ namespace EldeTec.Forms
                 DataGridViewColumn dgvc = sortedColumns[i];
                 ListViewItem lvi = listView.Items.Add(dgvc.HeaderText);
                 lvi.Checked = sortedSelections[i];
+                lvi.Tag = dgvc;
             }
         }
 
@@ -166,15 +168,15 @@ namespace EldeTec.Forms
         }
 
         /// <summary>
-        /// Rows are matched back to columns by header text, so each row text must equal a column
-        /// header for the write-back to land on the right entry.
+        /// Each row carries its column in Tag, so rows with the same header text, such as blank
+        /// ones, write back to their own entries.
         /// </summary>
         private void ReadSelectedColumns()
         {
             for (int i = 0; i < listView.Items.Count; i++)
             {
                 ListViewItem lvi = listView.Items[i];
-                DataGridViewColumn dgvc = FindColumnWithTitle(lvi.Text, _allColumns);
+                DataGridViewColumn dgvc = (DataGridViewColumn)lvi.Tag;
                 int index = _allColumns.IndexOf(dgvc);
                 _selectedColumns[index] = lvi.Checked;
             }

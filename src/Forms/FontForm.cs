@@ -279,8 +279,9 @@ namespace EldeTec.Forms
                 if (ff.IsStyleAvailable(style))
                     _availableFontStyles.Add(style);
 
-            _fontStyleList.Items = _allFontStyles;
-            _fontStyleList.SelectedItem = this.SelectedFont.Style;
+            _fontStyleList.Items = _availableFontStyles;
+            // A style the family lacks gives way to the first style it has.
+            _fontStyleList.SelectedItem = ff.IsStyleAvailable(this.SelectedFont.Style) ? this.SelectedFont.Style : _availableFontStyles[0];
         }
 
         /// <summary>
@@ -341,6 +342,8 @@ namespace EldeTec.Forms
         {
             if (disposing && (components != null))
                 components.Dispose();
+            if (disposing && (_installedFontCollection != null))
+                _installedFontCollection.Dispose();
             base.Dispose(disposing);
         }
 

@@ -62,6 +62,11 @@ namespace EldeTec.Forms
 				switch (Buttons)
 				{
 					case MessageBoxButtons.AbortRetryIgnore:
+						okButton.Text = "Abort";
+						cancelButton.Text = "Retry";
+						cancelButton2.Text = "Ignore";
+						// None of the three cancels, so Escape does not answer Retry.
+						CancelButton = null;
 						break;
 					case MessageBoxButtons.OK:
 						cancelButton.Visible = false;
@@ -236,6 +241,9 @@ namespace EldeTec.Forms
 					case MessageBoxButtons.RetryCancel:
 						DialogResult = DialogResult.Retry;
 						break;
+					case MessageBoxButtons.AbortRetryIgnore:
+						DialogResult = DialogResult.Abort;
+						break;
 					default:
 						DialogResult = DialogResult.OK;
 						break;
@@ -265,6 +273,9 @@ namespace EldeTec.Forms
 					case MessageBoxButtons.YesNo:
 						DialogResult = DialogResult.No;
 						break;
+					case MessageBoxButtons.AbortRetryIgnore:
+						DialogResult = DialogResult.Retry;
+						break;
 					default:
 						DialogResult = DialogResult.Cancel;
 						break;
@@ -281,9 +292,9 @@ namespace EldeTec.Forms
 			}
 			else
 			{
-				// In the standard overload the third button always maps to Cancel; LoadButtons
-				// shows it only for YesNoCancel.
-				DialogResult = DialogResult.Cancel;
+				// In the standard overload the third button maps to Cancel, or to Ignore for
+				// AbortRetryIgnore; LoadButtons shows it only for these two sets.
+				DialogResult = Buttons == MessageBoxButtons.AbortRetryIgnore ? DialogResult.Ignore : DialogResult.Cancel;
 			}
 		}
 	}

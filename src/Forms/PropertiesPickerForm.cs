@@ -112,10 +112,10 @@ namespace EldeTec.Forms
 
         void _listView_MouseUp(object sender, MouseEventArgs e)
         {
-            // A drop only reorders when the mouse is released over a row. Releasing on empty space
-            // just ends the drag.
+            // A drop only reorders when a row was held down and the mouse is released over a row.
+            // Releasing on empty space just ends the drag.
             ListViewItem item = _listView.GetItemAt(e.X, e.Y);
-            if (item != null)
+            if (item != null && _heldDownItem != null)
             {
                 AdjustPropertyOrder(_heldDownItem, item);
             }

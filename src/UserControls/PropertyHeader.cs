@@ -98,8 +98,9 @@ namespace EldeTec.UserControls
 		#endregion
 
 		private string _title;
-		private bool _showAdd;
-		private bool _showCancel;
+		// Both icons are shown until told otherwise, as the designer places them.
+		private bool _showAdd = true;
+		private bool _showCancel = true;
 		
 		#region ContractMember
 		private System.ComponentModel.IContainer components = null;

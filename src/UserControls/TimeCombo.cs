@@ -108,7 +108,7 @@ namespace EldeTec.UserControls
             e.DrawBackground();
             if (Items.Count > 0)
                 e.Graphics.DrawString(Items[index].ToString(), e.Font, brush, e.Bounds, StringFormat.GenericDefault);
-            if (e.State == DrawItemState.Focus)
+            if ((e.State & DrawItemState.Focus) == DrawItemState.Focus)
                 e.DrawFocusRectangle();
             }
         }
