@@ -24,11 +24,12 @@ namespace EldeTec
       }
       catch (Win32Exception x)
       {
-        // A Win32Exception carrying the success message is treated as the user pressing Cancel in
-        // the status dialog; any other message is shown to the user and printing continues.
-        if (x.Message != "The operation completed successfully")
+        // A Win32Exception carrying the success code is treated as the user pressing Cancel in
+        // the status dialog; any other error is shown to the user and printing stops.
+        if (x.NativeErrorCode != 0)
         {
           EldeTec.Forms.MessageForm.Show("Print Controller: " + x.Message, "EldeTec", MessageBoxButtons.OK, MessageBoxIcon.None, false);
+          e.Cancel = true;
         }
         else
         {

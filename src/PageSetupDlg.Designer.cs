@@ -253,6 +253,7 @@ namespace EldeTec
 				{
 					components.Dispose();
 				}
+				fontDialog.Dispose();
 			}
 			base.Dispose( disposing );
 		}

@@ -202,7 +202,7 @@ namespace EldeTec
                 //Now do the regular rows
                 for (int i = _pageTopIndex; i < numRows; ++i)
                 {
-                    if (_lineHeight > printArea.Height)
+                    if (i - _pageTopIndex >= _linesOnPage)
                     {
                         _pageTopIndex = i;
                         hasMorePages = true;
@@ -411,7 +411,7 @@ namespace EldeTec
                 //Now do the regular rows
                 for (int i = _pageTopIndex; i < numRows; ++i)
                 {
-                    if (_lineHeight > printArea.Height)
+                    if (i - _pageTopIndex >= _linesOnPage)
                     {
                         _pageTopIndex = i;
                         hasMorePages = true;
@@ -783,6 +783,7 @@ namespace EldeTec
                 if (App.Settings.ShowNotebook) PrintNoteToPrintBox();
                 else PrintToPrintBox();
 
+                _richDocument.DefaultPageSettings.Landscape = App.Settings.Landscape;
                 _printDialog.Document = _richDocument;
                 _printDialog.AllowSomePages = false;
                 _printDialog.PrinterSettings.PrintRange = PrintRange.Selection;
@@ -790,7 +791,7 @@ namespace EldeTec
 
                 if (_printDialog.ShowDialog() == DialogResult.OK)
                 {
-                    App.Settings.Landscape = _printDocument.DefaultPageSettings.Landscape;
+                    App.Settings.Landscape = _richDocument.DefaultPageSettings.Landscape;
 
                     if (_printDialog.PrinterSettings.PrintRange == PrintRange.SomePages)
                     {

@@ -151,6 +151,31 @@ namespace EldeTec.Tests
         }
 
         [Fact]
+        public void APageRangeStartsWhereThatPageStartsInTheWholePrint()
+        {
+            Start(80);
+            App.Settings.PrintListView = true;
+            string whole = PrintFromMenu();
+            int onFirst = Rows(PdfText(whole, 1), "Task number ");
+
+            string second = NextPdf(() => TestSupport.AnswerDialogs(() => Get<ToolStripItem>("printMenuItem").PerformClick(), dialog =>
+            {
+                Func<Control, System.Collections.Generic.IEnumerable<Control>> all = null;
+                all = c => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(all(k)));
+                RadioButton pages = all(dialog).OfType<RadioButton>().Single(r => r.Text.Contains("ges"));
+                pages.Checked = true;
+                foreach (TextBox box in pages.Parent.Controls.OfType<TextBox>())
+                    box.Text = "2";
+                ((Button)dialog.AcceptButton).PerformClick();
+            }));
+
+            Assert.Equal(2, PdfPages(whole));
+            Assert.Equal(1, PdfPages(second));
+            Assert.Equal("Task number " + (onFirst + 1), PdfText(second).Split('\n').First(l => l.StartsWith("Task number ")));
+            Assert.Equal(80 - onFirst, Rows(PdfText(second), "Task number "));
+        }
+
+        [Fact]
         public void NotebookPrintsItsNoteList()
         {
             Start(0);
