@@ -195,7 +195,12 @@ namespace EldeTec
                         // Writes the fields directly, so no PropertyChanged fires and no tasks are
                         // relabelled while loading.
                         if (r.Name == "ID")
+                        {
                             c.id = r.ReadElementContentAsInt();
+                            // New contexts are numbered below every loaded local ID.
+                            if (c.id < maxOwnID)
+                                maxOwnID = c.id;
+                        }
                         else if (r.Name == "Title")
                             c.title = r.ReadElementString();
                         else

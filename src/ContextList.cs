@@ -66,7 +66,7 @@ namespace EldeTec {
 		public void Serialize(XmlWriter w) {
 			w.WriteStartElement("Contexts");
 			w.WriteStartAttribute("Count");
-			w.WriteValue(Count);
+			w.WriteValue(OriginalList.Count);
 			w.WriteEndAttribute();
 			// Saves OriginalList rather than the current view, so contexts hidden by a filter are
 			// still written.

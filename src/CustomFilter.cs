@@ -56,10 +56,10 @@ namespace EldeTec {
 						case "Filter":
 							string f = r.ReadElementString();
 							// Files older than version 2 store operators as words. They are
-							// converted to the symbol form.
+							// converted to the symbol form of later files, then as those are.
 							if (App.FileVersion < 2) {
 								f = f.Replace(" AND ", FilteredBindingList<Task>.AND);
-								cf.Filter = FromFriendlyFilter(f);
+								cf.Filter = Settings.ConvertInclusionFilter(FromFriendlyFilter(f));
 							}
 							else {
 								cf.Filter = Settings.ConvertInclusionFilter(f);

@@ -1891,43 +1891,43 @@ namespace EldeTec {
 		public bool CanRenameProject {
 			// "Inbox" is matched by its label and cannot be renamed or deleted.
 			get { return !isEditing && SelectedNode != null &&
-					SelectedNode.Tag is Project && SelectedNode.Text != "Inbox";
+					SelectedNode.Tag is Project && RemoveCountFromText(SelectedNode.Text) != "Inbox";
 			}
 		}
 
 		public bool CanRenameContext {
 			get { return !isEditing && SelectedNode != null &&
-					SelectedNode.Tag is Context && SelectedNode.Text != "No Context";
+					SelectedNode.Tag is Context && RemoveCountFromText(SelectedNode.Text) != "No Context";
 			}
 		}
 		
 		public bool CanRenameGoal {
 			get { return !isEditing && SelectedNode != null &&
-					SelectedNode.Tag is Goal && SelectedNode.Text != "No Goal";
+					SelectedNode.Tag is Goal && RemoveCountFromText(SelectedNode.Text) != "No Goal";
 			}
 		}
 
 		public bool CanEditGoal {
 			get { return !isEditing && SelectedNode != null &&
-					SelectedNode.Tag is Goal && SelectedNode.Text != "No Goal";
+					SelectedNode.Tag is Goal && RemoveCountFromText(SelectedNode.Text) != "No Goal";
 			}
 		}
 		
 		public bool CanDeleteProject {
 			get { return !isEditing && SelectedNode != null &&
-					SelectedNode.Tag is Project && SelectedNode.Text != "Inbox";
+					SelectedNode.Tag is Project && RemoveCountFromText(SelectedNode.Text) != "Inbox";
 			}
 		}
 		
 		public bool CanDeleteContext {
 			get { return !isEditing && SelectedNode != null &&
-					SelectedNode.Tag is Context && SelectedNode.Text != "No Context";
+					SelectedNode.Tag is Context && RemoveCountFromText(SelectedNode.Text) != "No Context";
 			}
 		}
 
 		public bool CanDeleteGoal {
 			get { return !isEditing && SelectedNode != null &&
-					SelectedNode.Tag is Goal && SelectedNode.Text != "No Goal";
+					SelectedNode.Tag is Goal && RemoveCountFromText(SelectedNode.Text) != "No Goal";
 			}
 		}
 		
@@ -2612,7 +2612,7 @@ namespace EldeTec {
 					Goal fromGoal = fromNode.Tag as Goal;
 					if (fromGoal != null) {
 						if (node == lifetimeGoalTree || node == longtermGoalTree || node == shorttermGoalTree) {
-							string nodeText = node.Text;
+							string nodeText = RemoveCountFromText(node.Text);
 							switch (nodeText) {
 								case "Lifetime Goals":
 									fromGoal.Level = GoalType.Lifetime;

@@ -899,6 +899,9 @@ namespace EldeTec
 
         void DeleteTaskCommand()
         {
+            // An open cell is closed first, so that it does not write its text into the row that
+            // takes the deleted task's place.
+            taskListView.EndEdit();
             Task[] dtask = taskListView.SelectedTasks;
             if (dtask == null)
                 return;
@@ -912,10 +915,10 @@ namespace EldeTec
             if (System.Windows.Forms.DialogResult.OK == MessageForm.Show(message, "Delete " + pluralWord, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, false))
             {
                 tasksToDelete.AddRange(dtask);
+                // The subtask question is asked, and the tasks to delete are gathered, before
+                // anything is removed, so that Cancel leaves every task in place.
                 foreach (Task task in dtask)
                 {
-                    // Each selected task is removed in turn; a selected subtask whose parent was
-                    // already removed with its subtasks goes through Remove a second time.
                     if (task.HasSubtasks)
                     {
                         // The subtask question is asked once per delete; the answer applies to
@@ -928,24 +931,28 @@ namespace EldeTec
                             {
                                 case DialogResult.Yes:
                                     DeleteSubtasks = true;
-                                    // Only the first parent's subtasks are added to the
-                                    // notification list, since this branch runs only when the
-                                    // question is asked.
-                                    tasksToDelete.AddRange(task.Subtasks);
                                     break;
                                 case DialogResult.No:
                                     DeleteSubtasks = false;
                                     break;
                                 case DialogResult.Cancel:
-                                    // Cancel aborts before anything is removed, but only if it is
-                                    // the first parent met; earlier tasks without subtasks have
-                                    // already been removed by then.
+                                    // Cancel aborts before anything is removed.
                                     return;
                             }
                         }
-                        // Listeners hear about the pending deletion before any subtask is detached
-                        // or removed, so they still see the parent–child links intact.
-                        App.Tasks.OnTasksWillDelete(tasksToDelete.ToArray());
+                        if (DeleteSubtasks)
+                            tasksToDelete.AddRange(task.Subtasks);
+                    }
+                }
+                // Listeners hear about the pending deletion once, before any subtask is detached
+                // or removed, so they still see the parent–child links intact.
+                App.Tasks.OnTasksWillDelete(tasksToDelete.ToArray());
+                foreach (Task task in dtask)
+                {
+                    // Each selected task is removed in turn; a selected subtask whose parent was
+                    // already removed with its subtasks goes through Remove a second time.
+                    if (task.HasSubtasks)
+                    {
                         // Walks backwards because removing a subtask or clearing its Parent can
                         // shrink task.Subtasks; a forward index would skip every other entry.
                         for (int i = task.Subtasks.Count - 1; i >= 0; i--)

@@ -775,7 +775,12 @@ namespace EldeTec
 
             try
             {
-                app.OpenFile(fileName);
+                // As for Open, a file that is not there changes nothing.
+                if (!app.OpenFile(fileName))
+                {
+                    this.Cursor = Cursors.Default;
+                    return;
+                }
             }
 
             catch (Exception ex)
@@ -949,8 +954,9 @@ namespace EldeTec
         {
             this.useGoalHierarchyToolStripMenuItem.Checked = use;
             this.useGoalListToolStripMenuItem.Checked = !use;
-            this.filterTree.UseGoalHierarchy = use;
+            // The setting comes first: the tree's recount reads it.
             App.Settings.UseGoalHierarchy = use;
+            this.filterTree.UseGoalHierarchy = use;
             this.UpdateCounts();
             this.filterTree.ExpandGoals();
             if (save)

@@ -25,7 +25,7 @@ namespace EldeTec {
       public static readonly Status Canceled  = 9;
       public static readonly Status Reference = 10;
       
-      private static string[] statusList = {"None", "NextAction Action", "Active", "Planning", "Delegated", "Waiting",
+      private static string[] statusList = {"None", "Next Action", "Active", "Planning", "Delegated", "Waiting",
                                  		"Hold", "Postponed", "Someday", "Canceled", "Reference"};
       private int status;
       

@@ -165,6 +165,11 @@ namespace EldeTec
 				{
 					tags[i] = newTag;
 				}
+				// A tag that the string already carries under the new name is kept once.
+				else if (newTag.ToLower() == tags[i].ToLower())
+				{
+					tags[i] = string.Empty;
+				}
 			}
 			Array.Sort(tags);
 			return MakeTagString(tags);
@@ -209,7 +214,9 @@ namespace EldeTec
 			foreach(string s in strings)
 			{
 				string ts = s.Trim();
-				AddTag(ts, notify);
+				// An empty entry, as a doubled or trailing comma leaves, is no tag.
+				if (ts.Length > 0)
+					AddTag(ts, notify);
 			}
 		}
 
@@ -294,8 +301,8 @@ namespace EldeTec
 			int newIndex = tags.Count - 1;
 			for (int i = 0; i < tags.Count; i++)
 			{
-				// The search still sees the renamed entry itself; an equal compare is skipped so
-				// it does not pick its own slot.
+				// The search still sees the renamed entry itself; an equal compare at its own slot
+				// is skipped so it does not pick that slot.
 				int compare = string.Compare(tags[i], newTag, true);
 				if (compare >= 0)
 				{
@@ -304,6 +311,13 @@ namespace EldeTec
 						// MoveItem removes before inserting, so a target past the old slot shifts
 						// down by one; e.g. moving index 1 before index 4 ends at 3.
 						newIndex = i > oldIndex ? i - 1 : i;
+						break;
+					}
+					else if (i != oldIndex)
+					{
+						// The new name is already known: the two tags merge into that entry.
+						tags.RemoveAt(oldIndex);
+						newIndex = oldIndex;
 						break;
 					}
 				}				

@@ -165,7 +165,7 @@ namespace EldeTec
 			int last_visible = DisplayedRowCount(false) + first_visible;
 			// For example, first visible row 10 with 20 rows displayed gives last 30. A task at
 			// row 35 moves the top row by 35 - 30 + 1 = 6, to 16.
-			if (last_visible < t_index)
+			if (last_visible <= t_index)
 				first_visible += t_index - last_visible + 1;
 			if (first_visible >= 0 && first_visible < RowCount)
 				FirstDisplayedScrollingRowIndex = first_visible;
@@ -963,7 +963,7 @@ namespace EldeTec
 				visibleColumnsByDisplayIndex.Clear();
 			foreach (DataGridViewColumn column in this.Columns)
 			{
-				if (column.Visible && column.DisplayIndex < visibleColumnsByDisplayIndex.Count)
+				if (column.Visible && column.DisplayIndex < Columns.Count)
 				{
 					visibleColumnsByDisplayIndex[column.DisplayIndex] = column;
 					if (column.DisplayIndex > maxIndex)
@@ -1623,6 +1623,7 @@ namespace EldeTec
 			SetColumnLayout();
 			
 			RedrawSelectedRows();
+			base.OnEnter(e);
 		}
 
 		protected override void OnLeave(EventArgs e)

@@ -70,7 +70,8 @@ namespace EldeTec {
 
                 using (XmlReader reader = XmlReader.Create(req.GetResponse().GetResponseStream())) {
                     reader.MoveToContent();
-                    if (reader.Name != "Update")
+                    // The App check is made here, as the loop below starts past the root element.
+                    if (reader.Name != "Update" || reader.GetAttribute("App") != "EldeTec")
                         return false;
 
                     reader.Read();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -100,6 +101,13 @@ namespace EldeTec.Tests
             Assert.Equal(new List<Goal> { shortTerm }, App.Goals.Contributors(lifetime));
             Assert.Equal("asap", t.Tag);
             Assert.Equal(new[] { "asap" }, App.TagManager.Tags.ToArray());
+            // A tag renamed to a known name merges into it, in the list and in each task.
+            Task pots = AddTask("Buy pots");
+            pots.Tag = "asap, garden";
+            App.TagManager.ResetTags(true);
+            App.TagManager.RenameTag("garden", "asap");
+            Assert.Equal("asap", pots.Tag);
+            Assert.Equal(new[] { "asap" }, App.TagManager.Tags.ToArray());
 
             App.Projects.Remove(project);
             Assert.Null(App.Projects.Find("House"));
@@ -185,6 +193,35 @@ namespace EldeTec.Tests
             Assert.Equal("Star = true", App.CustomFilters.Find("Starred").Filter);
             Assert.Equal(new[] { "boxes" }, App.TagManager.Tags.ToArray());
             Assert.Equal(unsynced, App.SyncManager.AddedTasks);
+
+            // Contexts that a filter hides are saved too; after a new start, new contexts are
+            // numbered below the loaded ones, also where a removed context left a gap.
+            App.Contexts.Clear();
+            Context.maxOwnID = 0;
+            App.Contexts.Remove(App.Contexts.Add("Old"));
+            Context desk = App.Contexts.Add("Desk");
+            App.Contexts.Filter = "Title = Nothing";
+            app.Save();
+            App.Contexts.Filter = "";
+            Context.maxOwnID = 0;
+            Assert.True(app.OpenFile(App.Settings.TaskFileName));
+            Context work = App.Contexts.Add("Work");
+            Assert.Equal(new[] { "Desk", "Work" }, App.Contexts.OriginalList.Select(c => c.Title));
+            Assert.NotEqual(desk.ID, work.ID);
+
+            // Filters of a file before version 2 keep their tag inclusions and exclusions.
+            AddTask("Crate").Tag = "boxes";
+            AddTask("Shoes").Tag = "shoeboxes";
+            App.CustomFilters.Add(new CustomFilter("In boxes", "TagString INCLUDES boxes"));
+            App.CustomFilters.Add(new CustomFilter("Not in boxes", "TagString NOT INCLUDES boxes"));
+            app.Save();
+            File.WriteAllText(App.Settings.TaskFileName, File.ReadAllText(App.Settings.TaskFileName).Replace("Version=\"2\"", "Version=\"1\""));
+            Assert.True(app.OpenFile(App.Settings.TaskFileName));
+            Func<string, string[]> selected = name => App.Tasks.OriginalList
+                .Where(x => App.Tasks.IsFiltered(x, FilteredBindingList<Task>.SimpleParseFilterString(App.CustomFilters.Find(name).Filter)))
+                .Select(x => x.Title).OrderBy(x => x).ToArray();
+            Assert.Equal(new[] { "Crate" }, selected("In boxes"));
+            Assert.Equal(new[] { "Pack", "Shoes" }, selected("Not in boxes"));
         }
 
         [Fact]

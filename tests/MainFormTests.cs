@@ -396,6 +396,13 @@ namespace EldeTec.Tests
                 Assert.False(grid.IsCurrentCellInEditMode);
                 Assert.Equal(title, App.Tasks[0].Title);
             }
+            // The grid's own Enter and Leave events are raised as well.
+            string focus = "";
+            grid.Enter += (sender, e) => focus += "enter ";
+            grid.Leave += (sender, e) => focus += "leave";
+            Raise(grid, "OnEnter", EventArgs.Empty);
+            Raise(grid, "OnLeave", EventArgs.Empty);
+            Assert.Equal("enter leave", focus);
 
             // A click on a combo cell and then on another row leaves the task as it was; a pick
             // is saved, the grid moves on and the tree counts follow.
@@ -483,11 +490,26 @@ namespace EldeTec.Tests
         public void DeleteTask()
         {
             Start();
+            int warned = 0;
+            App.Tasks.TasksWillDelete += (sender, e) => warned++;
             Add("Buy milk");
             Add("Call Bob");
             Select("Buy milk");
             Answer(() => Click("deleteButton"), "OK");
             Assert.Equal("Call Bob", Titles());
+            Assert.Equal(1, warned);
+
+            // Cancel on the subtask question keeps every task, those met before the parent too.
+            Add("Pay tax");
+            Select("Call Bob");
+            Answer(() => Click("childButton"), "Pay");
+            Select("Call Bob", "Pay tax");
+            Answer(() => Click("deleteButton"), "OK", "Cancel");
+            Assert.Equal("Call Bob, Pay, Pay tax", string.Join(", ", App.Tasks.OriginalList.Select(t => t.Title).OrderBy(t => t)));
+            // A task whose title cell is open goes without renaming the task that takes its row.
+            ClickCell(Get<TaskListView>("taskListView"), "Task", App.Tasks.IndexOf(Named("Pay")));
+            Answer(() => Click("deleteButton"), "OK");
+            Assert.Equal("Call Bob, Pay tax", string.Join(", ", App.Tasks.OriginalList.Select(t => t.Title).OrderBy(t => t)));
         }
 
         [Fact]
@@ -634,6 +656,12 @@ namespace EldeTec.Tests
             Goal run = App.Goals.Find("Run 5k");
             Assert.Equal(new object[] { GoalType.LongTerm, App.Goals.Find("Health").ID }, new object[] { run.Level, run.ContributesID });
             Assert.False(App.Settings.GoalDialogRect.IsEmpty);
+            // Back in the goal list, the level groups count their tasks.
+            var tree = Get<FilterTreeView>("filterTree");
+            Add("Jog", t => t.Goal = run);
+            Label(tree, null, "All Tasks");
+            Click("useGoalListToolStripMenuItem");
+            Assert.Equal("Long-term Goals (1)", Label(tree, "Goals", "Long-term Goals"));
         }
 
         [Fact]
@@ -699,6 +727,22 @@ namespace EldeTec.Tests
             Assert.Equal(saved, App.CustomFilters.Find("Mine").Filter);
             Answer(() => Click("deleteFilterToolStripMenuItem"), "Yes");
             Assert.Empty(App.CustomFilters);
+
+            // After a middle rule is removed and a rule added, Remove takes away the added rule.
+            string[] kept = null;
+            Answer(() => Click("newFilterToolStripMenuItem"), (Action<Form>)(f =>
+            {
+                Button add = All<Button>(f).First(b => b.Text == "Add Rule...");
+                add.PerformClick();
+                add.PerformClick();
+                All<CustomFilterTermControl>(f).Last().SelectedProperty = "Starred";
+                Find<Button>(All<CustomFilterOpControl>(f).First(), "trashButton").PerformClick();
+                add.PerformClick();
+                Find<Button>(All<CustomFilterOpControl>(f).Last(), "trashButton").PerformClick();
+                kept = All<CustomFilterTermControl>(f).Select(t => t.SelectedProperty).ToArray();
+                f.CancelButton.PerformClick();
+            }));
+            Assert.Equal(new[] { "Priority", "Starred" }, kept);
         }
 
         [Fact]
@@ -755,6 +799,12 @@ namespace EldeTec.Tests
             paint.Goal = App.Goals.Find("Get fit");
             Drop(tree, Node(tree, null, "Goals"), Node(tree, "Goals", "Get fit"));
             Assert.Equal("Get fit (1)", Label(tree, "Goals", "Get fit"));
+            // In the goal list, a goal dropped on a level group takes that level.
+            Click("useGoalListToolStripMenuItem");
+            Label(tree, "Goals", "Short-term Goals");
+            TreeNode fit = Node(tree, "Goals", "Lifetime Goals").Nodes.Cast<TreeNode>().Single();
+            Drop(tree, Node(tree, "Goals", "Short-term Goals"), fit);
+            Assert.Equal(GoalType.ShortTerm, App.Goals.Find("Get fit").Level);
 
             Click("showNoteListToolStripMenuItem");
             Answer(() => Click("nbNewProjectMenu"), "Ideas");
@@ -1103,6 +1153,14 @@ namespace EldeTec.Tests
             Assert.Equal("EldeTec", form.Text);
             Assert.Equal("keep", string.Join(", ", App.Tasks.OriginalList.Select(t => t.Title)));
             Assert.Contains("more", File.ReadAllText(other));
+
+            // A default file that is not there leaves the open file in use.
+            string second = Path.Combine(Path.GetDirectoryName(other), "Second.xml");
+            Answer(() => Click("saveAsToolStripMenuItem"), FileName(second));
+            File.Delete(Settings.DefaultTaskFile);
+            Click("useDefaultTaskFileToolStripMenuItem");
+            Assert.Equal(second, App.Settings.TaskFileName);
+            Assert.Equal("EldeTec - " + second, form.Text);
         }
 
         [Fact]

@@ -240,13 +240,14 @@ namespace EldeTec.Forms
         }
 
         /// <summary>
-        /// Tag and name suffix use the count before adding. Tags are set once and never renumbered,
-        /// and OpControl_TrashPressed looks rows up by tag, not by list position.
+        /// Tag and name suffix follow the last term's tag, so a tag is not used twice after a row
+        /// is removed. Tags are set once and never renumbered, and OpControl_TrashPressed looks
+        /// rows up by tag, not by list position.
         /// </summary>
         private CustomFilterTermControl AddTermControl()
         {
             CustomFilterTermControl ctc = new CustomFilterTermControl();
-            int count = _termControls.Count;
+            int count = (int)_termControls[_termControls.Count - 1].Tag + 1;
             ctc.Name += count.ToString();
             ctc.Tag = count;
             ctc.Margin = new Padding(6, 0, 6, 5);
@@ -257,10 +258,13 @@ namespace EldeTec.Forms
             return ctc;
         }
 
+        /// <summary>
+        /// Added just before its term, so its tag is the last term's tag.
+        /// </summary>
         private UserControls.CustomFilterOpControl AddOpControl()
         {
             UserControls.CustomFilterOpControl ctc = new UserControls.CustomFilterOpControl();
-            int count = _opControls.Count;
+            int count = (int)_termControls[_termControls.Count - 1].Tag;
             ctc.Name += count.ToString();
             ctc.Tag = count;
             ctc.Margin = new Padding(10, 5, 10, 0);
