@@ -308,6 +308,9 @@ namespace EldeTec
                         // continue without another Read.
                         case "ID":
                             retVal.id = r.ReadElementContentAsInt();
+                            // New goals are numbered below every loaded local ID.
+                            if (retVal.id < maxOwnID)
+                                maxOwnID = retVal.id;
                             continue;
                         case "ContributesID":
                             retVal.contributesID = r.ReadElementContentAsInt();

@@ -436,6 +436,9 @@ namespace EldeTec
                     {
                         case "ID":
                             t.ID = r.ReadElementContentAsInt();
+                            // New notes are numbered below every loaded local ID.
+                            if (t.ID < maxOwnID)
+                                maxOwnID = t.ID;
                             break;
                         case "Title":
                             t.title = (r.ReadElementString());

@@ -898,6 +898,7 @@ namespace EldeTec
 			DefaultCellStyle.SelectionBackColor = SystemColors.Highlight;
 			this.SetColumnLayout();
 			RedrawSelectedRows();
+			base.OnEnter(e);
 		}
 
 		protected override void OnLeave(EventArgs e)

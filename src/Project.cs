@@ -219,7 +219,12 @@ namespace EldeTec
                     case XmlNodeType.Element:
                         // Writes the fields directly, so no tasks are relabelled while loading.
                         if (r.Name == "ID")
+                        {
                             p.id = r.ReadElementContentAsInt();
+                            // New projects are numbered below every loaded local ID.
+                            if (p.id < maxOwnID)
+                                maxOwnID = p.id;
+                        }
                         else if (r.Name == "Title")
                             p.title = r.ReadElementString();
                         else if (r.Name == "Archived")

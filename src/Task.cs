@@ -2112,6 +2112,9 @@ namespace EldeTec {
           switch (r.Name) {
           case "ID":
             t.ID = r.ReadElementContentAsInt();
+            // New tasks are numbered below every loaded local ID.
+            if (t.ID < maxOwnID)
+              maxOwnID = t.ID;
             break;
           case "Order":
             t.Order = r.ReadElementContentAsInt();

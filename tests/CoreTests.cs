@@ -222,6 +222,16 @@ namespace EldeTec.Tests
                 .Select(x => x.Title).OrderBy(x => x).ToArray();
             Assert.Equal(new[] { "Crate" }, selected("In boxes"));
             Assert.Equal(new[] { "Pack", "Shoes" }, selected("Not in boxes"));
+
+            // So are new tasks, in a data set started afresh.
+            app = TestSupport.NewApp();
+            Task.maxOwnID = 0;
+            App.Tasks.Remove(AddTask("Old"));
+            Task tape = AddTask("Tape");
+            app.Save();
+            Task.maxOwnID = 0;
+            Assert.True(app.OpenFile(App.Settings.TaskFileName));
+            Assert.NotEqual(tape.ID, AddTask("Rope").ID);
         }
 
         [Fact]
