@@ -291,8 +291,6 @@ namespace EldeTec
                                                         printArea.Right, y + _printFontHeight + Padding);
 
                     //Advance to the next line
-                    printArea.Y += _lineHeight;
-                    printArea.Height -= _lineHeight;
                     y += _lineHeight;
 
                     x = printArea.Left + Padding + 1;
@@ -466,8 +464,6 @@ namespace EldeTec
                                                         printArea.Right, y + _printFontHeight + Padding);
 
                     //Advance to the next line
-                    printArea.Y += _lineHeight;
-                    printArea.Height -= _lineHeight;
                     y += _lineHeight;
 
                     x = printArea.Left + Padding + 1;

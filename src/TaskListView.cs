@@ -963,7 +963,7 @@ namespace EldeTec
 				visibleColumnsByDisplayIndex.Clear();
 			foreach (DataGridViewColumn column in this.Columns)
 			{
-				if (column.Visible && column.DisplayIndex < Columns.Count)
+				if (column.Visible)
 				{
 					visibleColumnsByDisplayIndex[column.DisplayIndex] = column;
 					if (column.DisplayIndex > maxIndex)

@@ -118,14 +118,10 @@ namespace EldeTec {
         int x;
         // Bare digits are read as HHMM, e.g. 930 gives 9:30 AM and 0 gives 12:00 AM.
         if (int.TryParse(TextBox.Text, out x) && x >= 0 && x <= 2359 && x % 100 < 60) {
-          if (x >= 0 && x <= 2359) {
-            int hour   = x / 100; // 245 / 100 = 2.
-            int minute = x - (hour * 100); // 245 - 200 = 45.
-            if (hour < 24 && minute < 60) {
-              dt = DateTime.Today + new TimeSpan(hour, minute, 0);
-              TextBox.Text = dt.ToShortTimeString();
-            }
-          }
+          int hour   = x / 100; // 245 / 100 = 2.
+          int minute = x - (hour * 100); // 245 - 200 = 45.
+          dt = DateTime.Today + new TimeSpan(hour, minute, 0);
+          TextBox.Text = dt.ToShortTimeString();
         }
         else { 
           // Text that is neither a time nor an HHMM number, such as 2400 or 1275, is replaced

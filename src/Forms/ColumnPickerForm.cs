@@ -135,17 +135,6 @@ namespace EldeTec.Forms
         }
 
         /// <summary>
-        /// Returns the first column whose header text matches, or null.
-        /// </summary>
-        private DataGridViewColumn FindColumnWithTitle(String title, DataGridViewColumnCollection columns)
-        {
-            foreach (DataGridViewColumn column in columns)
-                if (column.HeaderText == title)
-                    return column;
-            return null;
-        }
-
-        /// <summary>
         /// Sizes the list and its only column to the widest measured item string. When nothing is
         /// measured, the designer width is kept.
         /// </summary>
