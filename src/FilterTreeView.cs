@@ -1445,6 +1445,7 @@ namespace EldeTec {
 		} // ApplyFilter
 		
 		public void AllTasksCommand () {
+			SelectedNode = Nodes[0];
 			ApplyFilter();
 		}
 		

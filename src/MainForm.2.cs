@@ -105,8 +105,8 @@ namespace EldeTec
             CurrentFilter = e.Filter;
             Note ci = notebookView.CurrentNote;
 
-            App.Notes.Filter = e.Filter;
             notebookView.EndEdit();
+            App.Notes.Filter = e.Filter;
             UpdateFilterDisplay();
 
             if (ci != null && App.Notes.IsFiltered(ci))

@@ -525,7 +525,7 @@ namespace EldeTec
                     App.Notes.Add(note);
                     notebookView.CurrentNote = note;
                     int last = notebookView.DisplayedRowCount(false) + first;
-                    if (last < notebookView.CurrentNoteIndex)
+                    if (last <= notebookView.CurrentNoteIndex)
                     {
                         first = first + notebookView.CurrentNoteIndex - last + 1;
                     }

@@ -336,9 +336,11 @@ namespace EldeTec
 					    string href = html.Substring(strIdx, endIdx - strIdx);
 					    AppendText(href);
 
-					    // Parsing resumes after the next "a>", so the link's inner text is dropped
-					    // and only the address is shown.
-					    startIndex = html.IndexOf("a>", strIdx, StringComparison.Ordinal) + 2;
+					    // Parsing resumes after the next "a>" in either case, so the link's inner
+					    // text is dropped and only the address is shown; a link never closed ends
+					    // the text.
+					    int linkEnd = html.IndexOf("a>", strIdx, StringComparison.OrdinalIgnoreCase);
+					    startIndex = linkEnd < 0 ? -1 : linkEnd + 2;
 				    } 
 				    else 
 				    {
@@ -403,6 +405,11 @@ namespace EldeTec
 							    {
 								    return nextTagCloseIndex+1;
 							    }
+							    // An entry left open ends with its list, which reads the tag again.
+							    if (startTag == "li") 
+							    {
+								    return firstTagIndex;
+							    }
 							    startIndex = nextTagCloseIndex+1;
 							    break;
 						    case "ol":
@@ -422,10 +429,19 @@ namespace EldeTec
 							    {
 								    return nextTagCloseIndex+1;
 							    }
+							    if (startTag == "li") 
+							    {
+								    return firstTagIndex;
+							    }
 							    startIndex = nextTagCloseIndex+1;
 							    break;
 						    case "li":
 						    case "LI":
+							    // An entry left open ends where the next one starts.
+							    if (startTag == "li") 
+							    {
+								    return firstTagIndex;
+							    }
 							    AppendText("\r\n");
 							    for (int i = 0; i < indent; ++i) 
 							    {
@@ -565,9 +581,9 @@ namespace EldeTec
                         pos++;
                         continue;
 			    }
-			    // A control word is letters followed by an optional number and a space, such as
-			    // "fs20 ".
-			    re = new Regex(@"([\{a-z]+)([0-9]*) ", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+			    // A control word right after the backslash is letters followed by an optional
+			    // number and an optional space, such as "fs20 ".
+			    re = new Regex(@"\G([\{a-z]+)([0-9]*) ?", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 			    mm = re.Match(rtf, pos);
 			    string cmd = mm.Groups[1].ToString();
 			    string arg = mm.Groups[2].ToString();
@@ -656,10 +672,9 @@ namespace EldeTec
 			if (TextLength <= 0)
 				return string.Empty;
 
-			// With a single line the whole content is the current line; Text here goes through
-			// GetHTML.
+			// With a single line the whole content is the current line.
 			if (Lines.Length <= 1)
-				return Text;
+				return base.Text;
 				
 			int cur = GetFirstCharIndexOfCurrentLine();
 			
@@ -849,7 +864,7 @@ namespace EldeTec
 						{
 							if (!string.IsNullOrEmpty(Lines[i]) && (curIdx = ContentStart(Lines[i])) >= 0)
 							{
-								if (Lines[i].Substring(curIdx, 2) == "• ")
+								if (Lines[i].Substring(curIdx).StartsWith("• ", StringComparison.Ordinal))
 								{
 									Select(GetFirstCharIndexFromLogicalLine(i) + curIdx, 2);
 									SelectedText = "";
@@ -1025,7 +1040,9 @@ namespace EldeTec
 						
 						for (int i = index; i <= lastIndex; i++)
 						{
-							if (Lines[i].Substring(curIdx, 2) == "• ")
+							if (string.IsNullOrEmpty(Lines[i]) || (curIdx = ContentStart(Lines[i])) < 0)
+								continue;
+							if (Lines[i].Substring(curIdx).StartsWith("• ", StringComparison.Ordinal))
 							{
 								Select(GetFirstCharIndexFromLogicalLine(i) + curIdx, 2);
 								SelectedText = "";

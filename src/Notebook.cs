@@ -270,12 +270,11 @@ namespace EldeTec
         /// </summary>
         public bool IsSearching
         {
-            // Checks only "Title>", while IsFiltered also treats "AllText>" as a search.
             get
             {
                 if (Filter == null)
                     return false;
-                return Filter.Contains("Title>");
+                return Filter.Contains("Title>") || Filter.Contains("AllText>");
             }
         }
 

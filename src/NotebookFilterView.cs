@@ -293,6 +293,7 @@ namespace EldeTec {
 		}
 		#endregion
 		public void AllNotesCommand() {
+			SelectedNode = Nodes[0];
 			ApplyFilter();
 		}
 

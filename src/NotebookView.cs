@@ -460,7 +460,7 @@ namespace EldeTec
 					int col = indexedOrder[i];
 					Columns[col].DisplayIndex = i;
 					if (col == 0)
-						Columns[i].Width = iconSize + 4;
+						Columns[col].Width = iconSize + 4;
 
 					Columns[i].Visible = App.Settings.NoteColumnVisibilities[i];
 				}

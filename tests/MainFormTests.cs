@@ -966,6 +966,57 @@ namespace EldeTec.Tests
             Assert.Equal(new[] { "x", "y" }, App.Notes.Select(n => n.Title));
         }
 
+        [Fact]
+        public void NoteTextIsShownWithItsLinksAndLists()
+        {
+            Start();
+            Click("showNoteListToolStripMenuItem");
+            Answer(() => Click("newNoteButton"), "Garden");
+            Answer(() => Click("newNoteButton"), "Shed");
+            App.Notes[0].Text = "<a href=\"http://x.org\">site</A> and <ul><li>peas<li>beans</ul>done";
+            App.Notes[1].Text = "<a href=\"http://y.org\">site";
+            var notes = Get<NotebookView>("notebookView");
+            NoteBox box = All<NoteBox>(Get<NoteView>("notebookNoteView")).First();
+            notes.CurrentNote = App.Notes[0];
+            Assert.Equal(new[] { "http://x.org and ", "", "    • peas", "    • beans", "done" }, box.Lines);
+            notes.CurrentNote = App.Notes[1];
+            Assert.Equal("http://y.org", box.Lines.Single());
+        }
+
+        [Fact]
+        public void NotePanelTurnsBulletsIntoNumbers()
+        {
+            Start();
+            Click("showNoteListToolStripMenuItem");
+            Answer(() => Click("newNoteButton"), "Packing");
+            var view = Get<NoteView>("notebookNoteView");
+            NoteBox box = All<NoteBox>(view).First();
+            Action<string> press = button =>
+            {
+                box.SelectAll();
+                All<ToolStrip>(view).SelectMany(s => s.Items.Cast<ToolStripItem>()).First(b => b.Name == button).PerformClick();
+            };
+            // Bullets of different indents, then a bullet list with a plain line under it.
+            box.Text = "      boots\r\nx";
+            press("bulletButton");
+            press("numberButton");
+            Assert.Equal(new[] { "1. boots", "2. x" }, box.Lines.Where(l => l != "").Select(l => l.Trim()));
+            box.Text = "    • boots\r\nx";
+            press("numberButton");
+            Assert.Equal(new[] { "1. boots", "2. x" }, box.Lines.Where(l => l != "").Select(l => l.Trim()));
+        }
+
+        [Fact]
+        public void TheNoteIconColumnStaysNarrowWhereverItIsShown()
+        {
+            Start();
+            App.Settings.NoteColumnIndexes = new[] { 1, 0, 2, 3, 4 };
+            Click("showNoteListToolStripMenuItem");
+            var notes = Get<NotebookView>("notebookView");
+            Raise(notes, "OnEnter", EventArgs.Empty);
+            Assert.True(notes.Columns[1].Width > notes.Columns[0].Width);
+        }
+
         // View options
 
         [Fact]
