@@ -323,7 +323,7 @@ namespace EldeTec
 
             // This replaces the array allocated above. Its length is the enum's name count, not
             // PROPERTIES_COUNT.
-            TaskProperties = (string[])Enum.GetNames(typeof(EldeTec.Business_Objects.TaskProperties));
+            TaskProperties = Enum.GetNames(typeof(EldeTec.Business_Objects.TaskProperties));
 
             // The loop bound is PROPERTIES_COUNT, so TaskPropertiesShowing keeps its fixed length
             // while TaskProperties follows the enum.
@@ -1327,9 +1327,9 @@ namespace EldeTec
                             {
                                 // The width is read as a double and truncated, so a value such as
                                 // 80.7 loads as 80.
-                                int w1 = (int)r.ReadElementContentAsDouble();
-                                if (w1 > 0)
-                                    s.ColumnWidths[index++] = w1;
+                                int width = (int)r.ReadElementContentAsDouble();
+                                if (width > 0)
+                                    s.ColumnWidths[index++] = width;
                             }
                             else
                                 r.Read();//skip it.
@@ -1339,9 +1339,9 @@ namespace EldeTec
                                 index = 0;
                             if (index < Settings.COLUMN_COUNT)
                             {
-                                int w1 = r.ReadElementContentAsInt();
-                                if (w1 > 0)
-                                    s.ColumnFillWeights[index++] = w1;
+                                int weight = r.ReadElementContentAsInt();
+                                if (weight > 0)
+                                    s.ColumnFillWeights[index++] = weight;
                             }
                             else
                                 r.Read();//skip it.
@@ -1588,9 +1588,9 @@ namespace EldeTec
                             if (index < NOTE_COLUMN_COUNT)
                             {
                                 // As with task columns, the width is truncated from a double.
-                                int w1 = (int)r.ReadElementContentAsDouble();
-                                if (w1 > 0)
-                                    s.NoteColumnWidths[index++] = w1;
+                                int width = (int)r.ReadElementContentAsDouble();
+                                if (width > 0)
+                                    s.NoteColumnWidths[index++] = width;
                             }
                             else
                                 r.Read();//skip it.
@@ -1771,8 +1771,7 @@ namespace EldeTec
                 }
                 else if(r.MoveToContent() == XmlNodeType.Element)
                 {
-                    string name1 = r.Name;
-                    switch(name1)
+                    switch(r.Name)
                     {
                         case "SortDescription":
                             // Task sort properties are resolved on Task, and note sort properties
@@ -1800,7 +1799,7 @@ namespace EldeTec
         /// property name that does not exist on the type returns null. Any direction other than
         /// "Ascending" is treated as descending.
         /// </summary>
-        static ListSortDescription ReadSortDescription(XmlReader r, Type T)
+        static ListSortDescription ReadSortDescription(XmlReader r, Type type)
         {
             string property = "";
             string direction = "";
@@ -1811,7 +1810,7 @@ namespace EldeTec
                     if (r.Name == "SortDescription") 
                     {
                         r.Read();
-                        PropertyDescriptor pd = TypeDescriptor.GetProperties(T)[property];
+                        PropertyDescriptor pd = TypeDescriptor.GetProperties(type)[property];
                         if (pd == null) return null;
                         return new ListSortDescription(pd, direction == "Ascending" ? ListSortDirection.Ascending : ListSortDirection.Descending);
                     }
