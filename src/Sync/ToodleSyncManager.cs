@@ -1198,7 +1198,7 @@ namespace EldeTec.Sync
 			// Send updates to Toodledo
 			for ( int i = 0; i < App.Contexts.OriginalList.Count; i++ )
 			{
-				bool localExists = true;
+				bool missingOnServer = true;
 				EldeTec.Context c = App.Contexts.OriginalList[ i ];
 				// Only contexts that already have a server ID and were not uploaded in this pass
 				// are compared. The ones just added already match the server.
@@ -1208,7 +1208,7 @@ namespace EldeTec.Sync
 					{
 						if ( c.ID == t.ID )
 						{
-							localExists = false;
+							missingOnServer = false;
 
 							// If local data hasn't been edited yet, just update the local data from remote
 							if ( c.Title == t.Title )
@@ -1240,7 +1240,7 @@ namespace EldeTec.Sync
 					}
 
 					// If local context not found in remote list, delete it from local list
-					if ( localExists )
+					if ( missingOnServer )
 					{
 						// A local context that has a server ID but is missing from the server list
 						// was deleted remotely. It is removed from the underlying list, and i--
@@ -1473,7 +1473,7 @@ namespace EldeTec.Sync
 			// Send updates to Toodledo
 			for ( int i = 0; i < App.Projects.OriginalList.Count; i++ )
 			{
-				bool localExists = true;
+				bool missingOnServer = true;
 				Project p = App.Projects.OriginalList[ i ];
 				if ( p.ID > 0 && _addedProjects.IndexOf( p.ID ) < 0 )
 				{
@@ -1481,7 +1481,7 @@ namespace EldeTec.Sync
 					{
 						if ( p.ID == f.ID )
 						{
-							localExists = false;
+							missingOnServer = false;
 
 							// If local data hasn't been edited yet, just update the local data from remote
 							if ( p.Title == f.Title &&
@@ -1519,7 +1519,7 @@ namespace EldeTec.Sync
 					}
 
 					// If local project not found in remote list, delete it from local list
-					if ( localExists )
+					if ( missingOnServer )
 					{
 						App.Projects.OriginalList.RemoveAt( i-- );
 						_hasChangedLocalData = true;
@@ -1673,7 +1673,7 @@ namespace EldeTec.Sync
 
 		private bool SyncGoals()
 		{
-			EldeTec.Goal tag = null;
+			EldeTec.Goal g2 = null;
 			Slug();
 			try
 			{
@@ -1747,7 +1747,7 @@ namespace EldeTec.Sync
 			_ignoreChangeEvents++;
 			for ( int i = 0; i < _addedGoals.Count; i++ )
 			{
-				tag = null;
+				g2 = null;
 				int id = _addedGoals[ i ];
 				EldeTec.Goal g = App.Goals.OriginalList.Find(
 					delegate( EldeTec.Goal tg ) { return tg.ID == id; } );
@@ -1757,16 +1757,16 @@ namespace EldeTec.Sync
 					{
 						if ( f.Title == g.Title )
 						{
-							tag = App.Goals.OriginalList.Find(
+							g2 = App.Goals.OriginalList.Find(
 								delegate( EldeTec.Goal tg ) { return tg.Title == g.Title; } );
-							if ( tag == null )
+							if ( g2 == null )
 								break;
-							tag.ID = f.ID;
+							g2.ID = f.ID;
 							break;
 						}
 					}
 
-					if ( tag == null )
+					if ( g2 == null )
 					{
 						Slug();
 						try
@@ -1797,7 +1797,7 @@ namespace EldeTec.Sync
 			// Send updates to Toodledo
 			for ( int i = 0; i < App.Goals.OriginalList.Count; i++ )
 			{
-				bool localExists = true;
+				bool missingOnServer = true;
 				EldeTec.Goal g = App.Goals.OriginalList[ i ];
 				if ( g.ID > 0 && _addedGoals.IndexOf( g.ID ) < 0 )
 				{
@@ -1805,7 +1805,7 @@ namespace EldeTec.Sync
 					{
 						if ( g.ID == f.ID )
 						{
-							localExists = false;
+							missingOnServer = false;
 
 							// If local data hasn't been edited yet, just update the local data from remote
 							if ( g.Title == f.Title &&
@@ -1846,7 +1846,7 @@ namespace EldeTec.Sync
 						}
 					}
 					// If local goal not found in remote list, delete it from local list
-					if ( localExists )
+					if ( missingOnServer )
 					{
 						App.Goals.OriginalList.RemoveAt( i-- );
 						_hasChangedLocalData = true;
@@ -1998,16 +1998,16 @@ namespace EldeTec.Sync
 				// Check parent tasks first to make sure children can find the parent
 				if (task.HasSubtasks)
 				{
-					Net.Toodledo.Task found2 = null;
+					Net.Toodledo.Task found = null;
 					foreach (Net.Toodledo.Task tdTask in toodleTasks)
 					{
 						if (tdTask.ID == task.ID)
 						{
-							found2 = tdTask;
+							found = tdTask;
 						}
 					}
 
-					if (found2 == null)
+					if (found == null)
 					{
 						// Toodledo doesn't have this task, send it to the server
 						System.Diagnostics.Trace.WriteLine("Adding local parent task to server, id=" + task.ID);
@@ -2225,15 +2225,15 @@ namespace EldeTec.Sync
 				Net.Toodledo.Task task = response[ i ] as Net.Toodledo.Task;
 				if ( task != null )
 				{
-					Task uadded = tasks[ i ];
+					Task local = tasks[ i ];
 					// The server echoes back a reference equal to the absolute value of the local
 					// ID. An unsaved task with ID -12 is matched to a response whose Ref is 12.
 					// Only then does the task take the server ID and leave the added list.
-					if ( ( uadded.ID < 0 ? -uadded.ID : uadded.ID ) == task.Ref )
+					if ( ( local.ID < 0 ? -local.ID : local.ID ) == task.Ref )
 					{
-						System.Diagnostics.Trace.WriteLine( "Changing ID " + uadded.ID + " to " + task.ID );
-						_addedTasks.Remove( uadded.ID );
-						uadded.ID = task.ID;
+						System.Diagnostics.Trace.WriteLine( "Changing ID " + local.ID + " to " + task.ID );
+						_addedTasks.Remove( local.ID );
+						local.ID = task.ID;
 					}
 					else if ( reportErrors && !_autoSyncing )
 					{
@@ -2317,21 +2317,21 @@ namespace EldeTec.Sync
 
 			System.Diagnostics.Trace.WriteLine( "Toodledo opened task data service" );
 
-			List<Net.Toodledo.Task> chrTasks = new List<Net.Toodledo.Task>();
+			List<Net.Toodledo.Task> changedTasks = new List<Net.Toodledo.Task>();
 			double serverTime = Toodledo.ConvertToUnixTimestamp( _lastSync );
 			// Changed tasks are fetched only when the account reports a task edit after the last
-			// successful sync. Otherwise chrTasks stays empty, and every local edit is uploaded
+			// successful sync. Otherwise changedTasks stays empty, and every local edit is uploaded
 			// without a time comparison.
 			if ( _lastTaskEdit > _lastSync )
 			{
 				try
 				{
-					chrTasks = _tds.GetTasks( serverTime );
-					if ( chrTasks != null )
+					changedTasks = _tds.GetTasks( serverTime );
+					if ( changedTasks != null )
 					{
-						System.Diagnostics.Trace.WriteLine( "Toodledo got " + chrTasks.Count + " changed tasks" );
+						System.Diagnostics.Trace.WriteLine( "Toodledo got " + changedTasks.Count + " changed tasks" );
 
-						foreach ( var item in chrTasks )
+						foreach ( var item in changedTasks )
 						{
 							System.Diagnostics.Trace.WriteLine( item.Title + ", order = " + item.Order );
 						}
@@ -2383,15 +2383,15 @@ namespace EldeTec.Sync
 						return false;
 				}
 
-				// Remove from chrTasks list (which is all edits and adds)
+				// Remove from changedTasks list (which is all edits and adds)
 				foreach ( int del in _deletedTasks )
 				{
 					if ( del > 0 )
 					{
-						Net.Toodledo.Task t = FindToodleTask( chrTasks , del );
-						if ( t != null && chrTasks != null )
+						Net.Toodledo.Task t = FindToodleTask( changedTasks , del );
+						if ( t != null && changedTasks != null )
 						{
-							chrTasks.Remove( t );
+							changedTasks.Remove( t );
 						}
 					}
 				}
@@ -2514,7 +2514,7 @@ namespace EldeTec.Sync
 						{
 							System.Diagnostics.Trace.Write( "Edited task, id=" + id.ToString() + " " );
 
-							Net.Toodledo.Task t = FindToodleTask( chrTasks , id );
+							Net.Toodledo.Task t = FindToodleTask( changedTasks , id );
 							if ( t != null )
 							{
 								System.Diagnostics.Trace.WriteLine( "found on server, id=" + id.ToString() );
@@ -2570,12 +2570,12 @@ namespace EldeTec.Sync
 			edited.Clear();
 
 			// find any new tasks and edited tasks from Toodledo
-			if ( chrTasks != null && chrTasks.Count > 0 )
+			if ( changedTasks != null && changedTasks.Count > 0 )
 			{
 				_status = "Looking for changed tasks on Toodledo";
 				_worker.ReportProgress( 60 );
 
-				foreach ( Net.Toodledo.Task t in chrTasks )
+				foreach ( Net.Toodledo.Task t in changedTasks )
 				{
 					Task local = App.Tasks.FindUnfiltered( t.ID );
 					// Either add or update the local list
@@ -2660,14 +2660,14 @@ namespace EldeTec.Sync
 				return;
 
 			// Set up the Toodledo Note objects for adding
-			List<Net.Toodledo.Note> ttasks = new List<Net.Toodledo.Note>();
+			List<Net.Toodledo.Note> tnotes = new List<Net.Toodledo.Note>();
 			foreach ( Note note in notes )
 			{
-				ttasks.Add( note.ToToodleNote() );
+				tnotes.Add( note.ToToodleNote() );
 			}
 
 			// Add the Toodledo Notes
-			List<object> response = _nds.AddNotes( ttasks );
+			List<object> response = _nds.AddNotes( tnotes );
 
 			if ( response == null )
 			{
@@ -2681,15 +2681,15 @@ namespace EldeTec.Sync
 				Net.Toodledo.Note note = response[ i ] as Net.Toodledo.Note;
 				if ( note != null )
 				{
-					Note uadded = notes[ i ];
+					Note local = notes[ i ];
 					// Notes pair the response with the request in the same way as tasks: local ID
 					// -5 matches Ref 5. This relies on the response being in the same order as the
 					// request list.
-					if ( ( uadded.ID < 0 ? -uadded.ID : uadded.ID ) == note.Ref )
+					if ( ( local.ID < 0 ? -local.ID : local.ID ) == note.Ref )
 					{
-						System.Diagnostics.Trace.WriteLine( "Changing ID " + uadded.ID + " to " + note.ID );
-						_addedNotes.Remove( uadded.ID );
-						uadded.ID = note.ID;
+						System.Diagnostics.Trace.WriteLine( "Changing ID " + local.ID + " to " + note.ID );
+						_addedNotes.Remove( local.ID );
+						local.ID = note.ID;
 					}
 					else if ( reportErrors && !_autoSyncing )
 					{
@@ -2784,7 +2784,7 @@ namespace EldeTec.Sync
 				_nds.Key = Session.Key;
 			}
 
-			List<Net.Toodledo.Note> chrNotes = new List<Net.Toodledo.Note>();
+			List<Net.Toodledo.Note> changedNotes = new List<Net.Toodledo.Note>();
 			double serverTime = Toodledo.ConvertToUnixTimestamp( _lastSync );
 
 			// Notes that have never fully synced are fetched in full, with no timestamp filter.
@@ -2795,10 +2795,10 @@ namespace EldeTec.Sync
 				{
 					try
 					{
-						chrNotes = _nds.GetNotes(serverTime);
-						if (chrNotes != null)
+						changedNotes = _nds.GetNotes(serverTime);
+						if (changedNotes != null)
 						{
-							System.Diagnostics.Trace.WriteLine("Toodledo got " + chrNotes.Count + " notes");
+							System.Diagnostics.Trace.WriteLine("Toodledo got " + changedNotes.Count + " notes");
 						}
 					}
 					catch (ToodleException e)
@@ -2812,10 +2812,10 @@ namespace EldeTec.Sync
 			{
 				try
 				{
-					chrNotes = _nds.GetNotes();
-					if (chrNotes != null)
+					changedNotes = _nds.GetNotes();
+					if (changedNotes != null)
 					{
-						System.Diagnostics.Trace.WriteLine("Toodledo got " + chrNotes.Count + " notes");
+						System.Diagnostics.Trace.WriteLine("Toodledo got " + changedNotes.Count + " notes");
 					}
 				}
 				catch (ToodleException e)
@@ -2863,15 +2863,15 @@ namespace EldeTec.Sync
 						return;
 				}
 
-				// Remove from chrNotes list (which is all edits and adds)
+				// Remove from changedNotes list (which is all edits and adds)
 				foreach ( int del in _deletedNotes )
 				{
 					if ( del > 0 )
 					{
-						Net.Toodledo.Note t = FindToodleNote( chrNotes , del );
-						if ( t != null && chrNotes != null )
+						Net.Toodledo.Note t = FindToodleNote( changedNotes , del );
+						if ( t != null && changedNotes != null )
 						{
-							chrNotes.Remove( t );
+							changedNotes.Remove( t );
 						}
 					}
 				}
@@ -2958,7 +2958,7 @@ namespace EldeTec.Sync
 						{
 							System.Diagnostics.Trace.Write( "Edited Note, id=" + id.ToString() + " " );
 
-							Net.Toodledo.Note t = FindToodleNote( chrNotes , id );
+							Net.Toodledo.Note t = FindToodleNote( changedNotes , id );
 							if ( t != null )
 							{
 								System.Diagnostics.Trace.WriteLine( "found on server, id=" + id.ToString() );
@@ -3007,12 +3007,12 @@ namespace EldeTec.Sync
 			edited.Clear();
 
 			// find any new notes and edited notes from Toodledo
-			if ( chrNotes != null && chrNotes.Count > 0 )
+			if ( changedNotes != null && changedNotes.Count > 0 )
 			{
 				_status = "Looking for changed notes on Toodledo";
 				_worker.ReportProgress( 60 );
 
-				foreach ( Net.Toodledo.Note t in chrNotes )
+				foreach ( Net.Toodledo.Note t in changedNotes )
 				{
 					Note local = App.Notes.FindUnfiltered( t.ID );
 					// Either add or update the local list
