@@ -56,7 +56,7 @@ namespace EldeTec {
             get { return updateURL; }
         }   
 
-        string XML_FILE = App.Settings.UpdateURL;
+        string versionFileURL = App.Settings.UpdateURL;
 
         public UpdateManager() {
 
@@ -65,7 +65,7 @@ namespace EldeTec {
         public bool ReadLatest() {
             try {
 
-                HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(XML_FILE);
+                HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(versionFileURL);
                 req.Timeout = 120000; /*2 minutes*/
 
                 using (XmlReader reader = XmlReader.Create(req.GetResponse().GetResponseStream())) {
