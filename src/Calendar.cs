@@ -242,28 +242,28 @@ namespace EldeTec {
 
             for (int row = 0; row < 6; row++) {
                 for (int i = 0; i < 7; i++) {
-                    DataGridViewCell cellRange = monthGridView.Rows[row].Cells[i];
+                    DataGridViewCell cell = monthGridView.Rows[row].Cells[i];
                     DateTime currentDate = firstShowDate.AddDays(row * 7 + i);
                     // Days outside the shown month are greyed. Today is red, or pink when it falls
                     // outside the month.
                     if (currentDate.Month == showDate.Month) {
                         if (currentDate == today) {
-                            cellRange.Style.ForeColor = Color.Red;
-                            cellRange.Style.SelectionForeColor = Color.Red;
+                            cell.Style.ForeColor = Color.Red;
+                            cell.Style.SelectionForeColor = Color.Red;
                         }
                         else {
-                            cellRange.Style.ForeColor = Color.Black;
-                            cellRange.Style.SelectionForeColor = Color.White;
+                            cell.Style.ForeColor = Color.Black;
+                            cell.Style.SelectionForeColor = Color.White;
                         }
                     }
                     else {
                         if (currentDate == today) {
-                            cellRange.Style.ForeColor = Color.LightPink;
-                            cellRange.Style.SelectionForeColor = Color.LightPink;
+                            cell.Style.ForeColor = Color.LightPink;
+                            cell.Style.SelectionForeColor = Color.LightPink;
                         }
                         else {
-                            cellRange.Style.ForeColor = Color.LightGray;
-                            cellRange.Style.SelectionForeColor = Color.LightGray;
+                            cell.Style.ForeColor = Color.LightGray;
+                            cell.Style.SelectionForeColor = Color.LightGray;
                         }
                     }
                 }
@@ -276,8 +276,8 @@ namespace EldeTec {
                 // Wraps around to Sunday: with Monday (1) first, i = 6 gives 7, which becomes 0.
                 int column = firstDayOfWeek + i;
                 if (column > 6) column -= 7;
-                string suColumn = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedDayNames[column];
-                monthGridView.Columns[i].HeaderText = suColumn;
+                string dayName = CultureInfo.CurrentCulture.DateTimeFormat.AbbreviatedDayNames[column];
+                monthGridView.Columns[i].HeaderText = dayName;
             }
         }
 

@@ -168,16 +168,16 @@ namespace EldeTec.Forms
             this.SuspendLayout();
             // AutoScrollPosition.Y is zero or negative, so the panel moves up as the form scrolls.
             contentPanel.Top = this.AutoScrollPosition.Y;
-            int Top = 0;
+            int top = 0;
             for (int i = 0; i < contentPanel.Controls.Count; i++)
             {
                 Control c = contentPanel.Controls[i];
                 if (c is Button)
                     continue;
 
-                Top += c.Margin.Top;
+                top += c.Margin.Top;
                 
-                c.Top = Top;
+                c.Top = top;
                 c.Width = contentPanel.Width - c.Margin.Horizontal;
                 // Index 0 is the header, which is left out of the tab order.
                 if (i > 0)
@@ -187,11 +187,11 @@ namespace EldeTec.Forms
                 }
                 c.Left = c.Margin.Left;
                 c.Visible = true;
-                Top += c.Height + c.Margin.Bottom;
+                top += c.Height + c.Margin.Bottom;
             }
 
             // Do dynamic layout stuff here, after the other controls are laid out
-            _addButton.Top = Top + _addButton.Margin.Top;
+            _addButton.Top = top + _addButton.Margin.Top;
             _addButton.Width = contentPanel.Width - _addButton.Margin.Horizontal;
             // Ties the button height to the current font, 10 px taller than a text line.
             _addButton.Height = this.FontHeight + 10;
@@ -263,17 +263,17 @@ namespace EldeTec.Forms
         /// </summary>
         private UserControls.CustomFilterOpControl AddOpControl()
         {
-            UserControls.CustomFilterOpControl ctc = new UserControls.CustomFilterOpControl();
+            UserControls.CustomFilterOpControl opCtrl = new UserControls.CustomFilterOpControl();
             int count = (int)_termControls[_termControls.Count - 1].Tag;
-            ctc.Name += count.ToString();
-            ctc.Tag = count;
-            ctc.Margin = new Padding(10, 5, 10, 0);
-            ctc.CreateControl();
-            contentPanel.Controls.Add(ctc);
-            _opControls.Add(ctc);
+            opCtrl.Name += count.ToString();
+            opCtrl.Tag = count;
+            opCtrl.Margin = new Padding(10, 5, 10, 0);
+            opCtrl.CreateControl();
+            contentPanel.Controls.Add(opCtrl);
+            _opControls.Add(opCtrl);
 
-            ctc.TrashPressed += OpControl_TrashPressed;
-            return ctc;
+            opCtrl.TrashPressed += OpControl_TrashPressed;
+            return opCtrl;
         }
 
         /// <summary>

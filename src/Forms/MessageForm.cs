@@ -16,10 +16,10 @@ namespace EldeTec.Forms
 
 		public MessageForm()
 		{
-			Label label = new Label();
+			Label spacer = new Label();
 			InitializeComponent();
-			label.Height = 20;
-			Controls.Add(label);
+			spacer.Height = 20;
+			Controls.Add(spacer);
 		}
 
 		/// <summary>

@@ -50,8 +50,8 @@ namespace EldeTec.UserControls
 
             // Each index is 30 minutes past today's midnight, so index 3 gives 01:30, and "No
             // Time" gives midnight.
-            var seconds = SelectedIndex * 30;
-            _selectedTime = DateTime.Today + new TimeSpan(0, seconds, 0);
+            var minutes = SelectedIndex * 30;
+            _selectedTime = DateTime.Today + new TimeSpan(0, minutes, 0);
             HasChanged = true;
             if (TimeSelected != null)
                 TimeSelected(this, EventArgs.Empty);
