@@ -99,8 +99,7 @@ namespace EldeTec
         {
             if (DateSelected != null)
             {
-                var date = new DateRangeEventArgs(_selectedDate, _selectedDate);
-                DateSelected(this, date);
+                DateSelected(this, new DateRangeEventArgs(_selectedDate, _selectedDate));
             }
         }
 

@@ -24,7 +24,7 @@ namespace EldeTec {
     /// </summary>
     private void InitializeComponent() {
       this.listView = new System.Windows.Forms.ListView();
-      this.columnHeader1 = (new System.Windows.Forms.ColumnHeader());
+      this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
       this.SuspendLayout();
       // 
       // listView

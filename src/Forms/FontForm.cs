@@ -321,8 +321,7 @@ namespace EldeTec.Forms
             FontStyle style = (FontStyle) this._fontStyleList.SelectedItem;
             float size = (float) this._fontSizeList.SelectedItem;
 
-            Font f = new Font(ff, size, style);
-            return f;
+            return new Font(ff, size, style);
         }
 
         # endregion

@@ -41,7 +41,6 @@ namespace EldeTec.Forms
             {
                 ListViewItem item = _listView.Items.Add(App.Settings.TaskProperties[i]);
                 item.Checked = App.Settings.TaskPropertiesShowing[i];
-                item.Checked = App.Settings.TaskPropertiesShowing[i];
             }
         }
 
@@ -183,9 +182,9 @@ namespace EldeTec.Forms
             _listView.CheckBoxes = true;
             _listView.Columns.AddRange(new ColumnHeader[] { header });
             _listView.HeaderStyle = ColumnHeaderStyle.None;
-            _listView.Location = new Point(13, 0x69);
+            _listView.Location = new Point(13, 105);
             _listView.Name = "_listView";
-            _listView.Size = new Size(0x385, 0x2c7);
+            _listView.Size = new Size(901, 711);
             _listView.TabIndex = 1;
             _listView.UseCompatibleStateImageBehavior = false;
             _listView.View = View.Details;
@@ -194,13 +193,13 @@ namespace EldeTec.Forms
             _header.Location = new Point(1, 1);
             _header.Margin = new Padding(0);
             _header.Name = "_header";
-            _header.Size = new Size(0x3a1, 0x8b);
+            _header.Size = new Size(929, 139);
             _header.TabIndex = 0;
             _header.Title = "Properties (Check or Drag)";
             base.AutoScaleDimensions = new SizeF(16f, 31f);
             base.AutoScaleMode = AutoScaleMode.Font;
             base.BackColor = SystemColors.Window;
-            base.ClientSize = new Size(0x39e, 0x33c);
+            base.ClientSize = new Size(926, 828);
             base.ControlBox = false;
             base.Controls.Add(_listView);
             base.Controls.Add(_header);

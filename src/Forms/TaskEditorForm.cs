@@ -136,7 +136,6 @@ namespace EldeTec.Forms
 			List<Control> controls = new List<Control>();
 
 			string[] props = App.Settings.TaskProperties;
-			bool[] showing = App.Settings.TaskPropertiesShowing;
 
 			// first three are always there
 			controls.Add(_titleProperty);
