@@ -117,7 +117,6 @@ namespace EldeTec {
       }
       set {
         if (value != title) {
-          string oldTitle = title;
           title = value;
           OnPropertyChanged(new PropertyChangedEventArgs("Title"));
         }
@@ -140,10 +139,9 @@ namespace EldeTec {
       }
       set {
         if (value != reminder) {
-          ReminderType prevReminder = reminder;
           reminder = value;
           // make sure we have a dueTime
-          if (value != 0 && HasDueDate && DueTime == TimeSpan.Zero) {
+          if (value != ReminderType.None && HasDueDate && DueTime == TimeSpan.Zero) {
             DueTime = new TimeSpan(12, 0, 0);
           }
           OnPropertyChanged(new PropertyChangedEventArgs("Reminder"));
@@ -153,7 +151,7 @@ namespace EldeTec {
 
     public bool RemindMe {
       get {
-        return reminder != 0;
+        return reminder != ReminderType.None;
       }
     }
 
@@ -163,7 +161,6 @@ namespace EldeTec {
       }
       set {
         if (value != tag) {
-          string oldTag = tag;
           tag = value;
           OnPropertyChanged(new PropertyChangedEventArgs("Tag"));
         }
@@ -176,7 +173,6 @@ namespace EldeTec {
       }
       set {
         if (value != open) {
-          bool old = open;
           open = value;
           OnPropertyChanged(new PropertyChangedEventArgs("IsOpen"));
           // The icon depends on IsOpen (open versus closed parent), so bound views are told to
@@ -192,7 +188,6 @@ namespace EldeTec {
       }
       set {
         if (value != projectID) {
-          Project oldProject = project;
           if (value == 0) {
             projectID = 0;
             project = null;
@@ -214,7 +209,6 @@ namespace EldeTec {
       }
       set {
         if (value != contextID) {
-          Context oldContext = context;
           if (value == 0) {
             contextID = 0;
             context = null;
@@ -234,7 +228,6 @@ namespace EldeTec {
       }
       set {
         if (value != goalID) {
-          Goal oldGoal = goal;
           if (value == 0) {
             goalID = 0;
             goal = null;
@@ -321,27 +314,27 @@ namespace EldeTec {
 
       // Collects every task whose state this move may change, so the caller can re-cache them.
       // Duplicates are filtered out before each add.
-      List<Task> folder = new List<Task>();
+      List<Task> affectedTasks = new List<Task>();
 
       // $$$ We don't move a task into itself!
       if (target == null || target == this) {
         // A null target or a move onto itself returns an empty array, and nothing is changed.
-        return folder.ToArray();
+        return affectedTasks.ToArray();
       }
 
       // If we're currently a subtask, remove us from the subtask list
       if (parent != null && parent.subtasks != null) {
         parent.subtasks.Remove(this);
 
-        if (!folder.Contains(parent)) {
-          folder.Add(parent);
+        if (!affectedTasks.Contains(parent)) {
+          affectedTasks.Add(parent);
         }
       }
 
       // There are three options: we have subtasks, we are a substask, we have standard group status
       if (target.HasSubtasks) {
         // Add to the subtask list
-        folder.AddRange(target.subtasks);
+        affectedTasks.AddRange(target.subtasks);
         // Inserting at index 0 makes this task the first subtask of the target. The earlier
         // siblings were captured beforehand because their Order may be shifted below.
         target.subtasks.Insert(0, this);
@@ -363,7 +356,7 @@ namespace EldeTec {
       }
       else if (target.IsSubtask) {
         // add as successor to subtask
-        folder.AddRange(target.parent.subtasks);
+        affectedTasks.AddRange(target.parent.subtasks);
         int index = target.parent.subtasks.IndexOf(target);
         target.parent.subtasks.Insert(index+1, this);
 
@@ -456,15 +449,15 @@ namespace EldeTec {
       // raised by hand here.
       OnPropertyChanged(new PropertyChangedEventArgs("Parent"));
 
-      if (!folder.Contains(target)) {
-        folder.Add(target);
+      if (!affectedTasks.Contains(target)) {
+        affectedTasks.Add(target);
       }
 
-      if (!folder.Contains(this)) {
-        folder.Add(this);
+      if (!affectedTasks.Contains(this)) {
+        affectedTasks.Add(this);
       }
 
-      return folder.ToArray();
+      return affectedTasks.ToArray();
     }
 
     public DateTime Added {
@@ -473,7 +466,6 @@ namespace EldeTec {
       }
       set {
         if (added != value) {
-          DateTime oldTime = added;
           added = value;
           OnPropertyChanged(new PropertyChangedEventArgs("Added"));
         }
@@ -486,7 +478,6 @@ namespace EldeTec {
       }
       set {
         if (value != modified) {
-          DateTime oldTime = modified;
           modified = value;
           OnPropertyChanged(new PropertyChangedEventArgs("Modified"));
         }
@@ -499,7 +490,6 @@ namespace EldeTec {
       }
       set {
         if (value != due) {
-          DateTime oldTime = due;
           due = value;
 
           // We need to do this so bindings are updated
@@ -517,7 +507,6 @@ namespace EldeTec {
       }
       set {
         if (value != start) {
-          DateTime oldTime = start;
           start = value;
 
           // We need to do this so bindings are updated
@@ -560,7 +549,6 @@ namespace EldeTec {
       }
       set {
         if (value != repeat) {
-          FrequencyType oldRepeat = repeat;
           repeat = value;
 
           // We need to do this so bindings are updated
@@ -575,7 +563,6 @@ namespace EldeTec {
       }
       set {
         if (value != regenerate) {
-          bool oldRegenerate = regenerate;
           regenerate = value;
 
           // We need to do this so bindings are updated
@@ -651,7 +638,6 @@ namespace EldeTec {
       }
       set {
         if (value != status) {
-          StatusType oldStatus = status;
           status = value;
 
           // We need to do this so bindings are updated
@@ -668,7 +654,6 @@ namespace EldeTec {
       }
       set {
         if (value != length) {
-          int oldLength = length;
           length = value;
 
           // We need to do this so bindings are updated
@@ -683,7 +668,6 @@ namespace EldeTec {
       }
       set {
         if (value != timer) {
-          int oldTimer = timer;
           timer = value;
 
           // We need to do this so bindings are updated
@@ -698,7 +682,6 @@ namespace EldeTec {
       }
       set {
         if (value != priority) {
-          PriorityType oldPriority = priority;
           priority = value;
 
           // We need to do this so bindings are updated
@@ -713,7 +696,6 @@ namespace EldeTec {
       }
       set {
         if (value != star) {
-          bool oldStar = star;
           star = value;
 
           OnPropertyChanged(new PropertyChangedEventArgs("Star"));
@@ -767,7 +749,6 @@ namespace EldeTec {
       }
       set {
         if (value != Project) {
-          Project oldProject = project;
           ProjectID = value == null ? 0 : value.ID;
           project = value;
           OnPropertyChanged(new PropertyChangedEventArgs("Project"));
@@ -793,7 +774,6 @@ namespace EldeTec {
       }
       set {
         if (value != Context) {
-          Context oldContext = context;
           ContextID = value == null ? 0 : value.ID;
           context = value;
           OnPropertyChanged(new PropertyChangedEventArgs("Context"));
@@ -834,7 +814,6 @@ namespace EldeTec {
                 parent.subtasks.Remove(this);
               }
 
-              Task prevParent = parent;
               parentID = value == null ? 0 : value.ID;
               parent = value;
 
@@ -885,7 +864,6 @@ namespace EldeTec {
       }
       set {
         if (value != Goal) {
-          Goal oldGoal = goal;
           GoalID = value == null ? 0 : value.ID;
           goal = value;
           OnPropertyChanged(new PropertyChangedEventArgs("Goal"));
@@ -951,7 +929,6 @@ namespace EldeTec {
       }
       set {
         if (value != subtasks) {
-          TaskList oldSubtasks = subtasks;
           subtasks = value;
           // Keeps the stored child count equal to the list size whenever the whole list is
           // replaced.
@@ -988,7 +965,6 @@ namespace EldeTec {
       }
       set {
         if (value != IsNextAction) {
-          bool oldValue = IsNextAction;
           // Clearing IsNextAction always sets status to None, even if another status was chosen
           // before.
           status = value ? StatusType.NextAction : StatusType.None;
@@ -1070,7 +1046,7 @@ namespace EldeTec {
 
     public DateTime ReminderTime {
       get {
-        if (Due == DateTime.MinValue || reminder == 0 || Due.TimeOfDay == TimeSpan.Zero) {
+        if (Due == DateTime.MinValue || reminder == ReminderType.None || Due.TimeOfDay == TimeSpan.Zero) {
           return DateTime.MinValue;
         }
         else {
