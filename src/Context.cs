@@ -104,17 +104,17 @@ namespace EldeTec
             id = --maxOwnID;
         }
 
-        public Context(string c) : this()
+        public Context(string title) : this()
         {
-            this.title = c;
+            this.title = title;
         }
         /// <summary>
         /// Takes the ID as given and leaves maxOwnID untouched.
         /// </summary>
-        public Context(string c, int id)
+        public Context(string title, int id)
         {
             propertyChanged = new PropertyChangedManager<Context>(this);
-            this.title = c;
+            this.title = title;
             this.id = id;
         }
 

@@ -80,8 +80,7 @@ namespace EldeTec {
 		public void Serialize(XmlWriter w) {
 			w.WriteStartElement("CustomFilter");
 			w.WriteElementString("Name", Name);
-			string f = Filter;
-			w.WriteElementString("Filter", f);
+			w.WriteElementString("Filter", Filter);
 			w.WriteEndElement();
 		}
 		

@@ -1031,8 +1031,7 @@ namespace EldeTec {
 		/// <param name="virtualDates">if true, use relative dates such as Tomorrow; if false, the filter will use real dates, substituting the current system calendar</param>
 		/// </summary>
 		public virtual string CalcFilter(bool virtualDates) {
-			TreeNode node = SelectedNode;
-			return CalcFilterForNode(node, virtualDates);
+			return CalcFilterForNode(SelectedNode, virtualDates);
 		}
 
 		public virtual string CalcFilterForNode(TreeNode node, bool virtualDates) {
@@ -1391,7 +1390,6 @@ namespace EldeTec {
 				}
 			}
 			
-			f = filter.ToString();
 			f = filter.ToString();
 
 			// Every clause is prefixed with the AND token, so the leading one is stripped here.
@@ -2275,9 +2273,9 @@ namespace EldeTec {
 			string titleNoCount = StripCountsFromTitle(label);
 
 			if (root == null) {
-				foreach (TreeNode con in Nodes) {
-					if (StripCountsFromTitle(con.Text) == titleNoCount)
-						return con;
+				foreach (TreeNode rootNode in Nodes) {
+					if (StripCountsFromTitle(rootNode.Text) == titleNoCount)
+						return rootNode;
 				}
 				return null;
 			} else {

@@ -175,13 +175,13 @@ namespace EldeTec
             propertyChanged = new PropertyChangedManager<Goal>(this);
             // Pre-decrements the shared counter and stores the result in both fields, so each new
             // local goal gets the next lower id.
-            id = maxOwnID = --maxOwnID;
+            id = --maxOwnID;
         }
         public Goal(string title)
         {
             propertyChanged = new PropertyChangedManager<Goal>(this);
             this.title = title;
-            this.id = maxOwnID = --maxOwnID;
+            this.id = --maxOwnID;
         }
         public Goal(Net.Toodledo.Goal toodleGoal)
         {
@@ -301,8 +301,7 @@ namespace EldeTec
 
                 if (nType == XmlNodeType.Element)
                 {
-                    string elemName = r.Name;
-                    switch (elemName)
+                    switch (r.Name)
                     {
                         // The ReadElement calls already move past the element, so these cases
                         // continue without another Read.

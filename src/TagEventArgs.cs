@@ -4,8 +4,7 @@ namespace EldeTec
 	public delegate void TagEventHandler(object sender, TagEventArgs e);
 
 	/// <summary>
-	/// Describes one tag change; Command is "Added", "Deleted", "Renamed" or "Reset" in the shown
-	/// code.
+	/// Describes one tag change; Command is "Added", "Deleted", "Renamed" or "Reset".
 	/// </summary>
 	public class TagEventArgs : EventArgs
 	{

@@ -434,8 +434,7 @@ namespace EldeTec
 						r.Read();
 						break;
 					case XmlNodeType.Element:
-						string name = r.Name;
-						switch (name)
+						switch (r.Name)
 						{
 							case "Tag":
 								string tn = r.ReadElementString();
