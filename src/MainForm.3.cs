@@ -310,7 +310,7 @@ namespace EldeTec
         {
 
             Task[] tasks = taskListView.SelectedTasks;
-            deleteTasMenuItem.Enabled = CanDelete();
+            deleteTaskMenuItem.Enabled = CanDelete();
             duplicateTaskToolStripMenuItem.Enabled = tasks != null && tasks.Length > 0;
             newSubtaskToolStripMenuItem.Enabled = this.taskListView.CurrentTask != null;
 
@@ -319,7 +319,7 @@ namespace EldeTec
             this.renameProjectMenuItem.Enabled = this.filterTree.CanRenameProject;
             this.renameContextMenuItem.Enabled = this.filterTree.CanRenameContext;
             this.deleteProjectMenuItem.Enabled = this.filterTree.CanDeleteProject;
-            this.deleteContexMenuItem.Enabled = this.filterTree.CanDeleteContext;
+            this.deleteContextMenuItem.Enabled = this.filterTree.CanDeleteContext;
             this.renameTagMenuItem.Enabled = this.filterTree.CanRenameTag;
             this.deleteTagMenuItem.Enabled = this.filterTree.CanDeleteTag;
             this.editFilterToolStripMenuItem.Enabled = this.filterTree.CanRenameFilter;
@@ -725,7 +725,7 @@ namespace EldeTec
             }
         }
 
-        private void UseFaultFileCommand()
+        private void UseDefaultFileCommand()
         {
             // If the default file is already in use, no prompts are shown and the menu item is
             // simply kept checked.
@@ -818,7 +818,7 @@ namespace EldeTec
         {
             // The caption is refreshed even when the command was cancelled. In that case it shows
             // the unchanged file again.
-            UseFaultFileCommand();
+            UseDefaultFileCommand();
             SetCaption();
         }
 
@@ -890,8 +890,8 @@ namespace EldeTec
 
             this.filterTree.UseProjects = true;
             this.notebookFilterView.UseProjects = true;
-            this.taskListView.SetColumHeaderContextMenu();
-            this.notebookView.SetColumHeaderContextMenu();
+            this.taskListView.SetColumnHeaderContextMenu();
+            this.notebookView.SetColumnHeaderContextMenu();
             App.Settings.UseProjects = true;
             // A saved main filter of "Folders" is renamed so that it still matches the active
             // mode.
@@ -935,8 +935,8 @@ namespace EldeTec
             }
             this.filterTree.UseProjects = false;
             this.notebookFilterView.UseProjects = false;
-            this.taskListView.SetColumHeaderContextMenu();
-            this.notebookView.SetColumHeaderContextMenu();
+            this.taskListView.SetColumnHeaderContextMenu();
+            this.notebookView.SetColumnHeaderContextMenu();
             App.Settings.UseProjects = false;
             // This is the same rename as in UseProjectsCommand, in the opposite direction.
             if (App.Settings.MainFilter == "Projects")
@@ -1125,7 +1125,7 @@ namespace EldeTec
                 this.filterTree.DeleteProjectCommand();
         }
 
-        private void newContexMenuItem_Click(object sender, System.EventArgs e)
+        private void newContextMenuItem_Click(object sender, System.EventArgs e)
         {
             this.filterTree.NewContextCommand();
 
@@ -1136,7 +1136,7 @@ namespace EldeTec
             this.filterTree.RenameContextCommand();
         }
 
-        private void deleteContexMenuItem_Click(object sender, System.EventArgs e)
+        private void deleteContextMenuItem_Click(object sender, System.EventArgs e)
         {
             this.filterTree.DeleteContextCommand();
         }
@@ -1149,11 +1149,11 @@ namespace EldeTec
             {
                 switch ((int)m.WParam)
                 {
-                    case 260348100:
+                    case OPEN_HOT_KEY_ID:
                         this.OpenFromSystemTrayCommand();
                         return;
 
-                    case 260348101:
+                    case NEW_HOT_KEY_ID:
                         this.NewTaskCommand(false);
                         return;
 

@@ -77,7 +77,7 @@ namespace EldeTec
 		private ToolStripSeparator toolStripMenuItem7;
 		private ToolStripMenuItem exitMenuItem;
 		private ToolStripMenuItem newTaskMenuItem;
-		private ToolStripMenuItem deleteTasMenuItem;
+		private ToolStripMenuItem deleteTaskMenuItem;
 		private ToolStripMenuItem taskPropertiesMenuItem;
 		private ToolStripSeparator toolStripMenuItem8;
 		private ToolStripMenuItem helpMenuItem;
@@ -98,8 +98,8 @@ namespace EldeTec
 		private ToolStripMenuItem deleteProjectMenuItem;
 		private ToolStripMenuItem renameProjectMenuItem;
 		private ToolStripMenuItem contextMenuItem;
-		private ToolStripMenuItem newContexMenuItem;
-		private ToolStripMenuItem deleteContexMenuItem;
+		private ToolStripMenuItem newContextMenuItem;
+		private ToolStripMenuItem deleteContextMenuItem;
 		private ToolStripMenuItem renameContextMenuItem;
 		private ToolStripProgressBar progressBar;
 		private CheckedToolStripMenuItem autoSaveMenuItem;
@@ -173,10 +173,10 @@ namespace EldeTec
 		private ToolStripMenuItem deleteNoteMenu;
 		private ToolStripMenuItem notePropertiesMenu;
 		private ToolStripSeparator toolStripSeparator4;
-		private ToolStripMenuItem toolStripMenuItem24;
-		private ToolStripMenuItem toolStripMenuItem25;
-		private ToolStripMenuItem toolStripMenuItem26;
-		private ToolStripMenuItem toolStripMenuItem27;
+		private ToolStripMenuItem nbNewNoteMenu;
+		private ToolStripMenuItem nbDuplicateNoteMenu;
+		private ToolStripMenuItem nbDeleteNoteMenu;
+		private ToolStripMenuItem nbNotePropertiesMenu;
 		private ToolStripMenuItem nbProjectMenu;
 		private ToolStripMenuItem nbNewProjectMenu;
 		private ToolStripMenuItem nbRenameProjectMenu;
@@ -186,8 +186,8 @@ namespace EldeTec
 		private CheckedToolStripMenuItem nbUseProjectsMenu;
 		private CheckedToolStripMenuItem nbUseFoldersMenu;
 		private ToolStripSeparator toolStripSeparator6;
-		private ToolStripMenuItem toolStripMenuItem35;
-		private ToolStripMenuItem toolStripMenuItem36;
+		private ToolStripMenuItem nbShowHideColumnsMenu;
+		private ToolStripMenuItem nbFontMenu;
 		private ToolStripMenuItem nbNotesRightMenu;
 		private ToolStripButton newNoteButton;
 		private PictureBox deepSearchButton;
@@ -634,9 +634,8 @@ namespace EldeTec
 		void Tasks_TaskAdded(object sender, TaskEventArgs e)
 		{
 			filterTree.RefreshNodeCounts();
-            Task task = e.Task;
             // The new task is passed on to the refresh, while edits pass null.
-            RefreshTaskList(task);
+            RefreshTaskList(e.Task);
 		}
 
 		void TaskList_TaskCompleted(object sender, EventArgs e)

@@ -224,7 +224,7 @@ namespace EldeTec
             // 4.
             SetIconSize();
             SetColumnLayout();
-            SetColumHeaderContextMenu();
+            SetColumnHeaderContextMenu();
             SetRowHeights();
             ignoreEvents = false;
             ResumeLayout();
@@ -335,7 +335,7 @@ namespace EldeTec
         /// Builds one checked menu item per column in DefaultColumnOrder, tagged with its column;
         /// this expects DefaultColumnOrder to have at least Columns.Count entries.
         /// </summary>
-        public void SetColumHeaderContextMenu()
+        public void SetColumnHeaderContextMenu()
         {
             headerContextMenu.Items.Clear();
             for (int i = 0; i < Columns.Count; ++i)
@@ -1264,7 +1264,7 @@ namespace EldeTec
             }
 
             PutHiddenColumnsAtEnd();
-            SetColumHeaderContextMenu();
+            SetColumnHeaderContextMenu();
         }
     }
 }

@@ -15,7 +15,7 @@ namespace EldeTec
 	public class TaskListView : DataGridView
 	{
 		#region Public Fields and Properties
-		// Set by frmMain.cs
+		// Set by MainForm
 		public ImageList HeaderImages { get; set; }
 		public bool IsCellEditing { get; set; }
 
@@ -327,7 +327,7 @@ namespace EldeTec
 			Task.StartRepeat += Task_StartRepeat;
 			Task.EndRepeat += Task_EndRepeat;
 
-			// Set column obviousities
+			// Set column fill modes
 			SetAutoFillModes();
 
 			// Set the icon size for the TaskIcon column
@@ -346,7 +346,7 @@ namespace EldeTec
 				LoadColumnWidths();
 
 			// Set up the context menu that appears when the user right clicks on a column header.
-			SetColumHeaderContextMenu();
+			SetColumnHeaderContextMenu();
 
 			this.ResumeLayout();
 
@@ -658,7 +658,7 @@ namespace EldeTec
 		/// Menu items follow the DefaultColumnOrder sequence. Each item's Tag holds its column,
 		/// which headerContextMenu_ItemClicked reads back.
 		/// </summary>
-		public void SetColumHeaderContextMenu()
+		public void SetColumnHeaderContextMenu()
 		{
 			// Pre-populate the column set menu based on the current settings:
 			headerContextMenu.Items.Clear();
@@ -808,7 +808,7 @@ namespace EldeTec
 		{
 			for (int i = 0; i < this.Columns.Count; i++)
 				if (i < App.Settings.ColumnWidths.Length)
-					App.Settings.ColumnWidths[i] = (int)((double)(App.Settings.ColumnWidths[i]) * multiplier);
+					App.Settings.ColumnWidths[i] = (int)(App.Settings.ColumnWidths[i] * multiplier);
 		}
 
 
@@ -946,7 +946,7 @@ namespace EldeTec
 			catch
 			{
 				// if something went wrong then let's just go back to default:
-				for (int i = 0; i < 23; i++)
+				for (int i = 0; i < Settings.COLUMN_COUNT; i++)
 					if (i < this.Columns.Count && i < Settings.DefaultDisplayIndexes.Length)
 						Columns[i].DisplayIndex = Settings.DefaultDisplayIndexes[i];
 			}
@@ -1655,7 +1655,7 @@ namespace EldeTec
 			Point p = PointToClient(new Point(e.X, e.Y));
 			HitTestInfo info = HitTest(p.X, p.Y);
 
-			int taskReminderColIndex = FindColumn("TaskIcon").Index;
+			int taskIconColIndex = FindColumn("TaskIcon").Index;
 
 			int newRowIndex = info.RowIndex;
 			// Nothing is done while the pointer stays on the same row or on the row where the drag
@@ -1674,12 +1674,12 @@ namespace EldeTec
             }
             
 			// Refresh cells of last and current hovered rows
-			if (taskReminderColIndex < Columns.Count)
+			if (taskIconColIndex < Columns.Count)
 			{
 				if (lastHoverIndex >= 0 && lastHoverIndex < Rows.Count)
-					UpdateCellValue(taskReminderColIndex, lastHoverIndex);
+					UpdateCellValue(taskIconColIndex, lastHoverIndex);
 				if (newRowIndex >= 0 && newRowIndex < Rows.Count)
-					UpdateCellValue(taskReminderColIndex, newRowIndex);
+					UpdateCellValue(taskIconColIndex, newRowIndex);
             }
 
 			// scroll the TLV up or down if it is dragged into the "hot" zones.
@@ -1700,26 +1700,26 @@ namespace EldeTec
 
 		protected override void OnDragLeave(EventArgs e)
 		{
-			int taskNoteColIndex = FindColumn("Task").Index;
+			int taskColIndex = FindColumn("Task").Index;
 
 			lastHoverIndex = hoverIndex;
 			hoverIndex = -1;
 
-			if (taskNoteColIndex >= 0 && taskNoteColIndex < Columns.Count && lastHoverIndex >= 0 && lastHoverIndex < Rows.Count)
-				UpdateCellValue(taskNoteColIndex, lastHoverIndex);
+			if (taskColIndex >= 0 && taskColIndex < Columns.Count && lastHoverIndex >= 0 && lastHoverIndex < Rows.Count)
+				UpdateCellValue(taskColIndex, lastHoverIndex);
 			lastHoverIndex = -1;
 			base.OnDragLeave(e);
 		}
 
 		protected override void OnDragDrop(DragEventArgs e)
 		{
-			int taskReminderColIndex = FindColumn("Task").Index;
+			int taskColIndex = FindColumn("Task").Index;
 
 			lastHoverIndex = hoverIndex;
 			hoverIndex = -1;
 
-			if (taskReminderColIndex >= 0 && taskReminderColIndex < Columns.Count && lastHoverIndex >= 0 && lastHoverIndex < Rows.Count)
-				UpdateCellValue(taskReminderColIndex, lastHoverIndex);
+			if (taskColIndex >= 0 && taskColIndex < Columns.Count && lastHoverIndex >= 0 && lastHoverIndex < Rows.Count)
+				UpdateCellValue(taskColIndex, lastHoverIndex);
 			lastHoverIndex = -1;
 
 			List<Task> tasksChanged = new List<Task>();
@@ -2337,7 +2337,7 @@ namespace EldeTec
 			// sort descriptions.
 			if (prevSortedColumn != null && App.Settings.TaskSortDescriptions == null)
 			{
-				SortOrder oldSort = (SortOrder)(GetColumnSortOrder(prevSortedColumn.Index)==SortOrder.Descending?2:1);
+				SortOrder oldSort = GetColumnSortOrder(prevSortedColumn.Index) == SortOrder.Descending ? SortOrder.Descending : SortOrder.Ascending;
 				if (prevSortedColumn == column && oldSort == SortOrder.Ascending)
 					newSortDirection = ListSortDirection.Descending;
 				else
@@ -2688,7 +2688,7 @@ namespace EldeTec
 			UpdateVisibleColumnsByDisplayIndex();
 
 			// Update the column context menu to show the visible columns
-			SetColumHeaderContextMenu();
+			SetColumnHeaderContextMenu();
 		}
 
 

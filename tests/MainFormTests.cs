@@ -587,13 +587,13 @@ namespace EldeTec.Tests
         public void NewRenameDeleteContext()
         {
             Start();
-            Answer(() => Click("newContexMenuItem"), "Phone");
+            Answer(() => Click("newContextMenuItem"), "Phone");
             Answer(() => Click("newTaskButton"), "Ring Ann");
             Add("Fix roof");
             Assert.Equal("Ring Ann", Pick("Contexts", "Phone"));
             Rename("renameContextMenuItem", "Mobile");
             Assert.Equal("Mobile", Named("Ring Ann").Context.Title);
-            Answer(() => Click("deleteContexMenuItem"), "Yes");
+            Answer(() => Click("deleteContextMenuItem"), "Yes");
             Assert.True(Named("Ring Ann").Context.IsNull);
             Assert.Null(Node(Get<FilterTreeView>("filterTree"), "Contexts", "Mobile"));
         }
@@ -603,11 +603,11 @@ namespace EldeTec.Tests
         {
             Start();
             foreach (string context in new[] { "Home", "Phone", "Work" })
-                Answer(() => Click("newContexMenuItem"), context);
+                Answer(() => Click("newContextMenuItem"), context);
             Pick("Contexts", "Home");
             Rename("renameContextMenuItem", "Zoo");
             Pick("Contexts", "Phone");
-            Answer(() => Click("deleteContexMenuItem"), "Yes");
+            Answer(() => Click("deleteContextMenuItem"), "Yes");
             var contexts = Node(Get<FilterTreeView>("filterTree"), null, "Contexts").Nodes.Cast<TreeNode>();
             Assert.Equal(new[] { "Work", "Zoo", "No Context" }, contexts.Select(n => FilterTreeView.RemoveCountFromText(n.Text)));
         }
@@ -691,7 +691,7 @@ namespace EldeTec.Tests
         public void NewEditDeleteCustomFilter()
         {
             Start();
-            Answer(() => Click("newContexMenuItem"), "Home");
+            Answer(() => Click("newContextMenuItem"), "Home");
             Context home = App.Contexts.Find("Home");
             Add("high at home", t => (t.Priority, t.Context) = (PriorityType.High, home));
             Add("high", t => t.Priority = PriorityType.High);
@@ -832,7 +832,7 @@ namespace EldeTec.Tests
             Assert.Equal("Stars (1)", Label(tree, "My Filters", "Stars"));
 
             Answer(() => Click("newProjectMenuItem"), "Home");
-            Answer(() => Click("newContexMenuItem"), "Phone");
+            Answer(() => Click("newContextMenuItem"), "Phone");
             Add("c", t => t.Project = App.Projects.Find("Home"));
             Add("d", t => t.Context = App.Contexts.Find("Phone"));
             Assert.Equal("All Tasks (4)", Label(tree, null, "All Tasks"));
@@ -840,7 +840,7 @@ namespace EldeTec.Tests
             Answer(() => Click("deleteProjectMenuItem"), "Yes", "Yes");
             Assert.Equal("All Tasks (3)", Label(tree, null, "All Tasks"));
             Pick("Contexts", "Phone");
-            Answer(() => Click("deleteContexMenuItem"), "Yes");
+            Answer(() => Click("deleteContextMenuItem"), "Yes");
             Assert.Equal("No Context (3)", Label(tree, "Contexts", "No Context"));
 
             Click("showNoteListToolStripMenuItem");
@@ -863,7 +863,7 @@ namespace EldeTec.Tests
             Answer(() => Click("newNoteButton"), "Garden plan");
             Assert.Equal("Ideas", App.Notes[0].Project.Title);
             Assert.False(Get<SplitContainer>("noteViewSplit").Panel2Collapsed);
-            Answer(() => Click("toolStripMenuItem24"), "Seeds");
+            Answer(() => Click("nbNewNoteMenu"), "Seeds");
             Pick(null, "All Notes", Get<FilterTreeView>("notebookFilterView"));
             Assert.Equal(2, Get<NotebookView>("notebookView").Rows.Count);
         }
@@ -903,7 +903,7 @@ namespace EldeTec.Tests
             Answer(() => Click("newNoteButton"), "Shed plan");
             var notes = Get<NotebookView>("notebookView");
             notes.SelectNote(notes.CurrentNote);
-            Answer(() => Click("toolStripMenuItem26"), "OK");
+            Answer(() => Click("nbDeleteNoteMenu"), "OK");
             Assert.Equal("Garden plan", App.Notes.Single().Title);
         }
 
