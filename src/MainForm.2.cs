@@ -14,8 +14,6 @@ namespace EldeTec
 	{
         private void ChangeToolStripButtonIconSize(ToolStripButton button, int height)
         {
-            int origImageWidth = button.Image.Width;
-            int origImageHeight = button.Image.Height;            
             // The new bitmap is square, so non-square icons are stretched to height by height.
             Bitmap resizedButtonImage = new Bitmap(height, height);          
             Graphics resizedButtonImageGraphic = System.Drawing.Graphics.FromImage(resizedButtonImage);          
@@ -822,8 +820,6 @@ namespace EldeTec
                 editform.Task = t;
                 if (System.Windows.Forms.DialogResult.OK == editform.ShowDialog())
                 {
-                    // This scroll position is read but not used afterwards.
-                    int currentScroll = taskListView.FirstDisplayedScrollingRowIndex;
                     t.Added = DateTime.Now.Date;
                     t.Modified = DateTime.Now;
                     App.Tasks.Add(t);

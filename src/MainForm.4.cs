@@ -972,21 +972,18 @@ namespace EldeTec
         {
             // The current ShowFilterPanel value is passed as the hide flag, so a shown panel is
             // hidden and a hidden one is shown.
-            bool showPanel = App.Settings.ShowFilterPanel;
-            HideFilterPanel(showPanel);
+            HideFilterPanel(App.Settings.ShowFilterPanel);
         }
 
         private void showNotePanelToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            bool showPanel = App.Settings.ShowNotePanel;
-            HideNotePanel(showPanel);
+            HideNotePanel(App.Settings.ShowNotePanel);
         }
 
         private void filterToolstripButton_Click(object sender, EventArgs e)
         {
             // The toggle follows the splitter's actual collapsed state, not the saved setting.
-            bool showPanel = verticalSplit.Panel1Collapsed;
-            HideFilterPanel(!showPanel);
+            HideFilterPanel(!verticalSplit.Panel1Collapsed);
         }
 
         private void hideFilterButton_Click(object sender, EventArgs e)

@@ -217,7 +217,7 @@ namespace EldeTec
             // Find all matching tasks
             foreach (Task task in App.Tasks.OriginalList)
             {
-                if (!task.IsComplete && task.HasDueDate && task.Reminder != 0 && task.DueTime != TimeSpan.Zero)
+                if (!task.IsComplete && task.HasDueDate && task.Reminder != ReminderType.None && task.DueTime != TimeSpan.Zero)
                 {
                     DateTime reminder = task.ReminderTime;
                     // Gathers every reminder that fell between the scheduled reminder time and
