@@ -271,8 +271,6 @@ namespace EldeTec
                                     str = (string)TypeDescriptor.GetConverter(task.Status).ConvertTo(task.Status,typeof(string));
                                 else str = cell.Value.ToString();
 
-                                string strLocked = "";
-
                                 //Indent the task if it's a subtask
                                 string propName = _taskListView.Columns[data.columnIndex].DataPropertyName;
                                 if (task.IsSubtask && propName == "Title" && App.Tasks.IsFiltered(task.Parent))
@@ -280,7 +278,7 @@ namespace EldeTec
 
                                 //Don't print the status field if it's Not Set:
                                 if(propName == "Title" || str != "None")
-                                    g.DrawString(str + strLocked, _printFont, Brushes.Black,
+                                    g.DrawString(str, _printFont, Brushes.Black,
                                         new RectangleF(x, y, data.printWidth, _lineHeight), format);
                             }
                         }
@@ -926,7 +924,7 @@ namespace EldeTec
 
         private void PrintToPrintBox()
         {
-            bool firstRow = false;            //Need to know if it's the first row
+            bool afterFirstRow = false;            //Need to know if it's the first row
 
             //Clear the print box and start writing to it
             _printBox.Clear();
@@ -939,12 +937,12 @@ namespace EldeTec
             {
                 Task task = App.Tasks[row.Index];
 
-                if (firstRow)//Add a new page
+                if (afterFirstRow)//Add a new page
                 {
                     _printBox.SelectedText = RichTextBoxDocument.PageBreak;     //Force a new page
                     _printBox.SelectionLength = 0;
                 }
-                else firstRow = true;
+                else afterFirstRow = true;
 
                 //Write the contents of the task
 
@@ -1076,7 +1074,7 @@ namespace EldeTec
 
         private void PrintNoteToPrintBox()
         {
-            bool firstRow = false;            //Need to know if it's the first row
+            bool afterFirstRow = false;            //Need to know if it's the first row
 
             //Clear the print box and start writing to it
             _printBox.Clear();
@@ -1089,12 +1087,12 @@ namespace EldeTec
             {
                 Note note = App.Notes[row.Index];
 
-                if (firstRow)//Add a new page
+                if (afterFirstRow)//Add a new page
                 {
                     _printBox.SelectedText = RichTextBoxDocument.PageBreak;     //Force a new page
                     _printBox.SelectionLength = 0;
                 }
-                else firstRow = true;
+                else afterFirstRow = true;
 
                 //Write the contents of the note
 
@@ -1149,7 +1147,7 @@ namespace EldeTec
         private float MeasureImageColumns()
         {
             int numImageCols = 0;
-            float fixedWidth = 0; ;
+            float fixedWidth = 0;
 
             DataGridView dgv;
 
