@@ -1,17 +1,7 @@
 using System;
-using System.Linq;
-using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.IO.Compression;
-using System.Net.NetworkInformation;
-using System.Web;
 using System.Xml;
-using System.Xml.XPath;
-
-using Microsoft.Win32;
-using System.Runtime.Serialization.Formatters.Binary;
 
 namespace EldeTec
 {
@@ -52,7 +42,7 @@ namespace EldeTec
         /// <summary>
         /// Setting ID raises no change notification.
         /// </summary>
-        public int ID { get { return id; } set { if (id != value) { id = value; ; } } }
+        public int ID { get { return id; } set { if (id != value) { id = value; } } }
 
         public string Title
         {
@@ -61,7 +51,6 @@ namespace EldeTec
             {
                 if (value != title)
                 {
-                    string old = title;
                     title = value;
                     OnPropertyChanged(new PropertyChangedEventArgs("Title"));
                 }
@@ -84,7 +73,6 @@ namespace EldeTec
             {
                 if (value != projectID)
                 {
-                    Project old = project;
                     if (value == 0)
                     {
                         projectID = 0;
@@ -108,7 +96,6 @@ namespace EldeTec
             {
                 if (added != value)
                 {
-                    DateTime old = added;
                     added = value;
                     OnPropertyChanged(new PropertyChangedEventArgs("Added"));
                 }
@@ -122,7 +109,6 @@ namespace EldeTec
             {
                 if (value != modified)
                 {
-                    DateTime old = modified;
                     modified = value;
                     OnPropertyChanged(new PropertyChangedEventArgs("Modified"));
                 }
@@ -180,7 +166,6 @@ namespace EldeTec
             {
                 if (value != project)
                 {
-                    Project old = project;
                     // Assigning ProjectID first does the lookup; the given object then replaces
                     // the cached one, and "Project" may be raised twice.
                     ProjectID = (value == null) ? 0 : value.ID;

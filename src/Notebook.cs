@@ -1,16 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO.Compression;
-using System.Web;
 using System.ComponentModel;
-
-using System.Net.NetworkInformation;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using System.Xml;
-using System.Xml.XPath;
-using Microsoft.Win32;
-
 
 namespace EldeTec
 {
@@ -196,7 +188,7 @@ namespace EldeTec
                 return;
             for (int i = OriginalList.Count - 1; i >= 0; i--)
             {
-                Note t = (Note)OriginalList[i];
+                Note t = OriginalList[i];
                 if (t.ID == 0)
                     t.ID = --Note.maxOwnID;
                 else if (i < OriginalList.Count - 1)
@@ -204,7 +196,7 @@ namespace EldeTec
                     int id = t.ID;
                     for (int j = i + 1; j < OriginalList.Count; j++)
                     {
-                        if (id == (((Note)OriginalList[j]).ID))
+                        if (id == OriginalList[j].ID)
                         {
                             Remove(t);
                             break;
@@ -245,8 +237,8 @@ namespace EldeTec
         {
             for (int i = 0; i < OriginalList.Count; i++)
             {
-                if (((Note)OriginalList[i]).ID == id)
-                    return (Note)OriginalList[i];
+                if (OriginalList[i].ID == id)
+                    return OriginalList[i];
             }
             return null;
         }
