@@ -455,9 +455,7 @@ namespace EldeTec
 							    {
 								    // Numbers count up within one call, so in
 								    // "<ol><li>a<li>b</ol>" the entries read "1. a" and "2. b".
-								    int lc = ++lineCount;
-
-								    AppendText(lc.ToString());
+								    AppendText((++lineCount).ToString());
 								    AppendText(". ");
 							    }
 							    // The entry's own content is parsed one level deeper, so a list
@@ -567,7 +565,7 @@ namespace EldeTec
 			    }
 			    string plainText = mm.Groups[1].ToString();
 			    buff.Append(Escape(plainText));
-			    pos += mm.Length;;
+			    pos += mm.Length;
 			    // After the match, pos points at the character that follows the backslash.
 			    char c = rtf[pos];
 			    switch (c) 
@@ -596,7 +594,7 @@ namespace EldeTec
                     throw new ArgumentException("Unrecognized control word '" + cmd + arg +
                                                 "'after:" + plainText);
                 }
-			    pos += mm.Length;;
+			    pos += mm.Length;
 		    }
 		    // Whatever follows the last backslash is copied escaped.
 		    buff.Append(Escape(rtf.Substring(pos)));
@@ -1118,17 +1116,17 @@ namespace EldeTec
 			if (c <= 0)
 				return 0;
 			
-			int lineIdx = 0;
+			int lineStart = 0;
 			int lineCount = 0;
 
-			int auxc = base.Text.IndexOf('\n', lineIdx);
-			while (auxc >= 0) 
+			int newlineIndex = base.Text.IndexOf('\n', lineStart);
+			while (newlineIndex >= 0) 
 			{
-				if (auxc >= c)
+				if (newlineIndex >= c)
 					return (lineCount);
-				lineIdx = auxc + 1;
+				lineStart = newlineIndex + 1;
 				lineCount++;
-				auxc = base.Text.IndexOf('\n', lineIdx);
+				newlineIndex = base.Text.IndexOf('\n', lineStart);
 			}
 			return (lineCount);
 		}
@@ -1142,19 +1140,19 @@ namespace EldeTec
 			if (i == 0)
 				return 0;
 			
-			int lineIdx = 0;
+			int lineStart = 0;
 			int lineCount = 0;
 
-			int auxc = base.Text.IndexOf('\n', lineIdx);
-			while (auxc >= 0) 
+			int newlineIndex = base.Text.IndexOf('\n', lineStart);
+			while (newlineIndex >= 0) 
 			{
 				lineCount++;
 				
-				lineIdx = auxc + 1;
+				lineStart = newlineIndex + 1;
 				if (lineCount == i)
-					return lineIdx;
+					return lineStart;
 				
-				auxc = base.Text.IndexOf('\n', lineIdx);
+				newlineIndex = base.Text.IndexOf('\n', lineStart);
 			}
 			return (lineCount);
 		}

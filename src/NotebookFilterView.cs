@@ -39,9 +39,9 @@ namespace EldeTec {
 			StateImageList.Images.Add(Resources.GreenWhiteCheckbox16);
 			StateImageList.Images.Add(Resources.BlockCheckbox16);
 
-			var nnn = Nodes.Add("All Notes");
-			nnn.ImageIndex = 1;
-			nnn.SelectedImageIndex = 1;
+			var allNotesNode = Nodes.Add("All Notes");
+			allNotesNode.ImageIndex = 1;
+			allNotesNode.SelectedImageIndex = 1;
 
 			projectTree = Nodes.Add(UseProjects ? "Projects" : "Folders");
 			projectTree.ImageIndex = UseProjects ? 2 : 12;
@@ -95,8 +95,7 @@ namespace EldeTec {
 			foreach (TreeNode node in projectTree.Nodes) {
 				// Every child of projectTree is cast to Project, so any child node added without a
 				// Project tag would throw here.
-				string text = ((Project)node.Tag).ToStringWithNoteCounts();
-				node.Text = text;
+				node.Text = ((Project)node.Tag).ToStringWithNoteCounts();
 			}
 			EndUpdate();
 		}

@@ -144,8 +144,7 @@ namespace EldeTec
                     if (selectedNoteIndex < 0 || selectedNoteIndex >= App.Notes.Count)
                         return null;
 
-                    Note n = App.Notes[selectedNoteIndex];
-                    selnotes[i] = n;
+                    selnotes[i] = App.Notes[selectedNoteIndex];
                 }
 
 				return selnotes;
@@ -374,7 +373,6 @@ namespace EldeTec
 		{
 			if (IsCurrentCellDirty)
 			{
-				var col = this.Columns[this.CurrentCell.ColumnIndex];
 				this.CommitEdit(DataGridViewDataErrorContexts.Commit);
 			}
 		}
@@ -1138,12 +1136,8 @@ namespace EldeTec
             else if (App.Settings.NoteSortColumn >= 0 && App.Settings.NoteSortColumn < Columns.Count)
             {
                 var col = Columns[App.Settings.NoteSortColumn];
-                var s = col.Name;
-                var n = (Notebook)DataSource;
                 ListSortDirection sortOrder = App.Settings.NoteSortAscending ? ListSortDirection.Ascending : ListSortDirection.Descending;
-                var sortProperty = "";
-
-                sortProperty = GetSortableProperty(col.DataPropertyName);
+                var sortProperty = GetSortableProperty(col.DataPropertyName);
 
                 App.Notes.ApplySort(sortProperty, sortOrder);
                 sortedImageColumn = col;
